@@ -1,0 +1,142 @@
+using System.Collections.Generic;
+using RAIN.Core;
+using RAIN.Entities.Aspects;
+using RAIN.Serialization;
+using UnityEngine;
+
+[RAINSerializableClass]
+[RAINElement("AIEnemyMagicCombatModule")]
+public class AIEnemyMagicCombatModule : AIMagicCombatModule
+{
+    /// <summary>
+    /// Both collections are reused on every pass. The list is cleared at the start and the queue is
+    /// drained at the end.
+    /// </summary>
+    private Queue<Character> m_enemiesToUnregister = new Queue<Character>();
+    private List<Character> m_detectedOpponents = new List<Character>();
+
+    public AIEnemyMagicCombatModule() { }
+
+    protected override void HandleCombatStarted()
+    {
+        base.HandleCombatStarted();
+        if (!IsDead)
+        {
+            if (m_aimIK == null)
+            {
+                m_aimIK = AI.Body.GetComponentInChildren<RootMotion.FinalIK.AimIK>();
+            }
+        }
+    }
+
+    public override void OnValidateOpponents()
+    {
+        if (IsDead)
+        {
+            return;
+        }
+
+        var detectedCharacters = AI.WorkingMemory.GetItem<IList<RAINAspect>>("detectedCharacters");
+        var maxFollowDistance = AI.WorkingMemory.GetItem<float>("maxFollowDistance");
+        var derivedPosition = GetWanderAnchor();
+        // Captured before anything is unregistered, so that if this pass leaves no current target,
+        // the AI searches where that target was.
+        var assistTarget = m_combatController.CurrentTarget;
+
+        m_detectedOpponents.Clear();
+
+        if (detectedCharacters != null)
+        {
+            foreach (var otherCharacter in detectedCharacters)
+            {
+                if (otherCharacter == null || otherCharacter.Entity.Form == null)
+                {
+                    continue;
+                }
+
+                var character = otherCharacter.Entity.Form.GetComponent<Character>();
+                if (RPGUtils.AreCharactersEnemies(m_character, character) && IsOpponentInFollowRange(character, derivedPosition, maxFollowDistance))
+                {
+                    m_detectedOpponents.Add(character);
+                }
+            }
+        }
+
+        foreach (var opponent in m_combatController)
+        {
+            //Check 1, see if the character is still alive
+            var character = opponent.GetComponent<Character>();
+            // When nothing is detected, every registered opponent is dropped, alive or not.
+            if ((character != null && character.Health <= 0) || m_detectedOpponents.Count == 0)
+            {
+                m_enemiesToUnregister.Enqueue(opponent);
+            }
+            else
+            {
+                //Check 2, see if the character is still in the detected list
+                var shouldUnregister = true;
+
+                foreach (var detectedOpponents in m_detectedOpponents)
+                {
+                    if (detectedOpponents == opponent)
+                    {
+                        shouldUnregister = false;
+                        break;
+                    }
+                }
+
+                if (shouldUnregister)
+                {
+                    m_enemiesToUnregister.Enqueue(opponent);
+                }
+            }
+        }
+
+        // Registering runs before unregistering, so a dead character that is still detected is
+        // added and then removed in the same pass.
+        foreach (var detectedOpponents in m_detectedOpponents)
+        {
+            OnRegisterOpponent(detectedOpponents);
+        }
+
+        // Removals wait until the controller is no longer being enumerated.
+        while (m_enemiesToUnregister.Count > 0)
+        {
+            OnUnregisterOpponent(m_enemiesToUnregister.Dequeue());
+        }
+
+        if (assistTarget != null && m_combatController.CurrentTarget == null)
+        {
+            OnInvestigateArea(assistTarget.transform.position);
+        }
+    }
+
+    public override void OnHit(Character attacker)
+    {
+        if (IsDead)
+        {
+            return;
+        }
+
+        // Neutral attackers count as hostile once they land a hit.
+        if (RPGUtils.AreCharactersEnemies(attacker, m_character) || RPGUtils.AreCharactersNeutral(attacker, m_character))
+        {
+            if (IsInCombat)
+            {
+                OnRegisterOpponent(attacker);
+
+                // Switches to the attacker only when IsActiveTarget is false.
+                if (!IsActiveTarget && m_combatController.CurrentTarget != attacker)
+                {
+                    m_combatController.CurrentTarget = attacker;
+                }
+            }
+            else
+            {
+                // Outside combat, a hit only alerts the AI and sends it to search the attacker's
+                // position.
+                OnInvestigateArea(attacker.transform.position);
+            }
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using ProtoBuf;
+
+namespace Beldavik.Saving
+{
+    [System.Serializable][ProtoContract]
+    public class ItemContainerSaveData : ComponentStorage
+    {
+		// This contains actual storage data.
+		[ProtoMember(1)]
+		public int pageCount;
+
+		[ProtoMember(2)]
+		public ItemStack[] items;
+
+		[ProtoMember(3)]
+		public int occupiedSlots;
+	}
+}
