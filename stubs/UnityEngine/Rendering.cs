@@ -1,0 +1,235 @@
+// Stand-in for the Unity engine's rendering: materials keep properties and keywords, Shader.Find returns a
+// shader for any name, temporary render textures are counted, Graphics.Blit draws nothing. Cameras get
+// OnPreRender/OnRenderImage/OnPostRender from Host each frame.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public class Shader : Object
+    {
+        static readonly HashSet<string> s_globalKeywords = new HashSet<string>();
+        public bool isSupported => true;
+        public static Shader Find(string name) => new Shader { name = name };
+        public static void EnableKeyword(string keyword) => s_globalKeywords.Add(keyword);
+        public static void DisableKeyword(string keyword) => s_globalKeywords.Remove(keyword);
+        public static bool IsKeywordEnabled(string keyword) => s_globalKeywords.Contains(keyword);
+        public static int PropertyToID(string name) => name.GetHashCode();
+        public static void SetGlobalFloat(string name, float value) { }
+        public static void SetGlobalTexture(string name, Texture value) { }
+    }
+
+    public class Material : Object
+    {
+        readonly Dictionary<string, object> m_properties = new Dictionary<string, object>();
+        readonly HashSet<string> m_keywords = new HashSet<string>();
+        public Shader shader;
+        public int renderQueue = -1;
+
+        public Material(Shader shader) { this.shader = shader; name = shader?.name ?? ""; }
+        public Material(Material source) { CopyPropertiesFromMaterial(source); shader = source.shader; name = source.name; }
+        Material() { }
+
+        public string[] shaderKeywords { get => m_keywords.ToArray(); set { m_keywords.Clear(); m_keywords.UnionWith(value); } }
+        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
+        public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
+        public bool HasProperty(string name) => m_properties.ContainsKey(name);
+        public void SetFloat(string name, float v) => m_properties[name] = v;
+        public float GetFloat(string name) => m_properties.TryGetValue(name, out object v) && v is float f ? f : 0f;
+        public void SetInt(string name, int v) => m_properties[name] = (float)v;
+        public int GetInt(string name) => (int)GetFloat(name);
+        public void SetColor(string name, Color v) => m_properties[name] = v;
+        public Color GetColor(string name) => m_properties.TryGetValue(name, out object v) && v is Color c ? c : Color.white;
+        public void SetVector(string name, Vector4 v) => m_properties[name] = v;
+        public Vector4 GetVector(string name) => m_properties.TryGetValue(name, out object v) && v is Vector4 c ? c : Vector4.zero;
+        public void SetTexture(string name, Texture v) => m_properties[name] = v;
+        public Texture GetTexture(string name) => m_properties.TryGetValue(name, out object v) ? v as Texture : null;
+        public void SetTextureOffset(string name, Vector2 v) => m_properties[name + "_ST_offset"] = v;
+        public void SetTextureScale(string name, Vector2 v) => m_properties[name + "_ST_scale"] = v;
+        public void EnableKeyword(string k) => m_keywords.Add(k);
+        public void DisableKeyword(string k) => m_keywords.Remove(k);
+        public bool IsKeywordEnabled(string k) => m_keywords.Contains(k);
+        public void CopyPropertiesFromMaterial(Material m)
+        {
+            foreach (var p in m.m_properties) m_properties[p.Key] = p.Value;
+            m_keywords.Clear(); m_keywords.UnionWith(m.m_keywords);
+        }
+        public void SetPass(int pass) { }
+    }
+
+    public enum FilterMode { Point, Bilinear, Trilinear }
+    public enum TextureWrapMode { Repeat, Clamp, Mirror }
+    public enum TextureFormat { ARGB32 = 5, RGB24 = 3, RGBA32 = 4 }
+    public enum RenderTextureFormat { ARGB32, Depth, ARGBHalf, Default = 7, DefaultHDR = 9, R8 = 16, RHalf = 15 }
+    public enum RenderTextureReadWrite { Default, Linear, sRGB }
+    [Flags] public enum DepthTextureMode { None = 0, Depth = 1, DepthNormals = 2, MotionVectors = 4 }
+
+    public class Texture : Object
+    {
+        public virtual int width { get; set; } = 1;
+        public virtual int height { get; set; } = 1;
+        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
+        public TextureWrapMode wrapMode { get; set; }
+        public int anisoLevel { get; set; }
+    }
+
+    public class Texture2D : Texture
+    {
+        public Texture2D() { }
+        public Texture2D(int width, int height) { this.width = width; this.height = height; }
+        public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) { }
+        public static Texture2D whiteTexture => new Texture2D(4, 4) { name = "white" };
+        public static Texture2D blackTexture => new Texture2D(4, 4) { name = "black" };
+        public void SetPixel(int x, int y, Color c) { }
+        public Color GetPixel(int x, int y) => Color.white;
+        public void Apply() { }
+    }
+
+    public class RenderTexture : Texture
+    {
+        static readonly HashSet<RenderTexture> s_temporary = new HashSet<RenderTexture>();
+        /// <summary>Stand-in API: temporary textures handed out and not yet released.</summary>
+        public static int TemporaryCount => s_temporary.Count;
+        public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
+        public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth) { this.format = format; }
+        public RenderTextureFormat format { get; set; }
+        public int depth { get; set; }
+        public static RenderTexture active { get; set; }
+        public bool IsCreated() => true;
+        public bool Create() => true;
+        public void Release() { }
+        public void DiscardContents() { }
+        public void MarkRestoreExpected() { }
+        public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0, RenderTextureFormat format = RenderTextureFormat.Default, RenderTextureReadWrite readWrite = RenderTextureReadWrite.Default)
+        {
+            var rt = new RenderTexture(width, height, depthBuffer, format) { name = "TempBuffer" };
+            s_temporary.Add(rt);
+            return rt;
+        }
+        public static void ReleaseTemporary(RenderTexture rt) { if (rt != null) s_temporary.Remove(rt); }
+    }
+
+    public static class Graphics
+    {
+        /// <summary>Stand-in API: the blits of the running frame, as (material's shader name, pass).</summary>
+        public static readonly List<string> Blits = new List<string>();
+        public static void Blit(Texture source, RenderTexture dest) => Blits.Add("copy");
+        public static void Blit(Texture source, RenderTexture dest, Material mat, int pass = -1) => Blits.Add(mat?.shader?.name + ":" + pass);
+        public static void Blit(Texture source, Material mat, int pass = -1) => Blits.Add(mat?.shader?.name + ":" + pass);
+    }
+
+    public class Sprite : Object
+    {
+        public Texture2D texture { get; set; }
+        public Rect rect { get; set; }
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, rect = rect, name = texture?.name };
+    }
+
+    public class Mesh : Object { }
+
+    public class Renderer : Component
+    {
+        public bool enabled = true;
+        public Material[] sharedMaterials = new Material[0];
+        public bool receiveShadows = true;
+        public int sortingOrder;
+        public bool isVisible => enabled && gameObject.activeInHierarchy;
+        public Bounds bounds => new Bounds(transform.position, Vector3.one);
+        public Material sharedMaterial
+        {
+            get => sharedMaterials.Length > 0 ? sharedMaterials[0] : null;
+            set { if (sharedMaterials.Length == 0) sharedMaterials = new Material[1]; sharedMaterials[0] = value; }
+        }
+        /// <summary>Reading instances the shared materials, as the engine does.</summary>
+        public Material[] materials
+        {
+            get
+            {
+                for (int i = 0; i < sharedMaterials.Length; i++)
+                    if (sharedMaterials[i] != null && !m_instanced.Contains(sharedMaterials[i]))
+                    {
+                        sharedMaterials[i] = new Material(sharedMaterials[i]);
+                        m_instanced.Add(sharedMaterials[i]);
+                    }
+                return sharedMaterials.ToArray();
+            }
+            set => sharedMaterials = value.ToArray();
+        }
+        public Material material
+        {
+            get => materials.FirstOrDefault();
+            set => sharedMaterial = value;
+        }
+        [NonSerialized] readonly HashSet<Material> m_instanced = new HashSet<Material>();
+    }
+
+    public class MeshRenderer : Renderer { }
+    public class SkinnedMeshRenderer : Renderer
+    {
+        public Mesh sharedMesh { get; set; }
+        public Transform rootBone { get; set; }
+        public Transform[] bones { get; set; } = new Transform[0];
+    }
+    public class LineRenderer : Renderer
+    {
+        public int positionCount { get; set; }
+        public void SetPosition(int index, Vector3 p) { }
+    }
+    public class TrailRenderer : Renderer
+    {
+        public float time = 1f;
+        public bool emitting = true;
+        public void Clear() { }
+    }
+    public class MeshFilter : Component { public Mesh mesh { get; set; } public Mesh sharedMesh { get; set; } }
+
+    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
+
+    public class Camera : Behaviour
+    {
+        public static Camera main => allCameras.FirstOrDefault(c => c.CompareTag("MainCamera"));
+        public static Camera current => main;
+        public static Camera[] allCameras => Object.FindObjectsOfType<Camera>();
+        public float fieldOfView = 60f;
+        public float nearClipPlane = 0.3f, farClipPlane = 1000f;
+        public float depth;
+        public int cullingMask = -1;
+        public bool orthographic;
+        public float orthographicSize = 5f;
+        public Color backgroundColor;
+        public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
+        public DepthTextureMode depthTextureMode;
+        public RenderTexture targetTexture;
+        public bool allowHDR;
+        public float aspect => (float)Screen.width / Screen.height;
+        public int pixelWidth => Screen.width;
+        public int pixelHeight => Screen.height;
+        public Matrix4x4 worldToCameraMatrix => Matrix4x4.TRS(transform.position, transform.rotation, Vector3.one);
+        public Ray ScreenPointToRay(Vector3 p) => new Ray(transform.position, transform.forward);
+        public Vector3 WorldToScreenPoint(Vector3 p) => transform.InverseTransformPoint(p);
+        public Vector3 WorldToViewportPoint(Vector3 p) => transform.InverseTransformPoint(p);
+        public Vector3 ViewportToWorldPoint(Vector3 p) => transform.TransformPoint(p);
+        public void Render() { }
+    }
+
+    public class Light : Behaviour
+    {
+        public Color color = Color.white;
+        public float intensity = 1f;
+        public float range = 10f;
+    }
+
+    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+
+    public class Font : Object { }
+
+    public class TextMesh : Component
+    {
+        public string text = "";
+        public Color color = Color.white;
+        public int fontSize;
+        public float characterSize = 1f;
+        public TextAnchor anchor;
+    }
+}

@@ -1,0 +1,168 @@
+// Stand-in for the Unity engine's Transform: parent/children, local and world position, rotation and scale.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public enum Space { World, Self }
+
+    public class Transform : Component, IEnumerable
+    {
+        [NonSerialized] internal Transform m_parent;
+        [NonSerialized] internal readonly List<Transform> m_children = new List<Transform>();
+        [NonSerialized] internal Vector3 m_localPosition;
+        [NonSerialized] internal Quaternion m_localRotation = Quaternion.identity;
+        [NonSerialized] internal Vector3 m_localScale = Vector3.one;
+
+        internal IEnumerable<Transform> Children => m_children.Where(c => !c.m_destroyed);
+
+        public Transform parent
+        {
+            get => m_parent;
+            set => SetParent(value, true);
+        }
+        public Transform root => m_parent == null ? this : m_parent.root;
+        public int childCount => Children.Count();
+        public Transform GetChild(int index) => Children.ElementAt(index);
+        public IEnumerator GetEnumerator() => Children.ToList().GetEnumerator();
+        public bool hasChanged { get; set; }
+
+        public void SetParent(Transform p) => SetParent(p, true);
+        public void SetParent(Transform p, bool worldPositionStays)
+        {
+            Vector3 pos = position; Quaternion rot = rotation; Vector3 scale = lossyScale;
+            bool wasActive = gameObject.activeInHierarchy;
+            var before = Host.ActiveBehaviours(gameObject);
+            m_parent?.m_children.Remove(this);
+            m_parent = p;
+            p?.m_children.Add(this);
+            if (worldPositionStays)
+            {
+                position = pos; rotation = rot;
+                Vector3 ps = p == null ? Vector3.one : p.lossyScale;
+                m_localScale = new Vector3(scale.x / ps.x, scale.y / ps.y, scale.z / ps.z);
+            }
+            if (wasActive != gameObject.activeInHierarchy) Host.HierarchyActivationChanged(gameObject, before);
+        }
+        public void SetAsLastSibling() { if (m_parent != null) { m_parent.m_children.Remove(this); m_parent.m_children.Add(this); } }
+        public void SetAsFirstSibling() { if (m_parent != null) { m_parent.m_children.Remove(this); m_parent.m_children.Insert(0, this); } }
+        public void SetSiblingIndex(int i) { if (m_parent != null) { m_parent.m_children.Remove(this); m_parent.m_children.Insert(Math.Min(i, m_parent.m_children.Count), this); } }
+        public int GetSiblingIndex() => m_parent == null ? 0 : m_parent.m_children.IndexOf(this);
+        public void DetachChildren() { foreach (Transform c in Children.ToList()) c.SetParent(null); }
+        public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.m_parent) if (t == p) return true; return false; }
+
+        /// <summary>Finds a descendant by a name path such as "a/b".</summary>
+        public Transform Find(string path)
+        {
+            Transform t = this;
+            foreach (string part in path.Split('/'))
+            {
+                t = t.Children.FirstOrDefault(c => c.name == part);
+                if (t == null) return null;
+            }
+            return t;
+        }
+        public Transform FindChild(string path) => Find(path);
+
+        public Vector3 localPosition { get => m_localPosition; set { m_localPosition = value; hasChanged = true; } }
+        public Quaternion localRotation { get => m_localRotation; set { m_localRotation = value; hasChanged = true; } }
+        public Vector3 localScale { get => m_localScale; set { m_localScale = value; hasChanged = true; } }
+        public Vector3 localEulerAngles { get => m_localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
+
+        public Vector3 position
+        {
+            get => m_parent == null ? m_localPosition : m_parent.TransformPoint(m_localPosition);
+            set => localPosition = m_parent == null ? value : m_parent.InverseTransformPoint(value);
+        }
+        public Quaternion rotation
+        {
+            get => m_parent == null ? m_localRotation : m_parent.rotation * m_localRotation;
+            set => localRotation = m_parent == null ? value : Quaternion.Inverse(m_parent.rotation) * value;
+        }
+        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
+        public Vector3 lossyScale => m_parent == null ? m_localScale : Vector3.Scale(m_parent.lossyScale, m_localScale);
+
+        public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
+        public Vector3 right { get => rotation * Vector3.right; set => rotation = Quaternion.FromToRotation(Vector3.right, value); }
+        public Vector3 up { get => rotation * Vector3.up; set => rotation = Quaternion.FromToRotation(Vector3.up, value); }
+
+        public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
+        public Vector3 InverseTransformPoint(Vector3 p)
+        {
+            Vector3 s = lossyScale, l = Quaternion.Inverse(rotation) * (p - position);
+            return new Vector3(l.x / s.x, l.y / s.y, l.z / s.z);
+        }
+        public Vector3 TransformDirection(Vector3 d) => rotation * d;
+        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
+        public Vector3 TransformVector(Vector3 v) => rotation * Vector3.Scale(lossyScale, v);
+
+        public void SetPositionAndRotation(Vector3 pos, Quaternion rot) { position = pos; rotation = rot; }
+        public void Translate(Vector3 d) => Translate(d, Space.Self);
+        public void Translate(Vector3 d, Space space) => position += space == Space.Self ? TransformDirection(d) : d;
+        public void Rotate(Vector3 euler) => Rotate(euler, Space.Self);
+        public void Rotate(Vector3 euler, Space space)
+        {
+            Quaternion q = Quaternion.Euler(euler);
+            if (space == Space.Self) localRotation = localRotation * q; else rotation = q * rotation;
+        }
+        public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
+        public void Rotate(Vector3 axis, float angle) => localRotation = localRotation * Quaternion.AngleAxis(angle, axis);
+        public void RotateAround(Vector3 point, Vector3 axis, float angle)
+        {
+            Quaternion q = Quaternion.AngleAxis(angle, axis);
+            position = point + q * (position - point);
+            rotation = q * rotation;
+        }
+        public void LookAt(Transform target) => LookAt(target.position);
+        public void LookAt(Vector3 point) => LookAt(point, Vector3.up);
+        public void LookAt(Vector3 point, Vector3 worldUp)
+        {
+            Vector3 d = point - position;
+            if (d.sqrMagnitude > 1e-10f) rotation = Quaternion.LookRotation(d, worldUp);
+        }
+
+        public T GetComponentInChildren<T>(bool includeInactive)
+        {
+            if (!includeInactive && !gameObject.activeInHierarchy) return default;
+            T own = gameObject.GetComponent<T>();
+            if (own != null) return own;
+            foreach (Transform c in Children)
+            {
+                T found = c.GetComponentInChildren<T>(includeInactive);
+                if (found != null) return found;
+            }
+            return default;
+        }
+        public T[] GetComponentsInChildren<T>(bool includeInactive)
+        {
+            var list = new List<T>();
+            Collect(list, includeInactive);
+            return list.ToArray();
+        }
+        void Collect<T>(List<T> list, bool includeInactive)
+        {
+            if (!includeInactive && !gameObject.activeInHierarchy) return;
+            list.AddRange(gameObject.GetComponents<T>());
+            foreach (Transform c in Children) c.Collect(list, includeInactive);
+        }
+        public T GetComponentInParent<T>()
+        {
+            for (Transform t = this; t != null; t = t.m_parent)
+            {
+                T c = t.gameObject.GetComponent<T>();
+                if (c != null) return c;
+            }
+            return default;
+        }
+    }
+
+    public class RectTransform : Transform
+    {
+        public Vector2 anchoredPosition { get; set; }
+        public Vector2 sizeDelta { get; set; }
+        public Vector2 pivot { get; set; }
+        public Rect rect => new Rect(0, 0, sizeDelta.x, sizeDelta.y);
+    }
+}

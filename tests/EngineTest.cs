@@ -1,0 +1,42 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Base of the tests: a fresh engine for each test, the log kept instead of printed, and an
+/// exception logged inside a frame turned into a failure at the end.
+/// </summary>
+public abstract class EngineTest : IDisposable
+{
+    protected readonly List<(string message, LogType type)> Log = new List<(string, LogType)>();
+
+    protected EngineTest()
+    {
+        Host.Reset();
+        Application.PrintLog = false;
+        Application.logMessageReceived += OnLog;
+    }
+
+    void OnLog(string message, string stackTrace, LogType type) => Log.Add((message, type));
+
+    public virtual void Dispose()
+    {
+        Application.logMessageReceived -= OnLog;
+        Host.Reset();
+        foreach (var (message, type) in Log)
+            Assert.False(type == LogType.Exception, "exception in a frame: " + message);
+    }
+
+    protected static void Frames(int count = 1)
+    {
+        for (int i = 0; i < count; i++) Host.Step();
+    }
+
+    protected static void Seconds(float seconds) => Host.Run(seconds);
+
+    protected bool Logged(string part, LogType? type = null) =>
+        Log.Exists(l => l.message.Contains(part) && (type == null || l.type == type));
+}
