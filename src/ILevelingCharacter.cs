@@ -1,0 +1,12 @@
+/// <summary>
+/// A leveled character that gains experience and levels up.
+/// </summary>
+public interface ILevelingCharacter : ILeveledCharacter
+{
+    int Experience { get; }
+    int NextLevelExperience { get; }
+    int PreviousLevelExperience { get; }
+    int AttributePointsPerLevel { get; }
+
+    void GainXP(int amount);
+}

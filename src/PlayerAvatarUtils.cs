@@ -1,0 +1,17 @@
+using UnityEngine;
+
+/// <summary>
+/// Builds the model of a player class from the prefab of its gender.
+/// </summary>
+public static class PlayerAvatarUtils
+{
+    public static void GenerateAvatar(PlayerClass playerClass)
+    {
+        if (playerClass.model == null)
+        {
+            GameObject prefab = playerClass.Gender == PlayerGender.Female ? playerClass.FemalePrefab : playerClass.MalePrefab;
+            playerClass.model = Object.Instantiate(prefab);
+            playerClass.model.name = playerClass.Type.ToString();
+        }
+    }
+}

@@ -1,0 +1,226 @@
+using System.Collections;
+using UnityEngine;
+using UnityEngine.Events;
+using TeamUtility.IO;
+
+/// <summary>
+/// The hero: holds the player's character, inventory, classes, skills and combat state, starts
+/// them up, hands the interact button to the current interaction target and tracks swimming.
+/// There is one player at a time.
+/// </summary>
+[RequireComponent(typeof(PlayerCharacter))]
+[RequireComponent(typeof(PlayerClassManager))]
+[RequireComponent(typeof(Inventory))]
+[RequireComponent(typeof(SkillManager))]
+[RequireComponent(typeof(PlayerCombatController))]
+public class PlayerController : MonoBehaviour
+{
+    public const int SKILL_SLOT_COUNT = 4;
+
+    /// <summary>
+    /// Fast travel is refused while this is false (areas and scenes switch it).
+    /// </summary>
+    public static bool AllowFastTravel = true;
+
+    private static PlayerController s_instance;
+
+    public event UnityAction UnderwaterSwimStarted;
+    public event UnityAction UnderwaterSwimEnded;
+
+    [SerializeField] private GameObject m_camera;
+    [SerializeField] private GameObject m_ui;
+    [SerializeField] private string m_interactButton = "Interact";
+    [Tooltip("Height of the head above the player's position; the head under the water level means swimming under water.")]
+    [SerializeField] private float m_headHeight = 1.6f;
+
+    private IIntractableItem m_interactionTarget;
+    private WaterVolume m_waterVolume;
+    private bool m_isControllable = true;
+    private bool m_isUnderwater;
+
+    public PlayerCharacter Character { get; private set; }
+    public Inventory Inventory { get; private set; }
+    public PlayerClassManager ClassManager { get; private set; }
+    public SkillManager SkillManager { get; private set; }
+    public PlayerCombatController CombatController { get; private set; }
+    public GameObject Camera { get { return m_camera; } }
+    public GameObject UI { get { return m_ui; } }
+    public PlayerClass CurrentClass { get { return ClassManager.CurrentClass; } }
+    public IIntractableItem InteractionTarget { get { return m_interactionTarget; } }
+
+    public bool IsFullyInitialized { get; private set; }
+    public bool IsInCombatStance { get; set; }
+    public bool IsAutoAiming { get; private set; }
+    public bool IsRiding { get; private set; }
+    public bool IsSwimming { get { return m_waterVolume != null; } }
+    public bool IsTakingLethalDamage { get; set; }
+
+    /// <summary>
+    /// The player can start an interaction only while in control, alive and swimming nowhere.
+    /// </summary>
+    public bool CanInteract
+    {
+        get { return IsFullyInitialized && m_isControllable && Character.Health > 0 && !IsSwimming; }
+    }
+
+    public static PlayerController GetInstance()
+    {
+        return s_instance;
+    }
+
+    public static GameObject GetGameObject()
+    {
+        return s_instance != null ? s_instance.gameObject : null;
+    }
+
+    private void Awake()
+    {
+        s_instance = this;
+        Character = GetComponent<PlayerCharacter>();
+        Inventory = GetComponent<Inventory>();
+        ClassManager = GetComponent<PlayerClassManager>();
+        SkillManager = GetComponent<SkillManager>();
+        CombatController = GetComponent<PlayerCombatController>();
+    }
+
+    private IEnumerator Start()
+    {
+        ClassManager.InitializeSkills(SKILL_SLOT_COUNT);
+        yield return ClassManager.InitializeClasses();
+        ClassManager.ChangeClass(PlayerClassType.Warrior);
+        IsFullyInitialized = true;
+    }
+
+    private void OnDestroy()
+    {
+        if (s_instance == this)
+        {
+            s_instance = null;
+        }
+    }
+
+    private void Update()
+    {
+        if (m_interactionTarget != null && m_isControllable && InputManager.GetButtonDown(m_interactButton))
+        {
+            m_interactionTarget.Interact();
+        }
+
+        if (IsFullyInitialized && m_isControllable)
+        {
+            UseSkillButtons();
+        }
+
+        UpdateUnderwaterState();
+    }
+
+    /// <summary>
+    /// Returns true when the item became the target; an item can't take over another's place.
+    /// </summary>
+    public bool RegisterInteractionTarget(IIntractableItem item)
+    {
+        if (m_interactionTarget != null && !ReferenceEquals(m_interactionTarget, item) && !(m_interactionTarget as Object == null))
+        {
+            return false;
+        }
+        m_interactionTarget = item;
+        return true;
+    }
+
+    /// <summary>
+    /// Returns true when the item was the target.
+    /// </summary>
+    public bool UnregisterInteractionTarget(IIntractableItem item)
+    {
+        if (!ReferenceEquals(m_interactionTarget, item))
+        {
+            return false;
+        }
+        m_interactionTarget = null;
+        return true;
+    }
+
+    public void SetControllable(bool controllable)
+    {
+        m_isControllable = controllable;
+    }
+
+    public void SetHUDVisibility(bool visible)
+    {
+        if (m_ui != null)
+        {
+            m_ui.SetActive(visible);
+        }
+    }
+
+    /// <summary>
+    /// Hides the player from the enemies' senses.
+    /// </summary>
+    public void SetAIVisibility(bool visible)
+    {
+        gameObject.layer = visible ? LayerMask.NameToLayer("Player") : LayerMask.NameToLayer("Ignore Raycast");
+    }
+
+    public void SetGravityEnabled(bool enabled)
+    {
+        CharacterController characterController = GetComponent<CharacterController>();
+        if (characterController != null)
+        {
+            characterController.enabled = enabled;
+        }
+    }
+
+    public void OnWaterVolumeEnter(WaterVolume waterVolume)
+    {
+        m_waterVolume = waterVolume;
+    }
+
+    public void OnWaterVolumeExit(WaterVolume waterVolume)
+    {
+        if (m_waterVolume == waterVolume)
+        {
+            m_waterVolume = null;
+            UpdateUnderwaterState();
+        }
+    }
+
+    /// <summary>
+    /// The skill buttons ("Skill1"...) use the skill in the current class's slot.
+    /// </summary>
+    private void UseSkillButtons()
+    {
+        PlayerClass playerClass = CurrentClass;
+        for (int slot = 0; slot < playerClass.skills.Length; slot++)
+        {
+            Skill skill = playerClass.skills[slot];
+            if (skill != null && InputManager.GetButtonDown("Skill" + (slot + 1)))
+            {
+                Beldavik.Skills.SkillInstance instance = skill.Use(Character);
+                if (instance != null)
+                {
+                    playerClass.castingSkill = skill;
+                    playerClass.castingSkillInstance = instance;
+                }
+            }
+        }
+    }
+
+    private void UpdateUnderwaterState()
+    {
+        bool isUnderwater = m_waterVolume != null && transform.position.y + m_headHeight < m_waterVolume.WaterLevel;
+        if (isUnderwater == m_isUnderwater)
+        {
+            return;
+        }
+
+        m_isUnderwater = isUnderwater;
+        if (isUnderwater)
+        {
+            UnderwaterSwimStarted?.Invoke();
+        }
+        else
+        {
+            UnderwaterSwimEnded?.Invoke();
+        }
+    }
+}
