@@ -74,6 +74,7 @@ namespace UnityEngine
         {
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
             so.name = type.Name;
+            Host.FillSerializedDefaults(so);
             Host.Send(so, "Awake");
             Host.Send(so, "OnEnable");
             return so;
