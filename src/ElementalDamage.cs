@@ -1,0 +1,7 @@
+public enum ElementalDamage
+{
+    Fire,
+    Ice,
+    Earth,
+    Lightning
+}

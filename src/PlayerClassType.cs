@@ -1,0 +1,6 @@
+public enum PlayerClassType
+{
+    Warrior,
+    Ranger,
+    Mage
+}

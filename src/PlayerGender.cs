@@ -1,0 +1,5 @@
+public enum PlayerGender
+{
+    Male,
+    Female
+}
