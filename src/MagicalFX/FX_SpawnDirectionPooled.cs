@@ -66,10 +66,7 @@ namespace MagicalFX
 		
 		private void OnDestroy()
 		{
-			for(int i = 0; i < m_fragments.Length; i++)
-			{
-				m_fragments[i] = null;
-			}
+			ForceDespawn();
 			m_fragmentPool.Dispose();
 		}
 		

@@ -202,6 +202,7 @@ namespace UnityEngine
         public DepthTextureMode depthTextureMode;
         public RenderTexture targetTexture;
         public bool allowHDR;
+        public bool hdr { get => allowHDR; set => allowHDR = value; }
         public float aspect => (float)Screen.width / Screen.height;
         public int pixelWidth => Screen.width;
         public int pixelHeight => Screen.height;
@@ -212,6 +213,9 @@ namespace UnityEngine
         public Vector3 ViewportToWorldPoint(Vector3 p) => transform.TransformPoint(p);
         public void Render() { }
     }
+
+    /// <summary>Only its presence is used.</summary>
+    public class Terrain : Behaviour { }
 
     public class Light : Behaviour
     {
@@ -232,4 +236,10 @@ namespace UnityEngine
         public float characterSize = 1f;
         public TextAnchor anchor;
     }
+}
+
+// The scripts import UnityEngine.Rendering and use none of its types; this keeps the namespace known.
+namespace UnityEngine.Rendering
+{
+    internal static class RenderingNamespace { }
 }
