@@ -1,4 +1,3 @@
-using DarkTonic.MasterAudio;
 using I2.Loc;
 using UnityEngine;
 using UnityEngine.Events;
