@@ -57,7 +57,7 @@ namespace UnityEngine.SceneManagement
             activeSceneChanged?.Invoke(old, s_active);
         }
 
-        internal static void RaiseLoaded(LoadSceneMode mode) => sceneLoaded?.Invoke(s_active, mode);
+        internal static void RaiseLoaded(string name, LoadSceneMode mode) => sceneLoaded?.Invoke(mode == LoadSceneMode.Single ? s_active : new Scene { name = name }, mode);
         internal static void ResetState() { s_active = default; }
     }
 }
