@@ -12,6 +12,13 @@ public static class PlayerAvatarUtils
             GameObject prefab = playerClass.Gender == PlayerGender.Female ? playerClass.FemalePrefab : playerClass.MalePrefab;
             playerClass.model = Object.Instantiate(prefab);
             playerClass.model.name = playerClass.Type.ToString();
+            playerClass.controller = playerClass.model.GetComponent<PlayerMotionController>();
+            playerClass.avatarProperties = playerClass.model.GetComponentInChildren<AvatarPrefabSettings>();
+            if (playerClass.avatarProperties != null)
+            {
+                playerClass.weaponSockets = playerClass.avatarProperties.weaponSockets;
+                playerClass.aimTransforms = playerClass.avatarProperties.aimTransforms;
+            }
         }
     }
 }

@@ -5,6 +5,7 @@ using UnityEngine.Events;
 using UnityEngine.Serialization;
 using Beldavik.Customization;
 using Beldavik.Saving;
+using UMA;
 
 /// <summary>
 /// Per-class data for the hero. Serialized starting values set the base, while health, energy,

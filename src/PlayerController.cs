@@ -36,7 +36,9 @@ public class PlayerController : MonoBehaviour
     private IIntractableItem m_interactionTarget;
     private WaterVolume m_waterVolume;
     private bool m_isControllable = true;
+    private bool m_isGravityEnabled = true;
     private bool m_isUnderwater;
+    private float m_fallSpeed;
 
     public PlayerCharacter Character { get; private set; }
     public Inventory Inventory { get; private set; }
@@ -111,6 +113,8 @@ public class PlayerController : MonoBehaviour
             UseSkillButtons();
         }
 
+        Fall();
+
         UpdateUnderwaterState();
     }
 
@@ -163,11 +167,8 @@ public class PlayerController : MonoBehaviour
 
     public void SetGravityEnabled(bool enabled)
     {
-        CharacterController characterController = GetComponent<CharacterController>();
-        if (characterController != null)
-        {
-            characterController.enabled = enabled;
-        }
+        m_isGravityEnabled = enabled;
+        m_fallSpeed = 0f;
     }
 
     public void OnWaterVolumeEnter(WaterVolume waterVolume)
@@ -185,6 +186,24 @@ public class PlayerController : MonoBehaviour
     }
 
     /// <summary>
+    /// Gravity pulls the player down onto the ground; water holds a swimmer up.
+    /// </summary>
+    private void Fall()
+    {
+        CharacterController characterController = GetComponent<CharacterController>();
+        if (!m_isGravityEnabled || IsSwimming || characterController == null)
+        {
+            return;
+        }
+
+        m_fallSpeed += Physics.gravity.y * TimeManager.deltaTime;
+        if ((characterController.Move(Vector3.up * m_fallSpeed * TimeManager.deltaTime) & CollisionFlags.Below) != 0)
+        {
+            m_fallSpeed = 0f;
+        }
+    }
+
+    /// <summary>
     /// The skill buttons ("Skill1"...) use the skill in the current class's slot.
     /// </summary>
     private void UseSkillButtons()
@@ -195,7 +214,7 @@ public class PlayerController : MonoBehaviour
             Skill skill = playerClass.skills[slot];
             if (skill != null && InputManager.GetButtonDown("Skill" + (slot + 1)))
             {
-                Beldavik.Skills.SkillInstance instance = skill.Use(Character);
+                SkillInstance instance = skill.Use(Character);
                 if (instance != null)
                 {
                     playerClass.castingSkill = skill;

@@ -105,12 +105,21 @@ namespace UnityEngine
         internal override bool IsBody => true;
         public override Bounds bounds => BoxBounds(transform, center, new Vector3(radius * 2f, Math.Max(height, radius * 2f), radius * 2f));
 
+        /// <summary>Moves by the motion; a downward move stops on the first solid collider under the feet.</summary>
         public CollisionFlags Move(Vector3 motion)
         {
+            collisionFlags = CollisionFlags.None;
+            Vector3 feet = bounds.center - new Vector3(0, bounds.extents.y, 0);
+            if (motion.y <= 0f)
+                foreach (RaycastHit hit in Physics.RaycastAll(feet + Vector3.up * 0.05f, Vector3.down, 0.05f - motion.y + skinWidth, Physics.AllLayers, QueryTriggerInteraction.Ignore))
+                {
+                    if (hit.collider == this) continue;
+                    motion.y = 0.05f - hit.distance;
+                    collisionFlags = CollisionFlags.Below;
+                    break;
+                }
             transform.position += motion;
             velocity = Time.deltaTime > 0 ? motion / Time.deltaTime : Vector3.zero;
-            Vector3 feet = bounds.center - new Vector3(0, bounds.extents.y - 0.01f, 0);
-            collisionFlags = Physics.Raycast(feet + Vector3.up * 0.05f, Vector3.down, out RaycastHit hit, 0.15f) && hit.collider != this ? CollisionFlags.Below : CollisionFlags.None;
             return collisionFlags;
         }
         public bool SimpleMove(Vector3 speed) { Move(speed * Time.deltaTime); return isGrounded; }

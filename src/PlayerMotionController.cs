@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Moves a player class's model; it sits on the model.
+/// </summary>
+public class PlayerMotionController : MonoBehaviour
+{
+}
