@@ -30,10 +30,11 @@ public static class Program
         return 0;
     }
 
-    /// <summary>Hands a typed line to the game.</summary>
+    /// <summary>Hands a typed line to the game's debug console.</summary>
     static void Submit(string line)
     {
         Console.WriteLine("> " + line);
+        Scenes.TypeIntoConsole(line);
     }
 
     static void HostCommand(string[] words)

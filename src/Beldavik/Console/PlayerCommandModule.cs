@@ -86,7 +86,7 @@ namespace Beldavik.Console
 			}
 			PlayerController.Inventory.AddGold(amount);
 			// A negative amount reaches AddGold unchanged but is shown as "+0 Gold".
-			UI.UIInterface.Instance.PushNotification("+{0} Gold", Mathf.Max(amount, 0));
+			Beldavik.UI.UIInterface.Instance.PushNotification("+{0} Gold", Mathf.Max(amount, 0));
 		}
 
 		[LuaCommand("Gives the player gems for the online shop.")]
