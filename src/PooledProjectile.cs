@@ -1,7 +1,7 @@
 /*
  * Tracks one pooled projectile's lifetime and relays pool lifecycle calls to inspector events.
  * Restoring resets the clock and activates the object, and OnFired starts the clock. Update raises
- * Expired once the elapsed time reaches the lifespan, unless auto-expire is off. Freeing
+ * Expired once the elapsed time reaches a lifespan above 0, unless auto-expire is off. Freeing
  * deactivates the object, which also stops Update.
  */
 using UnityEngine;
@@ -80,7 +80,7 @@ public class PooledProjectile : MonoBehaviour, IPoolable<PooledProjectile>
 			// For example, a lifespan of 2 with 0.5 seconds per frame expires on the fourth
 			// update. m_hasBeenFired is not cleared here, so Expired is raised again every frame
 			// while the object stays active.
-			if (m_elapsedLifespan >= m_lifespan)
+			if (m_lifespan > 0f && m_elapsedLifespan >= m_lifespan)
             {
 				Expire();
 			}
