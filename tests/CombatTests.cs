@@ -19,13 +19,6 @@ public class CombatDummy : CoreRulesTests.TestCharacter
     }
 }
 
-/// <summary>Notes the camera shake asked of the main camera.</summary>
-public class ShakeRecorder : MonoBehaviour
-{
-    public string shake;
-    void OnCameraShake(string name) { shake = name; }
-}
-
 static class CombatKit
 {
     /// <summary>A character on a kinematic body, with a hitbox child 0.8 wide and 2 high.</summary>
@@ -81,7 +74,7 @@ public class CombatWorldTests : WorldTest
     {
         CombatDummy bandit = CombatKit.Character(Faction.Bandit, new Vector3(0, 0, 1.5f));
         var sword = CombatKit.Part<SwordStatus>(Player.transform, "sword", new Vector3(0, 1, 1));
-        var camera = Camera.main.gameObject.AddComponent<ShakeRecorder>();
+        var camera = Camera.main.GetComponent<SimpleRpgCamera>();
         ((CharacterStats)Player.Character.Stats).CriticalChance = 100;
         GameObject collided = null;
         sword.CollidedWithCharacter += go => collided = go;
@@ -96,7 +89,7 @@ public class CombatWorldTests : WorldTest
         Assert.True(bandit.lastHit.canBeBlocked);
         Assert.Same(bandit.gameObject, collided);
         Assert.Same(bandit, Player.CombatController.CurrentTarget);
-        Assert.Equal("SwordShake", camera.shake);
+        Assert.Equal("SwordShake", camera.ShakingPreset);
         DamagePopup popup = Object.FindObjectsOfType<DamagePopup>().Single();
         Assert.Equal(damage.ToString(), popup.GetComponent<TextMesh>().text);
         Assert.True(popup.GetComponent<Animator>().GetBool("ShowCritical"));

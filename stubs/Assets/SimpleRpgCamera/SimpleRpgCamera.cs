@@ -5,6 +5,7 @@ using UnityEngine;
 /// <summary>
 /// Orbits the target at a distance, looking at it. While controllable, the "Mouse X" and
 /// "Mouse Y" axes turn it around the target. Its orbit (angles and distance) is saved and loaded.
+/// The OnCameraShake message shakes it for a moment.
 /// </summary>
 public class SimpleRpgCamera : MonoBehaviour
 {
@@ -15,10 +16,25 @@ public class SimpleRpgCamera : MonoBehaviour
     [SerializeField] private float m_minPitch = -30f;
     [SerializeField] private float m_maxPitch = 80f;
 
+    [SerializeField] private float m_shakeDuration = 0.3f;
+    [SerializeField] private float m_shakeStrength = 0.1f;
+
     private float m_yaw;
     private float m_pitch = 20f;
+    private float m_shakeUntil;
 
     public bool IsControllable { get; set; } = true;
+
+    /// <summary>
+    /// Stand-in API: the shake preset playing, or null.
+    /// </summary>
+    public string ShakingPreset { get; private set; }
+
+    private void OnCameraShake(string presetName)
+    {
+        ShakingPreset = presetName;
+        m_shakeUntil = Time.time + m_shakeDuration;
+    }
 
     /// <summary>
     /// The orbit. Every save pass (the game's SavePass) keeps the same state.
@@ -54,6 +70,15 @@ public class SimpleRpgCamera : MonoBehaviour
             Quaternion rotation = Quaternion.Euler(m_pitch, m_yaw, 0f);
             transform.rotation = rotation;
             transform.position = target.position - rotation * Vector3.forward * m_distance;
+        }
+
+        if (ShakingPreset != null && Time.time >= m_shakeUntil)
+        {
+            ShakingPreset = null;
+        }
+        if (ShakingPreset != null)
+        {
+            transform.position += UnityEngine.Random.insideUnitSphere * m_shakeStrength;
         }
     }
 }
