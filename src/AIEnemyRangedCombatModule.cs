@@ -121,7 +121,7 @@ public class AIEnemyRangedCombatModule : AIRangedCombatModule
 
         if (RPGUtils.AreCharactersEnemies(attacker, m_character) || RPGUtils.AreCharactersNeutral(attacker, m_character))
         {
-            if (!IsInCombat)
+            if (IsInCombat)
             {
                 OnRegisterOpponent(attacker);
 

@@ -91,8 +91,7 @@ public class DragonAnimationModule : CustomAIElement {
 					// A side hit picks 2 when the opponent is at local x >= 0, otherwise 3.
 					m_animator.SetInteger("HitID", local.x >= 0 ? 2 : 3);
 				}
-				
-				if (Utility.WithinRange(angleToOponent, -1f, -0.5f))
+				else if (Utility.WithinRange(angleToOponent, -1f, -0.5f))
 				{
 					m_animator.SetInteger("HitID", 1);
 				}

@@ -163,6 +163,7 @@ public class PlayerController : MonoBehaviour
     public void SetAIVisibility(bool visible)
     {
         gameObject.layer = visible ? LayerMask.NameToLayer("Player") : LayerMask.NameToLayer("Ignore Raycast");
+        GetComponent<RAIN.Entities.EntityRig>().Entity.IsActive = visible;
     }
 
     public void SetGravityEnabled(bool enabled)

@@ -102,13 +102,13 @@ namespace Beldavik.Tests
             m_animator.SetTrigger("Resurect");
             transform.position = m_startPosition;
             transform.rotation = m_startRotation;
+            Character character = GetComponent<Character>();
+            // Healing by MaxHealth restores full health from whatever value remains.
+            character.Heal(character.Stats.MaxHealth);
             if (m_isPlayerInSight)
             {
                 m_playerCombatController.OnRegisterEnemy(m_character);
             }
-            Character character = GetComponent<Character>();
-            // Healing by MaxHealth restores full health from whatever value remains.
-            character.Heal(character.Stats.MaxHealth);
         }
 
         public bool OnStunBegin(Character attacker)

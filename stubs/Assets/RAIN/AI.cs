@@ -80,6 +80,14 @@ namespace RAIN.Core
         }
 
         /// <summary>
+        /// The custom elements, in the order they were added.
+        /// </summary>
+        public IList<CustomAIElement> CustomElements
+        {
+            get { return Elements.AsReadOnly(); }
+        }
+
+        /// <summary>
         /// The first element that is a T, or null.
         /// </summary>
         public T GetCustomElement<T>() where T : class
