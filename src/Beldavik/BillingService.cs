@@ -45,7 +45,7 @@ namespace Beldavik
             {
                 StartCoroutine(OnConnect());
             }
-            else if(m_state == State.FakeDisconnected)
+            else
             {
                 m_state = State.Connected;
                 FinishAsyncTask(true, null, ref m_masterConnectTask);
