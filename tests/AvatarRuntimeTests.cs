@@ -1,10 +1,13 @@
 using Beldavik.Customization;
+using Beldavik.Saving;
 using UMA;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>
-/// An NPC's avatar built at Start by RuntimeAvatarGenerator from the villager recipe.
+/// An NPC's avatar built at Start by RuntimeAvatarGenerator from the villager recipe, and the
+/// player's avatars built from the session's customizations.
 /// </summary>
 public class AvatarRuntimeTests : EngineTest
 {
@@ -66,5 +69,62 @@ public class AvatarRuntimeTests : EngineTest
             AvatarTests.SlotNames(avatar));
         Assert.Equal(new[] { "MaleHead", "Eyebrow01", "HairStubble" }, AvatarTests.OverlayNames(avatar, "MaleHead"));
         Assert.Equal(new[] { "MaleBody" }, AvatarTests.OverlayNames(avatar, "MaleHands"));
+    }
+
+    [Fact]
+    public void SavedCustomizationBecomesTheClassAppearanceAndRebuildsItsAvatar()
+    {
+        SaveSystem.Session.SetCustomization(PlayerClassType.Mage, new CustomizationSaveData
+        {
+            gender = PlayerGender.Male,
+            bodyTextureResource = "Avatars/UMA/Overlays/MaleBody",
+            bodyTone = Brown,
+            hairMeshResource = "Avatars/Slots/ShortHair",
+            hairTextureResource = "Avatars/UMA/Overlays/ShortHair",
+            hairStubbleMeshResource = "Avatars/Slots/HairStubble",
+            hairStubbleTextureResource = "Avatars/UMA/Overlays/HairStubble",
+            hairColor = Color.red,
+            beardMeshResource = "Avatars/Slots/Beard",
+            beardTextureResource = "Avatars/UMA/Overlays/Beard",
+            jawSize = 0.8f,
+            height = 0.3f,
+        });
+        try
+        {
+            Scenes.Register();
+            SceneManager.LoadScene(Scenes.First);
+            Frames(5);
+            PlayerClassManager classes = PlayerController.GetInstance().ClassManager;
+            UMADynamicAvatar avatar = classes.Mage.umaDynamicAvatar;
+            Assert.Same(classes.Mage.model, avatar.gameObject);
+            Assert.Equal(new[] { "MaleTorso", "MaleHands", "MaleLegs", "MaleFeet", "MaleHead", "MaleEyes", "MaleInnerMouth", "Beard", "ShortHair" },
+                AvatarTests.SlotNames(avatar));
+            Assert.Equal(new[] { "MaleBody", "MaleUnderwear" }, AvatarTests.OverlayNames(avatar, "MaleTorso"));
+            Assert.Equal(Brown, avatar.umaData.umaRecipe.slotDataList[0].GetOverlay(0).colorData.color);
+            Assert.Equal(new[] { "MaleHead", "Eyebrow01", "HairStubble" }, AvatarTests.OverlayNames(avatar, "MaleHead"));
+            Assert.Equal(Color.red, avatar.umaData.umaRecipe.slotDataList[8].GetOverlay(0).colorData.color);
+            Assert.Equal(0.8f, avatar.umaData.GetDna<UMADnaHumanoid>().jawsSize);
+            Assert.Equal(0.3f, avatar.umaData.GetDna<UMADnaHumanoid>().height);
+            Assert.False(classes.IsAnyAvatarDirty());
+            // A class without a saved customization keeps the template's look.
+            Assert.Equal(new[] { "MaleTorso", "MaleHands", "MaleLegs", "MaleFeet", "MaleHead", "MaleEyes", "MaleInnerMouth" },
+                AvatarTests.SlotNames(classes.Warrior.umaDynamicAvatar));
+            Assert.NotEqual(Brown, classes.Warrior.umaDynamicAvatar.umaData.umaRecipe.slotDataList[0].GetOverlay(0).colorData.color);
+
+            // Putting on a helmet rebuilds the same avatar: the hair mesh goes, the stubble stays.
+            int updated = 0;
+            avatar.umaData.OnCharacterUpdated += _ => updated++;
+            classes.Mage.helmet = new EquipableItem { type = EquipableType.Helmet, maleAvatarSlotPath = "Avatars/Slots/IronHelmet" };
+            PlayerAvatarUtils.GenerateAvatar(classes.Mage);
+            Frames(1);
+            Assert.Equal(new[] { "MaleTorso", "MaleHands", "MaleLegs", "MaleFeet", "MaleHead", "MaleEyes", "MaleInnerMouth", "Beard", "IronHelmet" },
+                AvatarTests.SlotNames(avatar));
+            Assert.Same(avatar, classes.Mage.umaDynamicAvatar);
+            Assert.Equal(1, updated);
+        }
+        finally
+        {
+            SaveSystem.Session.SetCustomization(PlayerClassType.Mage, null);
+        }
     }
 }

@@ -16,5 +16,13 @@ namespace Beldavik.Saving
         {
             return m_customizations.TryGetValue(playerClass, out CustomizationSaveData saveData) ? saveData : null;
         }
+
+        /// <summary>
+        /// Keeps the appearance chosen for the class; null goes back to the class's default.
+        /// </summary>
+        public void SetCustomization(PlayerClassType playerClass, CustomizationSaveData saveData)
+        {
+            m_customizations[playerClass] = saveData;
+        }
     }
 }
