@@ -15,6 +15,7 @@ using Xunit;
 public class BillingTests : EngineTest
 {
     readonly string m_dataPath = Path.Combine(Path.GetTempPath(), "billing-" + Guid.NewGuid());
+    readonly string m_previousDataPath = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
     readonly OnlineProductID m_ids = Resources.Load<OnlineProductID>("Data/online_product_id");
     readonly BillingService m_billing;
     readonly PlayerController m_player;
@@ -33,7 +34,7 @@ public class BillingTests : EngineTest
     public override void Dispose()
     {
         base.Dispose();
-        Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
+        Environment.SetEnvironmentVariable("GAME_DATA_PATH", m_previousDataPath);
         Directory.Delete(m_dataPath, true);
     }
 
