@@ -222,7 +222,7 @@ public class CombatTests : EngineTest
     /// A launcher of projectiles flying 10 units a second along their forward axis, wired as the
     /// prefab wires them: firing arms the controller, freeing expires the controller and the status.
     /// </summary>
-    static CombatProjectile Launcher<TController>(float lifespan, bool expireOnHit = false) where TController : Component, IProjectileController
+    static CombatProjectile Launcher<TController>(float lifespan, bool expireOnHit = false, System.Action<GameObject, PooledProjectile> addToPrefab = null) where TController : Component, IProjectileController
     {
         var prefab = new GameObject("arrow").AsPrefab();
         prefab.AddComponent<SphereCollider>().isTrigger = true;
@@ -238,6 +238,7 @@ public class CombatTests : EngineTest
         Wire(pooled, "m_onPooledInstanceRestored", (controller, "OnRestored"), (status, "OnRestored"));
         Wire(pooled, "m_onPooledInstanceFreed", (controller, "OnExpired"), (status, "OnExpired"));
         if (expireOnHit) Wire(status, "m_onCollided", (pooled, "Expire"));
+        addToPrefab?.Invoke(prefab, pooled);
         return CombatKit.Built<CombatProjectile>(new GameObject("bow"), ("m_projectileTemplate", prefab));
     }
 
@@ -273,6 +274,39 @@ public class CombatTests : EngineTest
         Assert.Same(arrow, bow.Spawn());
         Assert.True(arrow.gameObject.activeSelf);
         Assert.True(bow.AnyActiveInstances);
+    }
+
+    [Fact]
+    public void AReleasedBulletStartsBulletTimeThatAnEnemyHitKeepsAndAMissStops()
+    {
+        var cameraObject = new GameObject("action camera");
+        cameraObject.SetActive(false);
+        AS_ActionCamera actionCamera = cameraObject.AddComponent<AS_ActionCamera>();
+        Scenes.Set(actionCamera, "m_actionPresets", new[] { ScriptableObject.CreateInstance<AS_ActionPreset>() });
+        cameraObject.SetActive(true);
+        CombatDummy shooter = CombatKit.Character(Faction.Player, Vector3.zero);
+        CombatDummy bandit = CombatKit.Character(Faction.Bandit, new Vector3(0, 0, 4));
+        foreach (Transform part in new[] { bandit.transform, bandit.transform.Find("hitbox") })
+        {
+            part.tag = "Enemy";
+            part.gameObject.AddComponent<AS_BulletHiter>();
+        }
+        CombatProjectile gun = Launcher<ProjectileController>(0.6f, true, (prefab, pooled) =>
+            Wire(pooled, "m_onFired", (CombatKit.Built<AS_Bullet>(prefab, ("m_chance", 100)), "OnRelease")));
+
+        gun.SpawnAndFire(shooter, new Vector3(0, 1, 0), null, new Vector3(0, 1, 10));
+        Assert.True(actionCamera.Detected);
+        Seconds(0.5f);
+        Assert.True(actionCamera.HitTarget);
+        Assert.Equal(1, bandit.hits);
+
+        TimeManager.timeScale = 0.2f;
+        gun.SpawnAndFire(shooter, new Vector3(0, 1, 0), null, new Vector3(10, 1, 0));
+        actionCamera.HitTarget = false;
+        Object.Destroy(gun.gameObject);
+        Seconds(4f);
+        Assert.False(actionCamera.Detected);
+        Assert.Equal(1f, TimeManager.timeScale);
     }
 
     [Fact]

@@ -150,48 +150,6 @@ public class EffectsTests : EngineTest
 
     #endregion
 
-    #region Bullet-time camera
-
-    class Target : AS_IBulletHiter
-    {
-        public GameObject LookAtTarget { get; set; }
-    }
-
-    [Fact]
-    public void ActionPresetDrivesTheCameraAndAMissStopsItAndTheSlowMotion()
-    {
-        var go = new GameObject("action camera");
-        go.SetActive(false);
-        AS_ActionCamera actionCamera = go.AddComponent<AS_ActionCamera>();
-        var preset = ScriptableObject.CreateInstance<AS_ActionPreset>();
-        Set(actionCamera, "m_actionPresets", new[] { preset });
-        go.SetActive(true);
-
-        Assert.Same(actionCamera, AS_ActionCamera.GetInstance());
-        Assert.Same(preset, actionCamera.GetRandomActionPreset());
-        Assert.Same(actionCamera, preset.ActionCamera);
-
-        var enemy = new Target { LookAtTarget = new GameObject("hit_marker") };
-        preset.FirstDetected(null, enemy, Vector3.zero);
-        Assert.True(actionCamera.Detected);
-        Assert.Same(enemy.LookAtTarget, actionCamera.ObjectLookAtRoot);
-
-        preset.TargetHit(null, enemy, new Vector3(1, 2, 3));
-        TimeManager.timeScale = 0.2f;
-        preset.OnBulletDestroy();
-        Assert.True(actionCamera.HitTarget);
-        Assert.Equal(new Vector3(1, 2, 3), actionCamera.PositionHit);
-        Assert.Equal(0.2f, TimeManager.timeScale);
-
-        actionCamera.HitTarget = false;
-        preset.OnBulletDestroy();
-        Assert.False(actionCamera.Detected);
-        Assert.Null(actionCamera.ObjectLookAtRoot);
-        Assert.Equal(1f, TimeManager.timeScale);
-    }
-
-    #endregion
-
     #region Spell and sword FX
 
     [Fact]
