@@ -10,32 +10,19 @@ using Xunit;
 
 /// <summary>
 /// The World scene's billing service against the store stand-in, which answers for an account that
-/// has bought nothing. Cloud flags go to a folder of the test's own.
+/// has bought nothing.
 /// </summary>
-public class BillingTests : EngineTest
+public class BillingTests : WorldTest
 {
-    readonly string m_dataPath = Path.Combine(Path.GetTempPath(), "billing-" + Guid.NewGuid());
-    readonly string m_previousDataPath = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
     readonly OnlineProductID m_ids = Resources.Load<OnlineProductID>("Data/online_product_id");
     readonly BillingService m_billing;
     readonly PlayerController m_player;
 
     public BillingTests()
     {
-        Environment.SetEnvironmentVariable("GAME_DATA_PATH", m_dataPath);
         CurrencyService.Gems = 0;
-        Scenes.Register();
-        SceneManager.LoadScene(Scenes.First);
-        Frames(5);
         m_billing = UnityEngine.Object.FindObjectOfType<BillingService>();
-        m_player = PlayerController.GetInstance();
-    }
-
-    public override void Dispose()
-    {
-        base.Dispose();
-        Environment.SetEnvironmentVariable("GAME_DATA_PATH", m_previousDataPath);
-        Directory.Delete(m_dataPath, true);
+        m_player = Player;
     }
 
     /// <summary>Makes the store's account own the products, as a purchase made earlier would.</summary>

@@ -1,20 +1,24 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Base of the tests: a fresh engine for each test, the log kept instead of printed, and an
-/// exception logged inside a frame turned into a failure at the end.
+/// Base of the tests: a fresh engine and data folder for each test, the log kept instead of
+/// printed, and an exception logged inside a frame turned into a failure at the end.
 /// </summary>
 public abstract class EngineTest : IDisposable
 {
     protected readonly List<(string message, LogType type)> Log = new List<(string, LogType)>();
 
+    readonly string m_dataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+
     protected EngineTest()
     {
+        Environment.SetEnvironmentVariable("GAME_DATA_PATH", m_dataPath);
         Host.Reset();
         Application.PrintLog = false;
         Application.logMessageReceived += OnLog;
@@ -26,6 +30,7 @@ public abstract class EngineTest : IDisposable
     {
         Application.logMessageReceived -= OnLog;
         Host.Reset();
+        if (Directory.Exists(m_dataPath)) Directory.Delete(m_dataPath, true);
         foreach (var (message, type) in Log)
             Assert.False(type == LogType.Exception, "exception in a frame: " + message);
     }
