@@ -48,8 +48,13 @@ public static class Program
                 Host.Step(FrameTime);
                 Input.SetPressed(words[1], false);
                 break;
+            case "move":
+                // Walking is root motion, which the host has not: it puts the player at the point.
+                PlayerController.GetGameObject().transform.position = new Vector3(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture), float.Parse(words[3], CultureInfo.InvariantCulture));
+                Run(0.1f);
+                break;
             default:
-                Console.WriteLine("host commands: :wait <seconds>, :press <key or button>");
+                Console.WriteLine("host commands: :wait <seconds>, :press <key or button>, :move <x> <y> <z>");
                 break;
         }
     }

@@ -1,4 +1,4 @@
-// Stand-in for the Dialogue System's DialogueDatabase asset: actors and conversations, loaded as data.
+// Stand-in for the Dialogue System's DialogueDatabase asset: actors, quests and conversations, loaded as data.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -10,6 +10,7 @@ namespace PixelCrushers.DialogueSystem
     public class DialogueDatabase : ScriptableObject
     {
         public List<Actor> actors = new List<Actor>();
+        public List<Quest> quests = new List<Quest>();
         public List<Conversation> conversations = new List<Conversation>();
 
         internal Conversation GetConversation(string title)

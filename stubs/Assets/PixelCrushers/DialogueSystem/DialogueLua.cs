@@ -4,7 +4,8 @@ using MoonSharp.Interpreter;
 namespace PixelCrushers.DialogueSystem
 {
     /// <summary>
-    /// Reads and writes dialogue variables (Variable[name]) and actor fields (Actor[name][field]).
+    /// Reads and writes dialogue variables (Variable[name]), actor fields (Actor[name][field]) and
+    /// quest fields (Quest[name][field]).
     /// Names are used as the table keys as they are.
     /// </summary>
     public static class DialogueLua
@@ -21,19 +22,29 @@ namespace PixelCrushers.DialogueSystem
 
         public static Lua.Result GetActorField(string actor, string field)
         {
-            DynValue fields = Table("Actor").Get(actor);
+            return GetField("Actor", actor, field);
+        }
+
+        public static Lua.Result GetQuestField(string quest, string field)
+        {
+            return GetField("Quest", quest, field);
+        }
+
+        internal static void SetField(string table, string record, string field, object value)
+        {
+            Table records = Table(table);
+            if (records.Get(record).Type != DataType.Table)
+                records[record] = new Table(Lua.Environment);
+            records.Get(record).Table[field] = value;
+        }
+
+        private static Lua.Result GetField(string table, string record, string field)
+        {
+            DynValue fields = Table(table).Get(record);
             return new Lua.Result(fields.Type == DataType.Table ? fields.Table.Get(field) : DynValue.Nil);
         }
 
-        internal static void SetActorField(string actor, string field, object value)
-        {
-            Table actors = Table("Actor");
-            if (actors.Get(actor).Type != DataType.Table)
-                actors[actor] = new Table(Lua.Environment);
-            actors.Get(actor).Table[field] = value;
-        }
-
-        private static Table Table(string name)
+        internal static Table Table(string name)
         {
             return Lua.Environment.Globals.Get(name).Table;
         }

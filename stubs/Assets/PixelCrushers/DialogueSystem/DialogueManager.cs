@@ -7,10 +7,11 @@ namespace PixelCrushers.DialogueSystem
 {
     /// <summary>
     /// The one Dialogue Manager, kept across scenes. On Awake it starts a new Lua environment with
-    /// the database's actor fields. A conversation plays its lines in order through the dialogue
+    /// the database's actor and quest fields. A conversation plays its lines in order through the dialogue
     /// UI; a bark plays the conversation's next line on the speaker's bark UI. Each line runs its
     /// script, then its sequence, and lasts until the sequence ends and the text has been read.
-    /// OnConversationStart/End(actor) go to both participants and this object; OnBarkEnd(listener)
+    /// OnConversationStart/End(actor) go to both participants and this object, then UpdateTracker
+    /// to every active object, as the conversation may have changed quests; OnBarkEnd(listener)
     /// to both participants of a bark.
     /// </summary>
     public class DialogueManager : MonoBehaviour
@@ -81,7 +82,10 @@ namespace PixelCrushers.DialogueSystem
             {
                 foreach (Actor actor in initialDatabase.actors)
                     foreach (Field field in actor.fields)
-                        DialogueLua.SetActorField(actor.name, field.title, field.ToLuaValue());
+                        DialogueLua.SetField("Actor", actor.name, field.title, field.ToLuaValue());
+                foreach (Quest quest in initialDatabase.quests)
+                    foreach (Field field in quest.fields)
+                        DialogueLua.SetField("Quest", quest.name, field.title, field.ToLuaValue());
             }
         }
 
@@ -127,6 +131,8 @@ namespace PixelCrushers.DialogueSystem
                 ui.Close();
             m_isConversationActive = false;
             Send("OnConversationEnd", actor, actor, conversant, transform);
+            foreach (GameObject go in FindObjectsOfType<GameObject>())
+                go.SendMessage("UpdateTracker", SendMessageOptions.DontRequireReceiver);
         }
 
         private IEnumerator PlayBark(DialogueEntry entry, Transform speaker, Transform listener)

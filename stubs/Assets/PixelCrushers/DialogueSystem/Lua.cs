@@ -5,12 +5,12 @@ using UnityEngine;
 namespace PixelCrushers.DialogueSystem
 {
     /// <summary>
-    /// Runs Lua code in the Dialogue System's environment, which holds the Variable and Actor tables.
+    /// Runs Lua code in the Dialogue System's environment, which holds the Variable, Actor and Quest tables.
     /// </summary>
     public static class Lua
     {
         /// <summary>
-        /// A value returned by Lua. Nil reads as false and 0.
+        /// A value returned by Lua. Nil reads as false, 0 and an empty string.
         /// </summary>
         public struct Result
         {
@@ -30,6 +30,11 @@ namespace PixelCrushers.DialogueSystem
             {
                 get { return m_value == null ? 0 : (int)(m_value.CastToNumber() ?? 0); }
             }
+
+            public string AsString
+            {
+                get { return m_value == null || m_value.IsNil() ? string.Empty : m_value.CastToString(); }
+            }
         }
 
         private static Script s_environment;
@@ -45,13 +50,14 @@ namespace PixelCrushers.DialogueSystem
         }
 
         /// <summary>
-        /// Starts a new environment with empty Variable and Actor tables.
+        /// Starts a new environment with empty Variable, Actor and Quest tables.
         /// </summary>
         internal static void Reset()
         {
             s_environment = new Script(CoreModules.Preset_SoftSandbox);
             s_environment.Globals["Variable"] = new Table(s_environment);
             s_environment.Globals["Actor"] = new Table(s_environment);
+            s_environment.Globals["Quest"] = new Table(s_environment);
         }
 
         /// <summary>
