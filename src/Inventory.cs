@@ -10,6 +10,7 @@ public class Inventory : MonoBehaviour
 {
     public event UnityAction<int> GoldValueChanged;
     public event ItemContainer.SlotChangedDelegate SlotChanged;
+    public event UnityAction<PlayerEquipSlotType> ConflictingItemUnequipped;
 
     [SerializeField] private ItemContainer m_usableItems;
     [SerializeField] private ItemContainer m_equipableItems;
@@ -25,7 +26,7 @@ public class Inventory : MonoBehaviour
     }
 
     /// <summary>
-    /// While set, added gold counts twice.
+    /// While set, added gold counts twice (spent gold counts once).
     /// </summary>
     public bool DoubleGold { get; set; }
 
@@ -38,15 +39,16 @@ public class Inventory : MonoBehaviour
     {
         m_classManager = GetComponent<PlayerClassManager>();
         m_playerCharacter = GetComponent<PlayerCharacter>();
-        m_usableItems.SlotChanged += RaiseSlotChangedEvent;
-        m_equipableItems.SlotChanged += RaiseSlotChangedEvent;
+        // The event names the pages the slot is on: a slot emptied by a swap keeps the other slot's type.
+        m_usableItems.SlotChanged += (itemType, id, page, slot) => RaiseSlotChangedEvent(ItemType.Usable, id, page, slot);
+        m_equipableItems.SlotChanged += (itemType, id, page, slot) => RaiseSlotChangedEvent(ItemType.Equipable, id, page, slot);
     }
 
     #region Gold
 
     public void AddGold(int amount)
     {
-        m_gold = Mathf.Max(m_gold + (DoubleGold ? amount * 2 : amount), 0);
+        m_gold = Mathf.Max(m_gold + (DoubleGold && amount > 0 ? amount * 2 : amount), 0);
         GoldValueChanged?.Invoke(m_gold);
     }
 
@@ -59,7 +61,23 @@ public class Inventory : MonoBehaviour
     /// </summary>
     public int AddUsableItem(int itemID, int quantity)
     {
-        return m_usableItems.AddUsableItem(itemID, quantity);
+        int left = m_usableItems.AddUsableItem(itemID, quantity);
+        // A world-map key opens its gates for good: the flag is kept with the account.
+        UsableItem item = ItemDatabase.GetUsable(itemID);
+        if (left < quantity && item.type == UsableType.WorldMapKey)
+        {
+            SaveSystem.CloudStorage.SetBool(item.worldMapKeyID, true);
+        }
+        return left;
+    }
+
+    /// <summary>
+    /// Adds to the given slot only (a stack dropped onto another); returns the quantity that found
+    /// no room.
+    /// </summary>
+    public int AddUsableItem(int itemID, int quantity, int pageIndex, int slotIndex)
+    {
+        return m_usableItems.AddUsableItem(ItemDatabase.GetUsable(itemID), quantity, pageIndex, slotIndex);
     }
 
     public bool AddEquipableItem(int itemID)
@@ -138,6 +156,21 @@ public class Inventory : MonoBehaviour
         return GetContainer(itemType).Pages[pageIndex].items[slotIndex].stackSize;
     }
 
+    public void SwapSlots(ItemType itemType, int pageIndex, int slotA, int slotB)
+    {
+        GetContainer(itemType).SwapSlots(itemType, pageIndex, slotA, slotB);
+    }
+
+    public void ChangeUsableItemStackSize(int stackSize, int pageIndex, int slotIndex)
+    {
+        m_usableItems.ChangeUsableItemStackSize(stackSize, pageIndex, slotIndex);
+    }
+
+    public void DestroyInventoryItemInSlot(ItemType itemType, int pageIndex, int slotIndex)
+    {
+        GetContainer(itemType).DestroyItem(itemType, pageIndex, slotIndex);
+    }
+
     /// <summary>
     /// Spawns an empty loot bag at the player's feet and returns its container.
     /// </summary>
@@ -200,11 +233,21 @@ public class Inventory : MonoBehaviour
     public bool EquipUsableItem(PlayerClassType playerClassType, PlayerEquipSlotType equipSlot, int pageIndex, int slotIndex)
     {
         UsableItem item = ItemDatabase.GetUsable(GetSlotID(ItemType.Usable, pageIndex, slotIndex));
-        if (item == null || !item.CanBeEquipped || !MeetsRequirements(item.requiredLevel, item.restrictByClass, item.requiredClass, playerClassType))
+        PlayerClass playerClass = m_classManager.GetPlayerClass(playerClassType);
+        if (item == null || !item.CanBeEquipped || !MeetsRequirements(item.requiredLevel, item.restrictByClass, item.requiredClass, playerClassType) ||
+            !playerClass.SetEquippedUsableItem(item, equipSlot))
         {
             return false;
         }
-        return m_classManager.GetPlayerClass(playerClassType).SetEquippedUsableItem(item, equipSlot);
+
+        // An item sits in one usable slot at a time: equipping it in one takes it out of the other.
+        PlayerEquipSlotType otherSlot = equipSlot == PlayerEquipSlotType.PrimaryUsable ? PlayerEquipSlotType.SecondaryUsable : PlayerEquipSlotType.PrimaryUsable;
+        if (equipSlot != PlayerEquipSlotType.Mount && playerClass.GetEquippedUsableItem(otherSlot) == item)
+        {
+            playerClass.ClearEquippedUsableItem(otherSlot);
+            ConflictingItemUnequipped?.Invoke(otherSlot);
+        }
+        return true;
     }
 
     /// <summary>
@@ -240,6 +283,17 @@ public class Inventory : MonoBehaviour
         }
         playerClass.ClearEquippedUsableItem(equipSlot);
         return true;
+    }
+
+    /// <summary>
+    /// Empties the class's slot for good (the item was dropped).
+    /// </summary>
+    public void DestroyEquippedItem(PlayerClassType playerClassType, PlayerEquipSlotType equipSlot)
+    {
+        PlayerClass playerClass = m_classManager.GetPlayerClass(playerClassType);
+        playerClass.ClearEquippedItem(equipSlot);
+        playerClass.ClearEquippedUsableItem(equipSlot);
+        playerClass.CalculateStats(m_playerCharacter);
     }
 
     /// <summary>

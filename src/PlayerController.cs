@@ -29,6 +29,7 @@ public class PlayerController : MonoBehaviour
 
     [SerializeField] private GameObject m_camera;
     [SerializeField] private GameObject m_ui;
+    [SerializeField] private GemShop m_gemItemShop;
     [SerializeField] private string m_interactButton = "Interact";
     [Tooltip("Height of the head above the player's position; the head under the water level means swimming under water.")]
     [SerializeField] private float m_headHeight = 1.6f;
@@ -47,6 +48,7 @@ public class PlayerController : MonoBehaviour
     public PlayerCombatController CombatController { get; private set; }
     public GameObject Camera { get { return m_camera; } }
     public GameObject UI { get { return m_ui; } }
+    public GemShop GemItemShop { get { return m_gemItemShop; } }
     public PlayerClass CurrentClass { get { return ClassManager.CurrentClass; } }
     public IIntractableItem InteractionTarget { get { return m_interactionTarget; } }
 

@@ -13,6 +13,8 @@ namespace Beldavik.Saving
     [ProtoInclude(12, typeof(ItemContainerSaveData))]
     [ProtoInclude(13, typeof(ItemShopSaveData))]
     [ProtoInclude(14, typeof(LockedDoorSaveData))]
+    [ProtoInclude(15, typeof(PickupLootSaveData))]
+    [ProtoInclude(16, typeof(LootItemSaveData))]
     public abstract class ComponentStorage
     {
         /// <summary>

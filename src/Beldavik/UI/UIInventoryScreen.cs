@@ -367,6 +367,8 @@ namespace Beldavik.UI
             if(m_currentContent != type)
             {
                 m_currentContent = type;
+                m_currentPage = 0;
+                m_inventoryPage.text = string.Format("{0}/{1}", m_currentPage+1, m_inventory.GetPageCount(m_currentContent));
 
                 if(m_selectedItemSlot >= 0)
                 {
@@ -875,25 +877,27 @@ namespace Beldavik.UI
             }
 
             // The item is looked up before unequipping, because ClearEquipSlotContent below
-            // empties the slot's ContentID.
-            EquipableItem item = ItemDatabase.GetEquipable(equipSlot.ContentID);
+            // empties the slot's ContentID. A usable slot holds a usable item.
+            EquipableItem item = equipSlot.Content == ItemType.Equipable ? ItemDatabase.GetEquipable(equipSlot.ContentID) : null;
+            string soundGroup = item != null ? item.inventorySoundGroup : ItemDatabase.GetUsable(equipSlot.ContentID).inventorySoundGroup;
 
             if(m_inventory.UnequipItem(m_playerClass.Type, equipSlot.EquipType, m_currentPage, itemSlot.ID) == true)
             {
                 ClearEquipSlotContent(equipSlot);
                 
-                if(m_selectedItemSlot != itemSlot.ID)
+                // A usable stays on its page, so the slot it was dropped on may be empty.
+                if(m_selectedItemSlot != itemSlot.ID && itemSlot.ContentID != -1)
                 {
                     SelectItemSlot(itemSlot);
                 }
 
-                if(item.IsArmor == true)
+                if(item != null && item.IsArmor == true)
                 {
                     StartCoroutine(GenerateAvatar());
                 }
 
                 UpdateCharacterStats();
-                MasterAudio.PlaySound(item.inventorySoundGroup);
+                MasterAudio.PlaySound(soundGroup);
             }
 		}
 
@@ -907,12 +911,11 @@ namespace Beldavik.UI
 
         void HandleOnDropEquippedItem(UIInventoryEquipSlot equipSlot)
         {
-            ItemContainer lootBag = this.GetLootBag();
-
             // Only equipable content can be dropped from an equip slot; usables and mounts in
             // equip slots ignore the drop.
             if(equipSlot.Content == ItemType.Equipable)
             {
+                ItemContainer lootBag = this.GetLootBag();
                 EquipableItem item = ItemDatabase.GetEquipable(equipSlot.ContentID);
                 // The equipped item is destroyed only after the loot bag has accepted it. If the
                 // bag refuses, the item stays equipped.
