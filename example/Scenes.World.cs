@@ -58,6 +58,15 @@ public static partial class Scenes
         Set(worldMapGate, "m_animator", gate.AddComponent<Animator>());
         gate.SetActive(true);
 
+        var lootSource = Inactive("Scarecrow");
+        lootSource.transform.position = new Vector3(80, 0, 50);
+        Set(lootSource.AddComponent<AICharacter>(), "m_startHealth", 30);
+        var hitbox = Child(lootSource, "hitbox");
+        hitbox.AddComponent<BoxCollider>().size = new Vector3(1, 2, 1);
+        hitbox.AddComponent<CharacterHitbox>();
+        AddLootDrops(lootSource);
+        lootSource.SetActive(true);
+
         BuildMerchant(70, player);
         var gemShop = Inactive("Gem Shop");
         gemShop.transform.SetParent(player.transform, false);
