@@ -4,6 +4,7 @@ using UnityEngine;
 /// <summary>
 /// 防具バフ
 /// </summary>
+[System.Serializable]
 [ProtoContract]
 [ProtoInclude(10, typeof(DefenceBuff))]
 public class ArmorBuff : Buff

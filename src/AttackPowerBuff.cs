@@ -4,6 +4,7 @@ using UnityEngine;
 /// <summary>
 /// 攻撃力向上バフ
 /// </summary>
+[System.Serializable]
 [ProtoContract]
 [ProtoInclude(10, typeof(BraveBuff))]
 [ProtoInclude(20, typeof(CourageBuff))]

@@ -4,6 +4,7 @@ using UnityEngine;
 /// <summary>
 /// 勇敢バフ
 /// </summary>
+[System.Serializable]
 [ProtoContract]
 public class BraveBuff : AttackPowerBuff
 {

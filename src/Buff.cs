@@ -8,6 +8,7 @@ using ProtoBuf;
 /// Subtype tags are written into saved data, so changing or reusing a number stops older saves from
 /// loading as the right buff type.
 /// </summary>
+[System.Serializable]
 [ProtoContract()]
 [ProtoInclude(20, typeof(ArmorBuff))]
 [ProtoInclude(30, typeof(AttackPowerBuff))]
@@ -22,6 +23,7 @@ public abstract class Buff {
 
     #region Events
 
+    [field: System.NonSerialized]
     public event UnityAction<Buff> Done;
 
     #endregion
@@ -44,7 +46,7 @@ public abstract class Buff {
     /// <summary>
     /// Not a ProtoMember, so it is null after deserialization until LoadCachedIcon runs.
     /// </summary>
-    Sprite m_icon;
+    [System.NonSerialized] Sprite m_icon;
 
     #endregion
 
@@ -54,6 +56,7 @@ public abstract class Buff {
     /// Not serialized. A loaded buff starts at 0, and the next Update rebuilds it from the saved
     /// elapsed time.
     /// </summary>
+    [field: System.NonSerialized]
     public float Progress {get; private set; }
     public bool HideInUI {
         get { return m_hideInUI; }

@@ -5,6 +5,7 @@ using ProtoBuf;
 /// <summary>
 /// Additive: two buffs of 0.5 add 1.0 to DamageMultiplier, not a factor of 2.25.
 /// </summary>
+[System.Serializable]
 [ProtoContract()]
 public class DamageMultiplierBuff : Buff {
 

@@ -4,6 +4,7 @@ using ProtoBuf;
 /// <summary>
 /// Forwards constructors only; all state and Apply/Remove come from ArmorBuff.
 /// </summary>
+[System.Serializable]
 [ProtoContract()]
 public class DefenceBuff : ArmorBuff {
     #region Constructors

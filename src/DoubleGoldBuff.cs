@@ -1,6 +1,7 @@
 using UnityEngine;
 using ProtoBuf;
 
+[System.Serializable]
 [ProtoContract()]
 public class DoubleGoldBuff : Buff {
 

@@ -2,6 +2,7 @@ using UnityEngine;
 
 using ProtoBuf;
 
+[System.Serializable]
 [ProtoContract()]
 public class DoubleXPBuff : Buff {
 

@@ -4,6 +4,7 @@ using ProtoBuf;
 /// <summary>
 /// Forwards constructors only; all state and Apply/Remove come from SpellPowerBuff.
 /// </summary>
+[System.Serializable]
 [ProtoContract()]
 public class FaithBuff : SpellPowerBuff {
     #region Constructors

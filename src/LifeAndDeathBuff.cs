@@ -6,6 +6,7 @@ using ProtoBuf;
 /// Character.TakeDamage heals the attacker by Stats.LifeOnHit after each hit, so this raises
 /// healing per hit dealt.
 /// </summary>
+[System.Serializable]
 [ProtoContract()]
 public class LifeAndDeathBuff : Buff {
     #region Protected Variables

@@ -5,6 +5,7 @@ using ProtoBuf;
 /// <summary>
 /// Tag 10 is scoped to this type's message, apart from Buff's tags. It is saved, so keep it fixed.
 /// </summary>
+[System.Serializable]
 [ProtoContract()]
 [ProtoInclude(10, typeof(ProtectionBuff))]
 public class MagicResistanceBuff : Buff {

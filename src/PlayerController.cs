@@ -56,6 +56,7 @@ public class PlayerController : MonoBehaviour
     public bool IsRiding { get; private set; }
     public bool IsSwimming { get { return m_waterVolume != null; } }
     public bool IsTakingLethalDamage { get; set; }
+    public GemShop GemItemShop { get { return GetComponent<GemShop>(); } }
 
     /// <summary>
     /// The player can start an interaction only while in control, alive and swimming nowhere.
@@ -182,6 +183,72 @@ public class PlayerController : MonoBehaviour
         {
             m_waterVolume = null;
             UpdateUnderwaterState();
+        }
+    }
+
+    /// <summary>
+    /// The water volume the player swims in, by name, for a save.
+    /// </summary>
+    public Beldavik.Saving.PlayerSwimmingSaveData GetSwimmingSaveData()
+    {
+        return new Beldavik.Saving.PlayerSwimmingSaveData() { waterVolumeID = m_waterVolume.name };
+    }
+
+    /// <summary>
+    /// Puts a loaded player back into the water volume it was swimming in.
+    /// </summary>
+    public void OnRestoreSwimState(Beldavik.Saving.PlayerSwimmingSaveData saveData)
+    {
+        GameObject waterVolume = GameObject.Find(saveData.waterVolumeID);
+        if (waterVolume != null)
+        {
+            OnWaterVolumeEnter(waterVolume.GetComponent<WaterVolume>());
+        }
+    }
+
+    /// <summary>
+    /// Puts the player on the horse at once (a game loaded while riding).
+    /// </summary>
+    public void OnForceMountHorse(Horse horse)
+    {
+        transform.position = horse.transform.position;
+        IsRiding = true;
+    }
+
+    /// <summary>
+    /// Moves the class's weapon models into its hand sockets (the combat stance).
+    /// </summary>
+    public void MoveWeaponModelInHandSlot(PlayerClass playerClass)
+    {
+        if (playerClass.weapon != null)
+        {
+            WeaponSocket[] sockets = { playerClass.weapon.primaryHandSocket, playerClass.weapon.secondaryHandSocket };
+            for (int i = 0; i < playerClass.weaponModels.Count && i < sockets.Length; i++)
+            {
+                AttachToSocket(playerClass, playerClass.weaponModels[i], sockets[i]);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Moves the class's shield model into its hand socket (the combat stance).
+    /// </summary>
+    public void MoveShieldModelInHandSlot(PlayerClass playerClass)
+    {
+        if (playerClass.shield != null)
+        {
+            AttachToSocket(playerClass, playerClass.shieldModel, playerClass.shield.primaryHandSocket);
+        }
+    }
+
+    private static void AttachToSocket(PlayerClass playerClass, Transform model, WeaponSocket socket)
+    {
+        Transform parent = socket != null ? playerClass.FindWeaponSocket(socket.name) : null;
+        if (model != null && parent != null)
+        {
+            model.SetParent(parent);
+            model.localPosition = socket.positionOffset;
+            model.localEulerAngles = socket.rotationOffset;
         }
     }
 

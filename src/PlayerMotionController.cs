@@ -5,4 +5,15 @@ using UnityEngine;
 /// </summary>
 public class PlayerMotionController : MonoBehaviour
 {
+    /// <summary>
+    /// Puts the model's animator straight into the combat state (a game loaded in combat stance).
+    /// </summary>
+    public void OnResetCombatState()
+    {
+        Animator animator = GetComponent<Animator>();
+        if (animator != null)
+        {
+            animator.SetTrigger("EnterCombat");
+        }
+    }
 }

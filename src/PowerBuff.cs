@@ -5,6 +5,7 @@ using ProtoBuf;
 /// <summary>
 /// Changes four stats at once. Unset fields stay 0 and leave that stat alone.
 /// </summary>
+[System.Serializable]
 [ProtoContract()]
 public class PowerBuff : Buff {
     #region Protected Variables

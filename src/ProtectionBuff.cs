@@ -4,6 +4,7 @@ using ProtoBuf;
 /// <summary>
 /// Forwards constructors only; all state and Apply/Remove come from MagicResistanceBuff.
 /// </summary>
+[System.Serializable]
 [ProtoContract()]
 public class ProtectionBuff : MagicResistanceBuff {
     #region Constructors

@@ -13,6 +13,7 @@ namespace Beldavik.Saving
     [ProtoInclude(12, typeof(ItemContainerSaveData))]
     [ProtoInclude(13, typeof(ItemShopSaveData))]
     [ProtoInclude(14, typeof(LockedDoorSaveData))]
+    [ProtoInclude(20, typeof(TransformSaveData))]
     public abstract class ComponentStorage
     {
         /// <summary>

@@ -121,6 +121,9 @@ namespace Beldavik.Saving
 			m_skillManager.Load(saveData.skillSaveData);
 
 			// ---
+			m_classManager.Load(saveData.playerClassManagerSaveData);
+
+			// ---
 			RestorePlayerClass(m_classManager.Warrior, saveData.warriorSaveData);
 			RestorePlayerClass(m_classManager.Ranger, saveData.rangerSaveData);
 			RestorePlayerClass(m_classManager.Mage, saveData.mageSaveData);

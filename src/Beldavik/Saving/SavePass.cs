@@ -9,6 +9,12 @@ namespace Beldavik.Saving
         /// <summary>
         /// A full save of the running game; the player's position is kept too.
         /// </summary>
-        Active = 1
+        Active = 1,
+
+        /// <summary>
+        /// The state kept in memory while another scene loads (fast travel, a split scene unloading);
+        /// the player's position is not kept. (The value is chosen plainly.)
+        /// </summary>
+        Preserve = 2
     }
 }

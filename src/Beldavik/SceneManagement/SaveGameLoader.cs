@@ -36,7 +36,7 @@ namespace Beldavik.SceneManagement
         /// </summary>
         public ILoadingOperation Load()
         {
-            ILoadingOperation op = SceneManager.LoadSceneAsync(m_saveGame.SceneName);
+            ILoadingOperation op = SaveSystem.Load(m_saveGame) ? SceneManager.LoadSceneAsync(m_saveGame.SceneName) : null;
 
             if(op != null)
             {

@@ -1,5 +1,4 @@
 // Stand-in for the SimpleRpgCamera asset (with the game's save additions): a camera orbiting its target.
-using System;
 using UnityEngine;
 
 /// <summary>
@@ -21,9 +20,9 @@ public class SimpleRpgCamera : MonoBehaviour
     public bool IsControllable { get; set; } = true;
 
     /// <summary>
-    /// The orbit. Every save pass (the game's SavePass) keeps the same state.
+    /// The orbit. Every save pass keeps the same state.
     /// </summary>
-    public SimpleRpgCameraSaveData Save(Enum savePass)
+    public SimpleRpgCameraSaveData Save(Beldavik.Saving.SavePass savePass)
     {
         return new SimpleRpgCameraSaveData { yaw = m_yaw, pitch = m_pitch, distance = m_distance };
     }

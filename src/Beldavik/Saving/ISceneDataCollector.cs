@@ -1,0 +1,12 @@
+namespace Beldavik.Saving
+{
+    /// <summary>
+    /// Collects the state of a set of objects, each through its GameObjectSerializer, into a
+    /// RuntimeStorage, and restores it from one.
+    /// </summary>
+    public interface ISceneDataCollector
+    {
+        RuntimeStorage Collect(SavePass savePass);
+        void Restore(RuntimeStorage saveData);
+    }
+}
