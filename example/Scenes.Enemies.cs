@@ -1,5 +1,5 @@
-// The World scene's enemies: the player made a character the AI can sense and surround, and a bandit
-// whose AI modules (status, movement, melee combat) engage the player once it comes within sight.
+// The World scene's enemies: a bandit whose AI modules (status, movement, melee combat) engage the
+// player once it comes within sight.
 using RAIN.Core;
 using RAIN.Entities;
 using RAIN.Entities.Aspects;
@@ -10,9 +10,6 @@ public static partial class Scenes
 {
     static void BuildEnemies()
     {
-        var player = GameObject.FindWithTag("Player");
-        player.AddComponent<EntityRig>().Entity.AddAspect(new RAINAspect("character"));
-        player.AddComponent<AttackHarness>();
         BuildBandit(new Vector3(0, 0, 20));
     }
 

@@ -24,15 +24,20 @@ public abstract class EngineTest : IDisposable
         Application.logMessageReceived += OnLog;
     }
 
-    void OnLog(string message, string stackTrace, LogType type) => Log.Add((message, type));
+    readonly List<string> m_exceptions = new List<string>();
+
+    void OnLog(string message, string stackTrace, LogType type)
+    {
+        Log.Add((message, type));
+        if (type == LogType.Exception) m_exceptions.Add(message + "\n" + stackTrace);
+    }
 
     public virtual void Dispose()
     {
         Application.logMessageReceived -= OnLog;
         Host.Reset();
         if (Directory.Exists(m_dataPath)) Directory.Delete(m_dataPath, true);
-        foreach (var (message, type) in Log)
-            Assert.False(type == LogType.Exception, "exception in a frame: " + message);
+        Assert.True(m_exceptions.Count == 0, "exception in a frame: " + string.Join("\n", m_exceptions));
     }
 
     protected static void Frames(int count = 1)

@@ -15,6 +15,7 @@ namespace Beldavik.Saving
     [ProtoInclude(14, typeof(LockedDoorSaveData))]
     [ProtoInclude(15, typeof(PickupLootSaveData))]
     [ProtoInclude(16, typeof(LootItemSaveData))]
+    [ProtoInclude(20, typeof(TransformSaveData))]
     public abstract class ComponentStorage
     {
         /// <summary>

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Beldavik.Console;
 using UnityEngine.SceneManagement;
 using PixelCrushers.DialogueSystem;
 
