@@ -18,9 +18,9 @@ public static partial class Scenes
         popups.SetActive(true);
 
         var audio = Inactive("MasterAudio");
-        audio.AddComponent<MasterAudio>();
+        audio.AddComponent<MasterAudio>().groupBuses.AddRange(new[] { new GroupBus { busName = "SFX" }, new GroupBus { busName = "UI_SFX" } });
         // The playlist names are a plain choice: the scene files that named them are not here.
-        Child(audio, "PlaylistController").AddComponent<PlaylistController>().playlistName = "Exploration";
+        Child(audio, "playlist_controller").AddComponent<PlaylistController>().playlistName = "Exploration";
         var music = audio.AddComponent<CombatMusic>();
         Set(music, "m_combatPlaylistNames", new[] { "Combat" });
         Set(music, "m_explorationPlaylistName", "Exploration");

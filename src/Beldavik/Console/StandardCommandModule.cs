@@ -52,6 +52,26 @@ namespace Beldavik.Console
 			SceneManager.LoadSceneAsync(sceneName);
 		}
 
+		[LuaCommand("Saves the game under a name.")]
+		public void save(string saveName)
+		{
+			SaveSystem.Save(saveName);
+		}
+
+		[LuaCommand("Loads the game saved under a name.")]
+		public void load(string saveName)
+		{
+			SaveGame saveGame = SaveSystem.GetSaveGame(saveName);
+			if (saveGame != null)
+			{
+				SaveGameLoader.Create(saveGame).Load();
+			}
+			else
+			{
+				DebugConsole.Log(LogLevel.Error, "No saved game named " + saveName);
+			}
+		}
+
 		[LuaCommand("Sets music volume. Volume must be in the [0.0, 1.0] interval.")]
 		public void setMusicVolume(float volume)
 		{
