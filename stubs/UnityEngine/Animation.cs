@@ -1,7 +1,8 @@
-// Stand-in for the Unity engine's Animator: a store of parameters the code sets and reads. There are no
-// clips; animation events are sent with SendMessage by the host or a test, as a clip would.
+// Stand-in for the Unity engine's Animator: a store of parameters the code sets and reads, and the clips
+// the host gives it (AnimationClip with its AnimationEvents), which send their events as they play.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -20,12 +21,32 @@ namespace UnityEngine
         public bool IsTag(string tag) => false;
     }
 
+    /// <summary>A clip as far as it is played here: its length and its events.</summary>
+    public class AnimationClip : Object
+    {
+        /// <summary>Seconds; stand-in API: set by the host (the clip's curves are not kept).</summary>
+        public float length { get; set; }
+        public AnimationEvent[] events { get; set; } = new AnimationEvent[0];
+        public void AddEvent(AnimationEvent evt) => events = events.Concat(new[] { evt }).ToArray();
+    }
+
+    /// <summary>A message the clip sends to its Animator's object at its time: with the string as argument, or none when it is null.</summary>
+    public class AnimationEvent
+    {
+        public float time { get; set; }
+        public string functionName { get; set; }
+        public string stringParameter { get; set; }
+    }
+
     public enum AvatarIKGoal { LeftFoot, RightFoot, LeftHand, RightHand }
     public enum HumanBodyBones { Hips, LeftUpperLeg, RightUpperLeg, LeftLowerLeg, RightLowerLeg, LeftFoot, RightFoot, Spine, Chest, Neck, Head, LeftShoulder, RightShoulder, LeftUpperArm, RightUpperArm, LeftLowerArm, RightLowerArm, LeftHand, RightHand, Jaw = 54 }
 
     public class Animator : Behaviour
     {
         readonly Dictionary<string, object> m_parameters = new Dictionary<string, object>();
+        readonly List<(string parameter, AnimationClip clip)> m_clips = new List<(string, AnimationClip)>();
+        (string parameter, AnimationClip clip) m_playing;
+        float m_clipTime;
         public RuntimeAnimatorController runtimeAnimatorController;
         public bool applyRootMotion;
         public float speed = 1f;
@@ -62,6 +83,36 @@ namespace UnityEngine
         public void SetIKPositionWeight(AvatarIKGoal goal, float w) { }
         public void SetLookAtPosition(Vector3 p) { }
         public void SetLookAtWeight(float w) { }
+
+        /// <summary>
+        /// Stand-in API: gives the controller a clip that starts when its parameter (a trigger or a
+        /// bool) is set and no clip plays. It plays in game time at the Animator's speed, sends its
+        /// events at their times and, at its length, ends and resets the parameter.
+        /// </summary>
+        public void AddClip(string parameter, AnimationClip clip) => m_clips.Add((parameter, clip));
+
+        /// <summary>Run by the host each frame after Update, as the engine evaluates its animators.</summary>
+        internal void PlayClips(float deltaTime)
+        {
+            if (m_playing.clip == null)
+            {
+                m_playing = m_clips.FirstOrDefault(c => GetBool(c.parameter));
+                m_clipTime = 0f;
+            }
+            if (m_playing.clip == null) return;
+            float from = m_clipTime;
+            m_clipTime += deltaTime * speed;
+            foreach (AnimationEvent e in m_playing.clip.events.Where(e => e.time >= from && e.time < m_clipTime && e.time < m_playing.clip.length))
+            {
+                if (e.stringParameter == null) SendMessage(e.functionName, SendMessageOptions.DontRequireReceiver);
+                else SendMessage(e.functionName, e.stringParameter, SendMessageOptions.DontRequireReceiver);
+            }
+            if (m_clipTime >= m_playing.clip.length)
+            {
+                m_parameters[m_playing.parameter] = false;
+                m_playing = default;
+            }
+        }
     }
 
     public class Avatar : Object { }

@@ -1,6 +1,7 @@
 // Stand-in for RAIN AI's AI: the body, working memory, senses and custom elements that an AIRig runs.
 using System;
 using System.Collections.Generic;
+using RAIN.BehaviorTrees;
 using RAIN.Memory;
 using RAIN.Perception.Sensors;
 using UnityEngine;
@@ -8,9 +9,9 @@ using UnityEngine;
 namespace RAIN.Core
 {
     /// <summary>
-    /// One AI: its body, its working memory, its senses and its custom elements. Each tick senses
-    /// first, then runs every element's Pre; Post runs late in the frame. The elements are kept by
-    /// type, so a copy made by Instantiate gets fresh elements of the same types.
+    /// One AI: its body, its working memory, its senses, its custom elements and its mind. Each tick
+    /// senses first, then runs every element's Pre, then the mind; Post runs late in the frame. The
+    /// elements are kept by type, so a copy made by Instantiate gets fresh elements of the same types.
     /// </summary>
     [Serializable]
     public class AI
@@ -19,6 +20,7 @@ namespace RAIN.Core
         [SerializeField] private WorkingMemory m_workingMemory = new WorkingMemory();
         [SerializeField] private List<RangeSensor> m_senses = new List<RangeSensor>();
         [SerializeField] private List<string> m_elementTypes = new List<string>();
+        [SerializeField] private BehaviorTree m_mind = new BehaviorTree();
 
         [NonSerialized] private List<CustomAIElement> m_elements;
         [NonSerialized] private bool m_isInitialized;
@@ -40,6 +42,14 @@ namespace RAIN.Core
         public IList<RangeSensor> Senses
         {
             get { return m_senses; }
+        }
+
+        /// <summary>
+        /// The behaviour tree run on every tick after the elements' Pre.
+        /// </summary>
+        public BehaviorTree Mind
+        {
+            get { return m_mind; }
         }
 
         private List<CustomAIElement> Elements
@@ -122,6 +132,8 @@ namespace RAIN.Core
             {
                 element.Pre();
             }
+
+            m_mind.Tick(this);
         }
 
         internal void Post()
