@@ -1,3 +1,4 @@
+using DarkTonic.MasterAudio;
 using I2.Loc;
 using UnityEngine;
 using UnityEngine.Events;
