@@ -18,7 +18,6 @@ public class SavingTests : WorldTest
     /// </summary>
     internal static void NewRun()
     {
-        Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), "saving-tests-" + Guid.NewGuid().ToString("N")));
         typeof(SaveSystem).GetField("s_state", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, new SaveState());
         typeof(SaveSystem).GetField("s_globalState", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
         SaveSystem.TempState.Delete("DesiredSpawnLocation");
@@ -112,9 +111,7 @@ public class SavingTests : WorldTest
         Player.Inventory.AddUsableItem(0, 3);
 
         // A new run: nothing kept in memory, the World built afresh.
-        string folder = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
         NewRun();
-        Environment.SetEnvironmentVariable("GAME_DATA_PATH", folder);
         Host.Reset();
         Scenes.Register();
         LoadScene(Scenes.First);
@@ -134,7 +131,7 @@ public class SavingTests : WorldTest
         Assert.Equal((6f, -2f), (player.transform.position.x, player.transform.position.z));
         Assert.Equal(0.25f, SaveSystem.GlobalState.Get("MusicVolume", 1f));
 
-        File.WriteAllText(Path.Combine(folder, "slot1.sav"), "not a save");
+        File.WriteAllText(Path.Combine(Application.persistentDataPath, "slot1.sav"), "not a save");
         Assert.Null(SaveSystem.GetSaveGame("slot1"));
         Assert.True(Logged("not in a known format", LogType.Error));
     }

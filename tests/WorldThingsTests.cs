@@ -20,24 +20,6 @@ using Object = UnityEngine.Object;
 /// </summary>
 public class WorldThingsTests : WorldTest
 {
-    // Set before the scene loads (field initializers run before the base constructor), so the
-    // account's flags start empty.
-    readonly string m_dataPath = NewDataPath();
-
-    static string NewDataPath()
-    {
-        string path = Path.Combine(Path.GetTempPath(), "world-things-" + Guid.NewGuid().ToString("N"));
-        Environment.SetEnvironmentVariable("GAME_DATA_PATH", path);
-        return path;
-    }
-
-    public override void Dispose()
-    {
-        base.Dispose();
-        Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
-        if (Directory.Exists(m_dataPath)) Directory.Delete(m_dataPath, true);
-    }
-
     /// <summary>A character whose health running out raises HealthDepleted.</summary>
     class Mortal : CoreRulesTests.TestCharacter
     {
