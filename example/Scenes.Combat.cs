@@ -10,7 +10,10 @@ public static partial class Scenes
         var popup = new GameObject("damage_popup").AsPrefab();
         var damagePopup = popup.AddComponent<DamagePopup>();
         Set(damagePopup, "m_textMesh", popup.AddComponent<TextMesh>());
-        Set(damagePopup, "m_animator", popup.AddComponent<Animator>());
+        var animator = popup.AddComponent<Animator>();
+        AddClip(animator, "Show", 1f, "OnDamagePopupDone");
+        AddClip(animator, "ShowCritical", 1.5f, "OnDamagePopupDone");
+        Set(damagePopup, "m_animator", animator);
         var popups = Inactive("Damage Popups");
         var manager = popups.AddComponent<DamagePopupManager>();
         Set(manager, "m_damagePopupPrefab", popup);

@@ -31,15 +31,6 @@ public static partial class Scenes
         BuildSceneData("World");
         BuildFastTravelDatabase();
 
-        var waystone = Inactive("Waystone");
-        waystone.transform.position = new Vector3(10, 0, 0);
-        var trigger = waystone.AddComponent<BoxCollider>();
-        trigger.isTrigger = true;
-        trigger.center = new Vector3(0, 1, 0);
-        trigger.size = new Vector3(2, 2, 2);
-        Set(waystone.AddComponent<FastTravelTrigger>(), "m_fastTravelPointID", 2);
-        waystone.SetActive(true);
-
         var ruins = Inactive("Ruins");
         ruins.transform.position = new Vector3(-20, 0, 0);
         var area = ruins.AddComponent<BoxCollider>();
@@ -145,7 +136,15 @@ public static partial class Scenes
         var harbor = Child(spawnPoints, "Harbor");
         harbor.transform.position = new Vector3(150, 0, 50);
         harbor.transform.rotation = Quaternion.Euler(0, 90, 0);
-        Set(spawnPoints.AddComponent<SpawnCollection>(), "m_spawnLocations", new List<Transform> { gate.transform, harbor.transform });
+        // The waystone is a spawn point too: fast travel to its point arrives at it.
+        var waystone = Child(spawnPoints, "Waystone");
+        waystone.transform.position = new Vector3(70, 0, 30);
+        var trigger = waystone.AddComponent<BoxCollider>();
+        trigger.isTrigger = true;
+        trigger.center = new Vector3(0, 1, 0);
+        trigger.size = new Vector3(2, 2, 2);
+        Set(waystone.AddComponent<FastTravelTrigger>(), "m_fastTravelPointID", 2);
+        Set(spawnPoints.AddComponent<SpawnCollection>(), "m_spawnLocations", new List<Transform> { gate.transform, harbor.transform, waystone.transform });
 
         var screen = Inactive("Streaming Loading Screen");
         screen.AddComponent<Canvas>();

@@ -24,17 +24,23 @@ public static partial class Scenes
         area.isTrigger = true;
         area.center = new Vector3(0, 1, 0);
         area.size = new Vector3(3, 2, 3);
-        var trigger = npc.AddComponent<ConversationTrigger>();
-        trigger.conversation = "Old Man";
-        var bridge = npc.AddComponent<ConversationBridge>();
-        Set(bridge, "m_conversationTrigger", trigger);
-        Set(bridge, "m_actorName", "Old Man");
-        Set(bridge, "m_interactionMode", ConversationTriggerMode.OnInteract);
+        TalksOnInteract(npc, "Old Man");
         npc.AddComponent<ConversantsFaceEachOther>();
         var salsa = npc.AddComponent<Salsa3D>();
         salsa.audioSrc = npc.AddComponent<AudioSource>();
         npc.AddComponent<CM_UmaSync>().salsa3D = salsa;
         npc.AddComponent<SalsaLipSyncBridge>();
         npc.SetActive(true);
+    }
+
+    /// <summary>The actor's conversation (of the same name) starts when the player interacts within its trigger.</summary>
+    static void TalksOnInteract(GameObject npc, string actor)
+    {
+        var trigger = npc.AddComponent<ConversationTrigger>();
+        trigger.conversation = actor;
+        var bridge = npc.AddComponent<ConversationBridge>();
+        Set(bridge, "m_conversationTrigger", trigger);
+        Set(bridge, "m_actorName", actor);
+        Set(bridge, "m_interactionMode", ConversationTriggerMode.OnInteract);
     }
 }

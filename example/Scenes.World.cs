@@ -15,10 +15,10 @@ public static partial class Scenes
     static void BuildWorldThings()
     {
         PlayerController player = PlayerController.GetInstance();
-        foreach (string sound in new[] { "ChestOpen", "ChestClose", "Potion" })
+        foreach (string sound in new[] { "ChestOpen", "ChestClose", "Potion", "ChangeClass" })
         {
             var group = new GameObject(sound);
-            group.AddComponent<MasterAudioGroup>();
+            group.AddComponent<MasterAudioGroup>().busName = "SFX";
             Child(group, sound + " 1").AddComponent<SoundGroupVariation>().VarAudio.clip = new AudioClip { length = 0.5f };
         }
 
@@ -36,7 +36,7 @@ public static partial class Scenes
         var chestComponent = chest.AddComponent<Chest>();
         var lid = Child(chest, "Lid");
         Set(lid.AddComponent<ChestAnimEventHelper>(), "m_chest", chestComponent);
-        Set(chestComponent, "m_animator", lid.AddComponent<Animator>());
+        Set(chestComponent, "m_animator", OpenAndClose(lid, "OnChestOpened", "OnChestClosed"));
         Set(chestComponent, "m_containerUIPrefab", containerWindow);
         Set(chestComponent, "m_openingSoundGroup", "ChestOpen");
         Set(chestComponent, "m_closingSoundGroup", "ChestClose");
@@ -48,14 +48,14 @@ public static partial class Scenes
         var dungeonDoor = door.AddComponent<DungeonDoor>();
         Set(dungeonDoor, "m_requireKey", true);
         Set(dungeonDoor, "m_keyID", 4);
-        Set(dungeonDoor, "m_animator", door.AddComponent<Animator>());
+        Set(dungeonDoor, "m_animator", OpenAndClose(door, "OnDoorOpened", "OnDoorClosed"));
         door.SetActive(true);
 
         ItemPickup("North Gate Key", 50, 5);
         GameObject gate = Thing("North Gate", 60);
         var worldMapGate = gate.AddComponent<WorldMapGate>();
         Set(worldMapGate, "m_keyID", ItemDatabase.GetUsable(5).worldMapKeyID);
-        Set(worldMapGate, "m_animator", gate.AddComponent<Animator>());
+        Set(worldMapGate, "m_animator", OpenAndClose(gate, "OnDoorOpened", "OnDoorClosed"));
         gate.SetActive(true);
 
         var lootSource = Inactive("Scarecrow");
@@ -97,8 +97,7 @@ public static partial class Scenes
 
     static void BuildMerchant(float x, PlayerController player)
     {
-        var merchant = Inactive("Merchant");
-        merchant.transform.position = new Vector3(x, 0, 50);
+        GameObject merchant = Thing("Merchant", x);
         var shop = merchant.AddComponent<ItemShop>();
         var page = new ItemShop.Page { items = new ItemStack[8] };
         for (int i = 0; i < page.items.Length; i++) page.items[i].id = -1;
@@ -117,7 +116,8 @@ public static partial class Scenes
         Set(screen, "m_goldField", Child(window, "Shop Gold").AddComponent<Text>());
         Set(screen, "m_closeButton", NewButton(window, "Close Shop", "Close"));
         Set(merchant.AddComponent<Merchant>(), "m_shopUIPrefab", window);
-        merchant.AddComponent<ConversationTrigger>().conversation = "Merchant";
+        TalksOnInteract(merchant, "Merchant");
+        merchant.AddComponent<DisableUIDuringConversation>();
         merchant.SetActive(true);
     }
 
@@ -202,6 +202,23 @@ public static partial class Scenes
         Set(screen, "m_takeAllButton", NewButton(window, "Take All", "Take All"));
         Set(screen, "m_closeButton", NewButton(window, "Close Container", "Close"));
         return window;
+    }
+
+    /// <summary>An Animator whose Open and Close clips (a second each, a plain choice) send their event as they end.</summary>
+    static Animator OpenAndClose(GameObject go, string opened, string closed)
+    {
+        var animator = go.AddComponent<Animator>();
+        AddClip(animator, "Open", 1f, opened);
+        AddClip(animator, "Close", 1f, closed);
+        return animator;
+    }
+
+    /// <summary>Gives the Animator a clip started by the parameter that sends the event just before it ends.</summary>
+    static void AddClip(Animator animator, string parameter, float length, string evt)
+    {
+        var clip = new AnimationClip { name = parameter, length = length };
+        clip.AddEvent(new AnimationEvent { time = length - 0.05f, functionName = evt });
+        animator.AddClip(parameter, clip);
     }
 
     /// <summary>An object at x along the row of things (z 50), with a trigger the player walks into; inactive until its fields are set.</summary>

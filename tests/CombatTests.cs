@@ -124,10 +124,9 @@ public class CombatWorldTests : WorldTest
             Animator animator = popup.GetComponent<Animator>();
             Assert.True(animator.GetBool(trigger));
             Assert.False(animator.GetBool(trigger == "Show" ? "ShowCritical" : "Show"));
-            animator.ResetTrigger(trigger);
             Assert.True(Vector3.Distance(Player.transform.position, popup.transform.position) <= 0.5f);
 
-            popup.SendMessage("OnDamagePopupDone");
+            Seconds(1.5f);
             Assert.False(popup.gameObject.activeSelf);
         }
     }

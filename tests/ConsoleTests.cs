@@ -38,10 +38,15 @@ public class ConsoleTests : WorldTest
     }
 
     [Fact]
-    public void AWrongLineLogsTheLuaError()
+    public void AWrongLineOrAThrowingCommandIsLoggedAndTheNextLineRuns()
     {
         Type("foo(");
         Assert.True(Logged("unexpected symbol", LogType.Error));
+        Program.Line("player.addUsableItemsToInventory(99,1)");
+        Assert.True(Logged("NullReferenceException", LogType.Exception));
+        m_exceptions.Clear();
+        Program.Line("player.addGold(5)");
+        Assert.Equal(5, Player.Inventory.Gold);
     }
 
     static string Shown(string name) => GameObject.Find(name).GetComponent<UnityEngine.UI.Text>().text;

@@ -24,7 +24,7 @@ public abstract class EngineTest : IDisposable
         Application.logMessageReceived += OnLog;
     }
 
-    readonly List<string> m_exceptions = new List<string>();
+    protected readonly List<string> m_exceptions = new List<string>();
 
     void OnLog(string message, string stackTrace, LogType type)
     {

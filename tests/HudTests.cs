@@ -58,4 +58,15 @@ public class HudTests : WorldTest
         Frames(2);
         Assert.Null(GameObject.Find("BreathMeter"));
     }
+
+    [Fact]
+    public void TheSwitchClassButtonChangesOnlyToAnUnlockedClass()
+    {
+        Program.Line(":click Switch Class");
+        Assert.Equal(PlayerClassType.Warrior, Player.CurrentClass.Type);
+        Program.Line("player.unlockRanger()");
+        Program.Line(":click Switch Class");
+        Assert.Equal(PlayerClassType.Ranger, Player.CurrentClass.Type);
+        Assert.NotNull(Player.CurrentClass.controller);
+    }
 }

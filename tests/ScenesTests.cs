@@ -25,20 +25,21 @@ public class ScenesTests : WorldTest
     }
 
     [Fact]
-    public void AFastTravelTriggerUnlocksItsPointAndUnlocksAreKeptBetweenScenes()
+    public void TheWaystoneOnceWalkedIntoStaysUnlockedAndFastTravelToItArrivesAtIt()
     {
-        Assert.Equal(new[] { 3, 4 }, FastTravelDatabase.GetFastTravelPointsByGroup(1).Select(p => p.ID));
-        FastTravelPoint waystone = FastTravelDatabase.GetFastTravelPointsByGroup(0).Single(p => p.ID == 2);
-        Assert.False(waystone.IsUnlocked);
+        Program.Line("player.fastTravel(\"Highlands\")");
+        Seconds(3f);
+        Assert.False(FastTravelDatabase.GetFastTravelPointsByGroup(1).Single(p => p.ID == 2).IsUnlocked);
+        Program.Line(":move 70 0 30");
+        Assert.True(FastTravelDatabase.GetFastTravelPointsByGroup(1).Single(p => p.ID == 2).IsUnlocked);
 
-        Player.transform.position = new Vector3(10, 0, 0);
-        Frames(2);
-        Assert.True(waystone.IsUnlocked);
-
-        SaveSystem.PreserveData();
-        LoadScene(Scenes.First);
-        Assert.True(FastTravelDatabase.GetFastTravelPointsByGroup(0).Single(p => p.ID == 2).IsUnlocked);
-        Assert.False(FastTravelDatabase.GetFastTravelPointsByGroup(1).Single(p => p.ID == 4).IsUnlocked);
+        Program.Line("player.fastTravel(\"World\")");
+        Seconds(3f);
+        Program.Line("player.fastTravel(\"Highlands\", \"Waystone\")");
+        Seconds(3f);
+        Assert.True(FastTravelDatabase.GetFastTravelPointsByGroup(1).Single(p => p.ID == 2).IsUnlocked);
+        Vector3 position = PlayerController.GetInstance().transform.position;
+        Assert.Equal((70f, 30f), (position.x, position.z));
     }
 
     [Fact]

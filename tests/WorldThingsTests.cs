@@ -8,7 +8,6 @@ using DarkTonic.MasterAudio;
 using PixelCrushers.DialogueSystem;
 using UnityEngine;
 using UnityEngine.Events;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -54,19 +53,9 @@ public class WorldThingsTests : WorldTest
         Frames(1);
     }
 
-    static void Click(string name, int clickCount = 1)
-    {
-        foreach (IPointerClickHandler handler in GameObject.Find(name).GetComponents<IPointerClickHandler>())
-            handler.OnPointerClick(new PointerEventData { clickCount = clickCount });
-    }
+    static void Click(string name, int clickCount = 1) => Program.Line(":click " + name + " " + clickCount);
 
-    /// <summary>What the event system does for a drag from one object dropped on another.</summary>
-    static void Drag(string from, string to)
-    {
-        var data = new PointerEventData { pointerDrag = GameObject.Find(from) };
-        foreach (IBeginDragHandler handler in data.pointerDrag.GetComponents<IBeginDragHandler>()) handler.OnBeginDrag(data);
-        foreach (IDropHandler handler in GameObject.Find(to).GetComponents<IDropHandler>()) handler.OnDrop(data);
-    }
+    static void Drag(string from, string to) => Program.Line(":drag " + from + " > " + to);
 
     static string Items(ItemContainer container, int page = 0)
     {
@@ -90,35 +79,36 @@ public class WorldThingsTests : WorldTest
     }
 
     [Fact]
-    public void AChestOpensItsWindowAfterTheLidAnimationAndGivesItsItems()
+    public void AChestOpensItsWindowAfterTheLidAnimationWithItsSoundOnTheSFXBusAndGivesWhatThereIsRoomFor()
     {
-        GameObject chest = GameObject.Find("Chest");
-        Animator lid = chest.GetComponentInChildren<Animator>();
-        Walk(chest);
+        Program.Line("game.setSFXVolume(0.3)");
+        for (int i = 0; i < 2 * Bag.MaxSlotsPerPage; i++) Bag.AddEquipableItem(1);
+        Walk(GameObject.Find("Chest"));
         Assert.Equal("Search", Text("InteractMessage"));
         Press("Interact");
-        Assert.True(lid.IsTriggerSet("Open"));
+        Assert.Equal(0.3f, GameObject.Find("ChestOpen 1").GetComponent<AudioSource>().volume, 3);
         Assert.Null(Object.FindObjectOfType<UIItemContainerScreen>());
 
-        lid.SendMessage("OnChestOpened");
+        Seconds(1f);
         Assert.Equal("Health Potion x3", Text("Container Slot 1"));
-        Click("Container Slot 1");
-        Assert.Equal(3, Bag.GetSlotStackSize(ItemType.Usable, 0, 0));
-        Assert.Equal("", Text("Container Slot 1"));
         Click("Take All");
+        Assert.Equal(3, Bag.GetSlotStackSize(ItemType.Usable, 0, 0));
+        Assert.Equal("Leather Tunic", Text("Container Slot 2"));
+        Assert.Contains("enough space", Text("Notifications"));
+        Bag.DestroyInventoryItemInSlot(ItemType.Equipable, 0, 0);
+        Click("Container Slot 2");
         Assert.Equal(4, Bag.GetSlotID(ItemType.Equipable, 0, 0));
 
         Click("Close Container");
         Frames(1);
         Assert.Null(Object.FindObjectOfType<UIItemContainerScreen>());
-        Assert.True(lid.IsTriggerSet("Close"));
         Assert.Equal("Search(Empty)", Text("InteractMessage"));
-        lid.ResetTrigger("Open");
         Press("Interact");
-        Assert.False(lid.IsTriggerSet("Open"));
-        lid.SendMessage("OnChestClosed");
+        Seconds(1f);
+        Assert.Null(Object.FindObjectOfType<UIItemContainerScreen>());
         Press("Interact");
-        Assert.True(lid.IsTriggerSet("Open"));
+        Seconds(1f);
+        Assert.NotNull(Object.FindObjectOfType<UIItemContainerScreen>());
     }
 
     [Fact]
@@ -164,6 +154,7 @@ public class WorldThingsTests : WorldTest
     public void PickupsGoIntoTheInventoryWithANoticeOnlyWhenThereIsRoomAndStayTaken()
     {
         GameObject gold = GameObject.Find("Gold Pouch");
+        Walk(GameObject.Find("Chest"));
         Walk(gold);
         Assert.Equal("Take Gold", Text("InteractMessage"));
         Press("Interact");
@@ -193,30 +184,28 @@ public class WorldThingsTests : WorldTest
     {
         GameObject door = GameObject.Find("Crypt Door");
         var dungeonDoor = door.GetComponent<DungeonDoor>();
-        Animator animator = door.GetComponent<Animator>();
         Walk(door);
         Assert.Equal("*Locked*", Text("InteractMessage"));
         Press("Interact");
-        Assert.False(animator.IsTriggerSet("Open"));
+        Seconds(1f);
+        Assert.Equal("*Locked*", Text("InteractMessage"));
 
         WalkAway();
         Bag.AddUsableItem(4, 1);
         Walk(door);
         Assert.Equal("Unlock", Text("InteractMessage"));
         Press("Interact");
-        Assert.True(animator.IsTriggerSet("Open"));
         Assert.False(Bag.HasUsableItem(4));
-        door.SendMessage("OnDoorOpened");
+        Seconds(1f);
         Assert.Equal("Close", Text("InteractMessage"));
         Assert.False(((LockedDoorSaveData)dungeonDoor.Save(SavePass.Active)).isLocked);
 
         Press("Interact");
-        Assert.True(animator.IsTriggerSet("Close"));
-        door.SendMessage("OnDoorClosed");
+        Seconds(1f);
+        Assert.Equal("Open", Text("InteractMessage"));
         dungeonDoor.Load(new LockedDoorSaveData { isLocked = true });
-        animator.ResetTrigger("Open");
         Press("Interact");
-        Assert.False(animator.IsTriggerSet("Open"));
+        Assert.False(door.GetComponent<Animator>().IsTriggerSet("Open"));
     }
 
     [Fact]
@@ -235,31 +224,37 @@ public class WorldThingsTests : WorldTest
         Walk(gate);
         Assert.Equal("Unlock", Text("InteractMessage"));
         Press("Interact");
-        Assert.True(gate.GetComponent<Animator>().IsTriggerSet("Open"));
+        Seconds(1f);
+        Assert.Equal("Close", Text("InteractMessage"));
     }
 
     [Fact]
-    public void TheMerchantsConversationOpensTheShopWhichBuysAndSellsAtItsPrices()
+    public void TalkingToTheMerchantWithoutTheHUDOpensTheShopWhichBuysAndSellsAtItsPrices()
     {
         Bag.AddGold(100);
-        GameObject.Find("Merchant").GetComponent<ConversationTrigger>().OnUse(Player.transform);
-        Frames(2);
+        Walk(GameObject.Find("Merchant"));
+        Assert.Equal("Talk", Text("InteractMessage"));
+        Press("Interact");
+        Assert.False(Player.UI.activeSelf);
         Assert.Null(Object.FindObjectOfType<UIItemShopScreen>());
         Seconds(3f);
+        Assert.True(GameObject.Find("Mobile_UI(Clone)").activeSelf);
+        Assert.False(Logged("Can't find UI"));
         Assert.Equal("Health Potion x10 (25 gold)", Text("Shop Slot 1"));
         Assert.Equal("100", Text("Shop Gold"));
 
         Click("Shop Slot 1");
-        Assert.Equal(75, Bag.Gold);
-        Assert.Equal(1, Bag.GetSlotStackSize(ItemType.Usable, 0, 0));
-        Assert.Equal("Health Potion x9 (25 gold)", Text("Shop Slot 1"));
+        Click("Shop Slot 1");
+        Assert.Equal(50, Bag.Gold);
+        Assert.Equal(2, Bag.GetSlotStackSize(ItemType.Usable, 0, 0));
+        Assert.Equal("Health Potion x8 (25 gold)", Text("Shop Slot 1"));
         Click("Shop Slot 3");
-        Assert.Equal(75, Bag.Gold);
+        Assert.Equal(50, Bag.Gold);
         Assert.Equal("You don't have enough gold!", Text("Notifications"));
 
         Bag.AddEquipableItem(4);
         Click("Bag Slot " + (2 * Bag.MaxSlotsPerPage + 1));
-        Assert.Equal(75 + 30, Bag.Gold);
+        Assert.Equal(50 + 30, Bag.Gold);
         Assert.True(Bag.IsSlotEmpty(ItemType.Equipable, 0, 0));
         Assert.Equal("Leather Tunic (60 gold)", Text("Shop Slot 4"));
         Click("Close Shop");

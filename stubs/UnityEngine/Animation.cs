@@ -44,7 +44,7 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         readonly Dictionary<string, object> m_parameters = new Dictionary<string, object>();
-        readonly List<(string parameter, AnimationClip clip)> m_clips = new List<(string, AnimationClip)>();
+        List<(string parameter, AnimationClip clip)> m_clips = new List<(string, AnimationClip)>();
         (string parameter, AnimationClip clip) m_playing;
         float m_clipTime;
         public RuntimeAnimatorController runtimeAnimatorController;
@@ -91,6 +91,13 @@ namespace UnityEngine
         /// </summary>
         public void AddClip(string parameter, AnimationClip clip) => m_clips.Add((parameter, clip));
 
+        /// <summary>As the engine does by default: a disabled Animator drops its state and parameters.</summary>
+        void OnDisable()
+        {
+            m_parameters.Clear();
+            m_playing = default;
+        }
+
         /// <summary>Run by the host each frame after Update, as the engine evaluates its animators.</summary>
         internal void PlayClips(float deltaTime)
         {
@@ -100,14 +107,16 @@ namespace UnityEngine
                 m_clipTime = 0f;
             }
             if (m_playing.clip == null) return;
+            AnimationClip clip = m_playing.clip;
             float from = m_clipTime;
             m_clipTime += deltaTime * speed;
-            foreach (AnimationEvent e in m_playing.clip.events.Where(e => e.time >= from && e.time < m_clipTime && e.time < m_playing.clip.length))
+            foreach (AnimationEvent e in clip.events.Where(e => e.time >= from && e.time < m_clipTime && e.time < clip.length).ToList())
             {
                 if (e.stringParameter == null) SendMessage(e.functionName, SendMessageOptions.DontRequireReceiver);
                 else SendMessage(e.functionName, e.stringParameter, SendMessageOptions.DontRequireReceiver);
             }
-            if (m_clipTime >= m_playing.clip.length)
+            // An event may have disabled the Animator, which dropped the clip.
+            if (m_playing.clip == clip && m_clipTime >= clip.length)
             {
                 m_parameters[m_playing.parameter] = false;
                 m_playing = default;
