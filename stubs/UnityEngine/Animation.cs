@@ -8,19 +8,6 @@ namespace UnityEngine
 {
     public class RuntimeAnimatorController : Object { }
 
-    public class AnimatorOverrideController : RuntimeAnimatorController
-    {
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-    }
-
-    public struct AnimatorStateInfo
-    {
-        public int fullPathHash, shortNameHash;
-        public float normalizedTime, length;
-        public bool IsName(string name) => Animator.StringToHash(name) == shortNameHash;
-        public bool IsTag(string tag) => false;
-    }
-
     /// <summary>A clip as far as it is played here: its length and its events.</summary>
     public class AnimationClip : Object
     {
@@ -38,9 +25,6 @@ namespace UnityEngine
         public string stringParameter { get; set; }
     }
 
-    public enum AvatarIKGoal { LeftFoot, RightFoot, LeftHand, RightHand }
-    public enum HumanBodyBones { Hips, LeftUpperLeg, RightUpperLeg, LeftLowerLeg, RightLowerLeg, LeftFoot, RightFoot, Spine, Chest, Neck, Head, LeftShoulder, RightShoulder, LeftUpperArm, RightUpperArm, LeftLowerArm, RightLowerArm, LeftHand, RightHand, Jaw = 54 }
-
     public class Animator : Behaviour
     {
         readonly Dictionary<string, object> m_parameters = new Dictionary<string, object>();
@@ -54,16 +38,10 @@ namespace UnityEngine
         public Vector3 deltaPosition { get; set; }
         /// <summary>Stand-in API: set by the host as the clip's root rotation for this frame.</summary>
         public Quaternion deltaRotation { get; set; } = Quaternion.identity;
-        public Avatar avatar { get; set; }
-        public bool isHuman => avatar != null;
-        public bool isInitialized => true;
-
-        public static int StringToHash(string name) => name.GetHashCode();
 
         public void SetBool(string name, bool value) => m_parameters[name] = value;
         public bool GetBool(string name) => m_parameters.TryGetValue(name, out object v) && v is bool b && b;
         public void SetFloat(string name, float value) => m_parameters[name] = value;
-        public void SetFloat(string name, float value, float dampTime, float deltaTime) => m_parameters[name] = value;
         public float GetFloat(string name) => m_parameters.TryGetValue(name, out object v) && v is float f ? f : 0f;
         public void SetInteger(string name, int value) => m_parameters[name] = value;
         public int GetInteger(string name) => m_parameters.TryGetValue(name, out object v) && v is int i ? i : 0;
@@ -71,18 +49,6 @@ namespace UnityEngine
         public void SetTrigger(string name) => m_parameters[name] = true;
         public void ResetTrigger(string name) => m_parameters[name] = false;
         public bool IsTriggerSet(string name) => GetBool(name);
-        public void Play(string state, int layer = -1, float normalizedTime = 0) => m_parameters["@state"] = state;
-        public void CrossFade(string state, float duration, int layer = -1) => Play(state);
-        public void Rebind() => m_parameters.Clear();
-        public void Update(float deltaTime) { }
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) =>
-            new AnimatorStateInfo { shortNameHash = m_parameters.TryGetValue("@state", out object s) ? StringToHash((string)s) : 0 };
-        public Transform GetBoneTransform(HumanBodyBones bone) => null;
-        public void SetLayerWeight(int layer, float weight) { }
-        public void SetIKPosition(AvatarIKGoal goal, Vector3 p) { }
-        public void SetIKPositionWeight(AvatarIKGoal goal, float w) { }
-        public void SetLookAtPosition(Vector3 p) { }
-        public void SetLookAtWeight(float w) { }
 
         /// <summary>
         /// Stand-in API: gives the controller a clip that starts when its parameter (a trigger or a
@@ -114,6 +80,4 @@ namespace UnityEngine
             }
         }
     }
-
-    public class Avatar : Object { }
 }

@@ -8,7 +8,6 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
 
     /// <summary>A listener wired in a scene or prefab: a target object and a method name (kept through Instantiate).</summary>
     [Serializable]
@@ -27,10 +26,8 @@ namespace UnityEngine.Events
         /// <summary>Stand-in API: wires a listener as a scene or prefab would (copied by Instantiate to the copy's target).</summary>
         public void AddPersistentListener(Object target, string methodName) =>
             m_PersistentCalls.Add(new PersistentCall { target = target, methodName = methodName });
-        public int GetPersistentEventCount() => m_PersistentCalls.Count;
 
         protected List<Delegate> Runtime => m_runtime ??= new List<Delegate>();
-        public void RemoveAllListeners() => Runtime.Clear();
 
         protected void InvokeAll(params object[] args)
         {
@@ -51,7 +48,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => Runtime.Add(call);
-        public void RemoveListener(UnityAction call) => Runtime.Remove(call);
         public void Invoke() => InvokeAll();
     }
 
@@ -59,15 +55,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => Runtime.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => Runtime.Remove(call);
         public void Invoke(T0 arg0) => InvokeAll(arg0);
-    }
-
-    [Serializable]
-    public class UnityEvent<T0, T1> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1> call) => Runtime.Add(call);
-        public void RemoveListener(UnityAction<T0, T1> call) => Runtime.Remove(call);
-        public void Invoke(T0 arg0, T1 arg1) => InvokeAll(arg0, arg1);
     }
 }

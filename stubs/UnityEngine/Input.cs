@@ -18,40 +18,29 @@ namespace UnityEngine
 
     public static class Input
     {
-        static readonly HashSet<string> s_held = new HashSet<string>(), s_down = new HashSet<string>(), s_up = new HashSet<string>();
-        static readonly Dictionary<string, float> s_axes = new Dictionary<string, float>();
+        static readonly HashSet<string> s_held = new HashSet<string>(), s_down = new HashSet<string>();
 
         /// <summary>Stand-in API: presses or releases a key or a named button before the next frame.</summary>
         public static void SetPressed(string keyOrButton, bool pressed)
         {
             keyOrButton = keyOrButton.ToLowerInvariant();
             if (pressed && s_held.Add(keyOrButton)) s_down.Add(keyOrButton);
-            if (!pressed && s_held.Remove(keyOrButton)) s_up.Add(keyOrButton);
+            if (!pressed) s_held.Remove(keyOrButton);
         }
-        /// <summary>Stand-in API: sets a named axis.</summary>
-        public static void SetAxis(string axis, float value) { s_axes[axis] = value; }
         /// <summary>Stand-in API: the mouse position the host reports.</summary>
         public static Vector3 mousePosition { get; set; }
 
-        internal static void EndFrame() { s_down.Clear(); s_up.Clear(); }
-        internal static void ResetState() { s_held.Clear(); s_down.Clear(); s_up.Clear(); s_axes.Clear(); }
+        internal static void EndFrame() { s_down.Clear(); }
+        internal static void ResetState() { s_held.Clear(); s_down.Clear(); }
 
         /// <summary>Keys and buttons go by their lower-case names ("escape", "backquote", "inventory").</summary>
-        public static bool GetKey(KeyCode key) => GetKey(key.ToString());
         public static bool GetKeyDown(KeyCode key) => GetKeyDown(key.ToString());
-        public static bool GetKeyUp(KeyCode key) => s_up.Contains(key.ToString().ToLowerInvariant());
         public static bool GetKey(string key) => s_held.Contains(key.ToLowerInvariant());
         public static bool GetKeyDown(string key) => s_down.Contains(key.ToLowerInvariant());
         public static bool GetButton(string name) => GetKey(name);
         public static bool GetButtonDown(string name) => GetKeyDown(name);
-        public static bool GetButtonUp(string name) => s_up.Contains(name.ToLowerInvariant());
-        public static float GetAxis(string name) => s_axes.TryGetValue(name, out float v) ? v : 0f;
-        public static float GetAxisRaw(string name) => GetAxis(name);
+        /// <summary>The host sets no axes, so each reads 0.</summary>
+        public static float GetAxis(string name) => 0f;
         public static bool GetMouseButton(int button) => s_held.Contains("mouse" + button);
-        public static bool GetMouseButtonDown(int button) => s_down.Contains("mouse" + button);
-        public static bool GetMouseButtonUp(int button) => s_up.Contains("mouse" + button);
-        public static bool anyKeyDown => s_down.Count > 0;
-        public static bool anyKey => s_held.Count > 0;
-        public static int touchCount => 0;
     }
 }

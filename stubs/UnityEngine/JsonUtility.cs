@@ -6,8 +6,6 @@ namespace UnityEngine
 {
     public static class JsonUtility
     {
-        public static T FromJson<T>(string json) => (T)JsonFields.Convert(Parse(json), typeof(T));
-
         public static void FromJsonOverwrite(string json, object objectToOverwrite)
         {
             JsonFields.Populate(objectToOverwrite, Parse(json));

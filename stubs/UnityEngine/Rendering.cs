@@ -10,14 +10,10 @@ namespace UnityEngine
     public class Shader : Object
     {
         static readonly HashSet<string> s_globalKeywords = new HashSet<string>();
-        public bool isSupported => true;
         public static Shader Find(string name) => new Shader { name = name };
         public static void EnableKeyword(string keyword) => s_globalKeywords.Add(keyword);
         public static void DisableKeyword(string keyword) => s_globalKeywords.Remove(keyword);
         public static bool IsKeywordEnabled(string keyword) => s_globalKeywords.Contains(keyword);
-        public static int PropertyToID(string name) => name.GetHashCode();
-        public static void SetGlobalFloat(string name, float value) { }
-        public static void SetGlobalTexture(string name, Texture value) { }
     }
 
     public class Material : Object
@@ -25,7 +21,6 @@ namespace UnityEngine
         readonly Dictionary<string, object> m_properties = new Dictionary<string, object>();
         readonly HashSet<string> m_keywords = new HashSet<string>();
         public Shader shader;
-        public int renderQueue = -1;
 
         public Material(Shader shader) { this.shader = shader; name = shader?.name ?? ""; }
         public Material(Material source) { CopyPropertiesFromMaterial(source); shader = source.shader; name = source.name; }
@@ -33,7 +28,6 @@ namespace UnityEngine
 
         public string[] shaderKeywords { get => m_keywords.ToArray(); set { m_keywords.Clear(); m_keywords.UnionWith(value); } }
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
-        public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
         public bool HasProperty(string name) => m_properties.ContainsKey(name);
         public void SetFloat(string name, float v) => m_properties[name] = v;
         public float GetFloat(string name) => m_properties.TryGetValue(name, out object v) && v is float f ? f : 0f;
@@ -42,11 +36,8 @@ namespace UnityEngine
         public void SetColor(string name, Color v) => m_properties[name] = v;
         public Color GetColor(string name) => m_properties.TryGetValue(name, out object v) && v is Color c ? c : Color.white;
         public void SetVector(string name, Vector4 v) => m_properties[name] = v;
-        public Vector4 GetVector(string name) => m_properties.TryGetValue(name, out object v) && v is Vector4 c ? c : Vector4.zero;
         public void SetTexture(string name, Texture v) => m_properties[name] = v;
         public Texture GetTexture(string name) => m_properties.TryGetValue(name, out object v) ? v as Texture : null;
-        public void SetTextureOffset(string name, Vector2 v) => m_properties[name + "_ST_offset"] = v;
-        public void SetTextureScale(string name, Vector2 v) => m_properties[name + "_ST_scale"] = v;
         public void EnableKeyword(string k) => m_keywords.Add(k);
         public void DisableKeyword(string k) => m_keywords.Remove(k);
         public bool IsKeywordEnabled(string k) => m_keywords.Contains(k);
@@ -55,12 +46,9 @@ namespace UnityEngine
             foreach (var p in m.m_properties) m_properties[p.Key] = p.Value;
             m_keywords.Clear(); m_keywords.UnionWith(m.m_keywords);
         }
-        public void SetPass(int pass) { }
     }
 
     public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureWrapMode { Repeat, Clamp, Mirror }
-    public enum TextureFormat { ARGB32 = 5, RGB24 = 3, RGBA32 = 4 }
     public enum RenderTextureFormat { ARGB32, Depth, ARGBHalf, Default = 7, DefaultHDR = 9, R8 = 16, RHalf = 15 }
     public enum RenderTextureReadWrite { Default, Linear, sRGB }
     [Flags] public enum DepthTextureMode { None = 0, Depth = 1, DepthNormals = 2, MotionVectors = 4 }
@@ -70,20 +58,12 @@ namespace UnityEngine
         public virtual int width { get; set; } = 1;
         public virtual int height { get; set; } = 1;
         public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-        public TextureWrapMode wrapMode { get; set; }
-        public int anisoLevel { get; set; }
     }
 
     public class Texture2D : Texture
     {
         public Texture2D() { }
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
-        public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) { }
-        public static Texture2D whiteTexture => new Texture2D(4, 4) { name = "white" };
-        public static Texture2D blackTexture => new Texture2D(4, 4) { name = "black" };
-        public void SetPixel(int x, int y, Color c) { }
-        public Color GetPixel(int x, int y) => Color.white;
-        public void Apply() { }
     }
 
     public class RenderTexture : Texture
@@ -95,12 +75,6 @@ namespace UnityEngine
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth) { this.format = format; }
         public RenderTextureFormat format { get; set; }
         public int depth { get; set; }
-        public static RenderTexture active { get; set; }
-        public bool IsCreated() => true;
-        public bool Create() => true;
-        public void Release() { }
-        public void DiscardContents() { }
-        public void MarkRestoreExpected() { }
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0, RenderTextureFormat format = RenderTextureFormat.Default, RenderTextureReadWrite readWrite = RenderTextureReadWrite.Default)
         {
             var rt = new RenderTexture(width, height, depthBuffer, format) { name = "TempBuffer" };
@@ -116,26 +90,14 @@ namespace UnityEngine
         public static readonly List<string> Blits = new List<string>();
         public static void Blit(Texture source, RenderTexture dest) => Blits.Add("copy");
         public static void Blit(Texture source, RenderTexture dest, Material mat, int pass = -1) => Blits.Add(mat?.shader?.name + ":" + pass);
-        public static void Blit(Texture source, Material mat, int pass = -1) => Blits.Add(mat?.shader?.name + ":" + pass);
     }
 
-    public class Sprite : Object
-    {
-        public Texture2D texture { get; set; }
-        public Rect rect { get; set; }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, rect = rect, name = texture?.name };
-    }
-
-    public class Mesh : Object { }
+    public class Sprite : Object { }
 
     public class Renderer : Component
     {
         public bool enabled = true;
         public Material[] sharedMaterials = new Material[0];
-        public bool receiveShadows = true;
-        public int sortingOrder;
-        public bool isVisible => enabled && gameObject.activeInHierarchy;
-        public Bounds bounds => new Bounds(transform.position, Vector3.one);
         public Material sharedMaterial
         {
             get => sharedMaterials.Length > 0 ? sharedMaterials[0] : null;
@@ -165,40 +127,14 @@ namespace UnityEngine
     }
 
     public class MeshRenderer : Renderer { }
-    public class SkinnedMeshRenderer : Renderer
-    {
-        public Mesh sharedMesh { get; set; }
-        public Transform rootBone { get; set; }
-        public Transform[] bones { get; set; } = new Transform[0];
-    }
-    public class LineRenderer : Renderer
-    {
-        public int positionCount { get; set; }
-        public void SetPosition(int index, Vector3 p) { }
-    }
-    public class TrailRenderer : Renderer
-    {
-        public float time = 1f;
-        public bool emitting = true;
-        public void Clear() { }
-    }
-    public class MeshFilter : Component { public Mesh mesh { get; set; } public Mesh sharedMesh { get; set; } }
-
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
+    public class SkinnedMeshRenderer : Renderer { }
 
     public class Camera : Behaviour
     {
         public static Camera main => allCameras.FirstOrDefault(c => c.CompareTag("MainCamera"));
-        public static Camera current => main;
         public static Camera[] allCameras => Object.FindObjectsOfType<Camera>();
         public float fieldOfView = 60f;
-        public float nearClipPlane = 0.3f, farClipPlane = 1000f;
-        public float depth;
-        public int cullingMask = -1;
-        public bool orthographic;
-        public float orthographicSize = 5f;
-        public Color backgroundColor;
-        public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
+        public float farClipPlane = 1000f;
         public DepthTextureMode depthTextureMode;
         public RenderTexture targetTexture;
         public bool allowHDR;
@@ -206,35 +142,17 @@ namespace UnityEngine
         public float aspect => (float)Screen.width / Screen.height;
         public int pixelWidth => Screen.width;
         public int pixelHeight => Screen.height;
-        public Matrix4x4 worldToCameraMatrix => Matrix4x4.TRS(transform.position, transform.rotation, Vector3.one);
         public Ray ScreenPointToRay(Vector3 p) => new Ray(transform.position, transform.forward);
-        public Vector3 WorldToScreenPoint(Vector3 p) => transform.InverseTransformPoint(p);
         public Vector3 WorldToViewportPoint(Vector3 p) => transform.InverseTransformPoint(p);
-        public Vector3 ViewportToWorldPoint(Vector3 p) => transform.TransformPoint(p);
-        public void Render() { }
     }
 
     /// <summary>Only its presence is used.</summary>
     public class Terrain : Behaviour { }
 
-    public class Light : Behaviour
-    {
-        public Color color = Color.white;
-        public float intensity = 1f;
-        public float range = 10f;
-    }
-
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-
-    public class Font : Object { }
-
     public class TextMesh : Component
     {
         public string text = "";
         public Color color = Color.white;
-        public int fontSize;
-        public float characterSize = 1f;
-        public TextAnchor anchor;
     }
 }
 
