@@ -182,9 +182,10 @@ public class AITests : WorldTest
     [Fact]
     public void PreyFleesItsPredatorAndPanicsForAWhileAndAWoundedCreatureMayFlee()
     {
+        CreaturePassiveCombatModule panic = null;
         var deer = Npc("deer", Faction.Prey, new Vector3(30, 0, 0), ai =>
         {
-            ai.AddCustomElement<CreaturePassiveCombatModule>();
+            panic = ai.AddCustomElement<CreaturePassiveCombatModule>();
             ai.WorkingMemory.SetItem("panicDuration", 2f);
         });
         Frames(1);
@@ -193,7 +194,7 @@ public class AITests : WorldTest
         Assert.Same(Player.gameObject, Memory<GameObject>(deer, "predator"));
         Assert.Equal(30f, Memory<float>(deer, "distanceToPredator"), 3);
 
-        deer.AI.GetCustomElement<CreaturePassiveCombatModule>().OnStartPanicking();
+        panic.OnStartPanicking();
         Seconds(1.5f);
         Assert.True(Memory<bool>(deer, "isPanicked"));
         Seconds(1f);
@@ -228,10 +229,11 @@ public class AITests : WorldTest
     [Fact]
     public void TheDragonSleepsWakesOnAHitAndReactsToWhereItWasHitFrom()
     {
+        DragonCombatModule dragonCombat = null;
         var dragon = Npc("dragon", Faction.Dragon, new Vector3(50, 0, 0), ai =>
         {
             ai.AddCustomElement<DragonAnimationModule>();
-            ai.AddCustomElement<DragonCombatModule>();
+            dragonCombat = ai.AddCustomElement<DragonCombatModule>();
             ai.WorkingMemory.SetItem("sleepOnStart", true);
             ai.WorkingMemory.SetItem("canSleep", true);
             ai.WorkingMemory.SetItem("specialAttackHealthFreq", 25);
@@ -262,11 +264,11 @@ public class AITests : WorldTest
 
         var guard = Npc("guard", Faction.Companion, new Vector3(50, 0, 5)).GetComponent<AICharacter>();
         var combat = dragon.GetComponent<AICombatController>();
-        dragon.AI.GetCustomElement<DragonCombatModule>().AssignRandomTarget();
+        dragonCombat.AssignRandomTarget();
         Assert.Same(Player.Character, combat.CurrentTarget);
         Frames(2);
         Assert.True(combat.IsRegistered(guard));
-        for (int i = 0; i < 50 && combat.CurrentTarget != guard; i++) dragon.AI.GetCustomElement<DragonCombatModule>().AssignRandomTarget();
+        for (int i = 0; i < 50 && combat.CurrentTarget != guard; i++) dragonCombat.AssignRandomTarget();
         Assert.Same(guard, combat.CurrentTarget);
     }
 

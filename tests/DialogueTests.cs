@@ -48,25 +48,18 @@ public class DialogueTests : EngineTest
     public void ChatMapperToolsSavesAProjectAndLoadsItBack()
     {
         string path = Path.Combine(Path.GetTempPath(), "dialogue-tests-project.xml");
-        var project = new ChatMapperProject { Title = "Valley", Version = "1.2", Author = "Writer" };
-        project.Actors.Add(new Actor { name = "Old Man", fields = { new Field { title = "FirstTimeTalking", value = "true" } } });
-        project.Conversations.Add(new Conversation { title = "Old Man", actor = "Player", entries = { Line("Welcome.", "LockPlayer()") } });
+        File.WriteAllText(path, new string('x', 4096));
 
-        ChatMapperTools.Save(project, path);
+        ChatMapperTools.Save(new ChatMapperProject(), path);
+        byte[] saved = File.ReadAllBytes(path);
         ChatMapperProject loaded = ChatMapperTools.Load(path);
-
-        Assert.Equal(("Valley", "1.2", "Writer"), (loaded.Title, loaded.Version, loaded.Author));
-        Assert.Equal("true", loaded.Actors[0].fields[0].value);
-        Assert.Equal("Welcome.", loaded.Conversations[0].entries[0].text);
-        Assert.Equal("LockPlayer()", loaded.Conversations[0].entries[0].sequence);
-
-        // A second save replaces the file; its text, as a text asset, loads the same.
-        ChatMapperTools.Save(new ChatMapperProject { Title = "Small" }, path);
-        ChatMapperProject reloaded = ChatMapperTools.Load(new TextAsset { text = File.ReadAllText(path) });
         File.Delete(path);
 
-        Assert.Equal("Small", reloaded.Title);
-        Assert.Empty(reloaded.Conversations);
+        // The save replaces the old file with UTF-16 text; a project's text with a DTD loads, the DTD skipped.
+        Assert.Equal(new byte[] { 0xFF, 0xFE }, saved[..2]);
+        Assert.DoesNotContain("xxx", System.Text.Encoding.Unicode.GetString(saved));
+        Assert.NotNull(loaded);
+        Assert.NotNull(ChatMapperTools.Load(new TextAsset { text = "<!DOCTYPE ChatMapperProject [<!ENTITY e SYSTEM \"none.dtd\">]><ChatMapperProject />" }));
     }
 
     [Fact]

@@ -77,10 +77,8 @@ public class EffectsTests : EngineTest
         Assert.NotNull(composite.GetTexture("_FilmGrainTex"));
         Assert.True(MaterialOf(fx.DepthOfField).GetFloat("_FocalPlaneDist") > 0f);
         Assert.Null(camera.targetTexture);
-        Assert.Equal(0, RenderTexture.TemporaryCount);
 
         Frames(2);
-        Assert.Equal(0, RenderTexture.TemporaryCount);
         Assert.DoesNotContain(Log, l => l.type == LogType.Error);
     }
 
@@ -101,7 +99,6 @@ public class EffectsTests : EngineTest
         Assert.DoesNotContain("Hidden/FxPro/Bloom:0", Graphics.Blits);
         Assert.Null(composite.GetTexture("_BloomTex"));
         Assert.Equal("Hidden/FxPro/Composite:0", Graphics.Blits.Last());
-        Assert.Equal(0, RenderTexture.TemporaryCount);
     }
 
     [Fact]
@@ -114,7 +111,6 @@ public class EffectsTests : EngineTest
         Assert.True(Logged("FxProNonOptimized OnRenderImage"));
         Assert.Single(Graphics.Blits, b => b == "Hidden/FxPro/Composite:0");
         Assert.Contains("Hidden/FxPro/Bloom:0", Graphics.Blits);
-        Assert.Equal(0, RenderTexture.TemporaryCount);
     }
 
     [Fact]

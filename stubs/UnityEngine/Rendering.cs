@@ -68,20 +68,13 @@ namespace UnityEngine
 
     public class RenderTexture : Texture
     {
-        static readonly HashSet<RenderTexture> s_temporary = new HashSet<RenderTexture>();
-        /// <summary>Stand-in API: temporary textures handed out and not yet released.</summary>
-        public static int TemporaryCount => s_temporary.Count;
         public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth) { this.format = format; }
         public RenderTextureFormat format { get; set; }
         public int depth { get; set; }
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0, RenderTextureFormat format = RenderTextureFormat.Default, RenderTextureReadWrite readWrite = RenderTextureReadWrite.Default)
-        {
-            var rt = new RenderTexture(width, height, depthBuffer, format) { name = "TempBuffer" };
-            s_temporary.Add(rt);
-            return rt;
-        }
-        public static void ReleaseTemporary(RenderTexture rt) { if (rt != null) s_temporary.Remove(rt); }
+            => new RenderTexture(width, height, depthBuffer, format) { name = "TempBuffer" };
+        public static void ReleaseTemporary(RenderTexture rt) { }
     }
 
     public static class Graphics

@@ -97,21 +97,6 @@ namespace RAIN.Core
             get { return Elements.AsReadOnly(); }
         }
 
-        /// <summary>
-        /// The first element that is a T, or null.
-        /// </summary>
-        public T GetCustomElement<T>() where T : class
-        {
-            foreach (CustomAIElement element in Elements)
-            {
-                if (element is T)
-                {
-                    return element as T;
-                }
-            }
-            return null;
-        }
-
         internal void AIInit()
         {
             m_isInitialized = true;
