@@ -172,7 +172,7 @@ public static partial class Scenes
         spawner.SetActive(true);
     }
 
-    /// <summary>One split scene of the streamed world: its ground, its collector and a beacon whose collider is kept.</summary>
+    /// <summary>One split scene of the streamed world: its collector on its root (where RuntimeObjectManager looks), its ground and a beacon whose collider is kept.</summary>
     static void BuildSplit(string name, int x)
     {
         var root = Inactive(name);
@@ -181,9 +181,8 @@ public static partial class Scenes
         ground.transform.position = new Vector3(x * 100 + 50, -0.5f, 50);
         ground.AddComponent<BoxCollider>().size = new Vector3(100, 1, 100);
 
-        var data = Child(root, "Data");
-        data.AddComponent<StreamingEventHandler>();
-        data.AddComponent<StreamingDataCollector>().ID = name;
+        root.AddComponent<StreamingEventHandler>();
+        root.AddComponent<StreamingDataCollector>().ID = name;
 
         var beacon = Child(root, "Beacon");
         beacon.transform.position = new Vector3(x * 100 + 60, 0, 60);
@@ -191,7 +190,7 @@ public static partial class Scenes
         Set(beacon.AddComponent<PersistentCollider>(), "m_savePass", SavePass.Active | SavePass.Preserve);
         var serializer = beacon.AddComponent<GameObjectSerializer>();
         Set(serializer, "m_id", "Beacon");
-        Set(data.GetComponent<RuntimeDataCollector>(), "m_serializers", new List<GameObjectSerializer> { serializer });
+        Set(root.GetComponent<RuntimeDataCollector>(), "m_serializers", new List<GameObjectSerializer> { serializer });
         root.SetActive(true);
     }
 }

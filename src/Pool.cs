@@ -10,7 +10,6 @@ public class Pool<T> where T : Component, IPoolable<T>
 	private readonly GameObject m_template;
 	private readonly Stack<T> m_freeObjects = new Stack<T>();
 	private readonly List<T> m_activeObjects = new List<T>();
-	private bool m_disposed;
 
 	public Pool(GameObject template)
 	{
@@ -44,15 +43,19 @@ public class Pool<T> where T : Component, IPoolable<T>
 	}
 
 	/// <summary>
-	/// Destroys the copies in the pool now, and each copy still out when it comes back.
+	/// Destroys every copy, in the pool or handed out.
 	/// </summary>
 	public void Dispose()
 	{
-		m_disposed = true;
 		while (m_freeObjects.Count > 0)
 		{
 			DestroyObject(m_freeObjects.Pop());
 		}
+		foreach (T obj in m_activeObjects)
+		{
+			DestroyObject(obj);
+		}
+		m_activeObjects.Clear();
 	}
 
 	private void FreeObject(T obj)
@@ -60,12 +63,6 @@ public class Pool<T> where T : Component, IPoolable<T>
 		// A copy expiring again while already back is ignored.
 		if (!m_activeObjects.Remove(obj))
 		{
-			return;
-		}
-
-		if (m_disposed)
-		{
-			DestroyObject(obj);
 			return;
 		}
 

@@ -127,6 +127,6 @@ public class ScenesTests : WorldTest
         PlayerController.GetInstance().transform.position = new Vector3(150, 0, 50);
         Frames(20);
         fire = SaveSystem.RuntimeObjectManager.InstantiateRuntimeObject(prefab, new Vector3(160, 0, 40), Quaternion.identity);
-        Assert.Same(GameObject.Find(Scenes.StreamedMap + "_1_0").transform.Find("Data"), fire.transform.parent);
+        Assert.Same(GameObject.Find(Scenes.StreamedMap + "_1_0").transform, fire.transform.parent);
     }
 }

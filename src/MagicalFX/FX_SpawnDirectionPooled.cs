@@ -66,7 +66,10 @@ namespace MagicalFX
 		
 		private void OnDestroy()
 		{
-			ForceDespawn();
+			for(int i = 0; i < m_fragments.Length; i++)
+			{
+				m_fragments[i] = null;
+			}
 			m_fragmentPool.Dispose();
 		}
 		

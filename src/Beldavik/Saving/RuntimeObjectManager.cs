@@ -36,7 +36,7 @@ namespace Beldavik.Saving
                 SceneSplit sceneSplit = m_majorStreamer.GetSceneSplitAtPosition(Vector3.zero);
                 if (sceneSplit != null && sceneSplit.sceneGo != null)
                 {
-                    SceneDataCollector collector = sceneSplit.sceneGo.GetComponentInChildren<SceneDataCollector>();
+                    SceneDataCollector collector = sceneSplit.sceneGo.GetComponent<SceneDataCollector>();
                     if (collector != null)
                     {
                         return collector.InstantiateRuntimeObject(prefab);
@@ -61,7 +61,7 @@ namespace Beldavik.Saving
                 SceneSplit sceneSplit = m_majorStreamer.GetSceneSplitAtPosition(position);
                 if (sceneSplit != null && sceneSplit.sceneGo != null)
                 {
-                    SceneDataCollector collector = sceneSplit.sceneGo.GetComponentInChildren<SceneDataCollector>();
+                    SceneDataCollector collector = sceneSplit.sceneGo.GetComponent<SceneDataCollector>();
                     if (collector != null)
                     {
                         go = collector.InstantiateRuntimeObject(prefab);

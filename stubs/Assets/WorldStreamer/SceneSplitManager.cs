@@ -5,7 +5,8 @@ using UnityEngine.Events;
 /// <summary>
 /// Sits on the root object of a split scene (all of the scene's objects are below it) and names
 /// that scene. The Streamer raises Loaded once the scene is in, and WillBeUnloaded just before it
-/// destroys it.
+/// destroys it; the root's own components hear them as the messages OnSplitSceneLoaded and
+/// OnSplitSceneWillBeUnloaded (StreamingEventHandler passes them on to objects below the root).
 /// </summary>
 public class SceneSplitManager : MonoBehaviour
 {
@@ -20,6 +21,7 @@ public class SceneSplitManager : MonoBehaviour
         {
             Loaded();
         }
+        SendMessage("OnSplitSceneLoaded", SendMessageOptions.DontRequireReceiver);
     }
 
     internal void RaiseWillBeUnloaded()
@@ -28,5 +30,6 @@ public class SceneSplitManager : MonoBehaviour
         {
             WillBeUnloaded();
         }
+        SendMessage("OnSplitSceneWillBeUnloaded", SendMessageOptions.DontRequireReceiver);
     }
 }
