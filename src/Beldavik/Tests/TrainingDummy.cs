@@ -3,7 +3,7 @@
  * player comes near, which registers or unregisters the dummy as an enemy in the player's combat
  * controller and records whether the player is in sight. On death the dummy drops out of targeting
  * by layer and tag and plays its death animation. After m_resurectDelay seconds it returns to its
- * start pose, layer and tag, registers again if the player is still in sight, and heals to full.
+ * start pose, layer and tag, heals to full, and registers again if the player is still in sight.
  * Status effects show only through animator parameters and speed.
  */
 using UnityEngine;
