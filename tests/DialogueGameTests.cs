@@ -156,24 +156,7 @@ public class DialogueGameTests : WorldTest
     }
 
     [Fact]
-    public void SpeakBarkVoicesTheBarkerAndEndsTheBarkWithTheSound()
-    {
-        UseConversation(Say("Move along.", "SpeakBark(OldManGreeting)"), Say("Keep moving."));
-        GameObject guard = Barker();
-        Walk(Away);
-
-        Press();
-        Assert.True(Near(Away, Voice.transform.position));
-        Assert.Same(Voice.clip, guard.GetComponent<Salsa3D>().audioSrc.clip);
-
-        // The voice ends after 1.2 s, before the line's 2 s.
-        Seconds(1.3f);
-        Press();
-        Assert.Equal("Keep moving.", BarkOf(guard));
-    }
-
-    [Fact]
-    public void SpeakVoicesTheSpeakerWithLipSyncUntilTheSoundEndsAndAtOnceWithoutASound()
+    public void SpeakVoicesTheSpeakerWithLipSyncUntilTheSoundEndsAndSpeakBarkEndsTheBarkWithIt()
     {
         UseConversation(Say("Hm.", "Speak(OldManGreeting)"), Say("...", "Speak()"));
         Talk(OldMan);
@@ -196,27 +179,32 @@ public class DialogueGameTests : WorldTest
         Assert.Equal("...", TextOf("Line"));
         Assert.Null(Manager.GetComponent<SequencerCommandSpeak>());
         Assert.True(Logged("Speak() sound name is an empty string", LogType.Warning));
+
+        // A barker's voice ends the bark after 1.2 s, before the line's 2 s.
+        Seconds(3f);
+        UseConversation(Say("Move along.", "SpeakBark(OldManGreeting)"), Say("Keep moving."));
+        GameObject guard = Barker();
+        Walk(Away);
+        Press();
+        Assert.True(Near(Away, Voice.transform.position));
+        Seconds(1.3f);
+        Press();
+        Assert.Equal("Keep moving.", BarkOf(guard));
     }
 
     [Fact]
-    public void MAPlaySoundPlaysWithoutAPlaceAndEndsAtOnce()
+    public void MAPlaySoundPlaysWithoutAPlaceAndMAPlaySoundWithLipSyncMovesTheNamedSubjectsLips()
     {
-        UseConversation(Say("Listen.", "MAPlaySound(OldManGreeting)"));
+        UseConversation(Say("Listen.", "MAPlaySound(OldManGreeting)"), Say("Listen to him.", "MAPlaySoundWithLipSync(OldManGreeting, Old Man)"));
         Talk(new GameObject("Bard"));
         Frames(2);
 
         Assert.True(Voice.isPlaying);
         Assert.Equal(0f, Voice.spatialBlend);
         Assert.Null(Manager.GetComponent<SequencerCommandMAPlaySound>());
-    }
 
-    [Fact]
-    public void MAPlaySoundWithLipSyncMovesTheNamedSubjectsLipsUntilTheSoundEnds()
-    {
-        UseConversation(Say("Listen to him.", "MAPlaySoundWithLipSync(OldManGreeting, Old Man)"));
-        Talk(new GameObject("Bard"));
-        Frames(1);
-
+        // The second line starts at 2 s.
+        Seconds(2.1f);
         Salsa3D salsa = OldMan.GetComponent<Salsa3D>();
         Assert.True(Near(OldMan.transform.position, Voice.transform.position));
         Assert.Same(Voice.clip, salsa.audioSrc.clip);

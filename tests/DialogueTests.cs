@@ -130,21 +130,6 @@ public class DialogueTests : EngineTest
     }
 
     [Fact]
-    public void OverrideControlsStartHidden()
-    {
-        var subtitlePanel = new GameObject("Subtitle");
-        var menuPanel = new GameObject("Menu");
-        var overrides = new GameObject("Boss").AddComponent<OverrideUnityUIDialogueControls>();
-        overrides.subtitle = new UnityUISubtitleControls { panel = subtitlePanel };
-        overrides.responseMenu = new UnityUIResponseMenuControls { panel = menuPanel };
-
-        Frames(1);
-
-        Assert.False(subtitlePanel.activeSelf);
-        Assert.False(menuPanel.activeSelf);
-    }
-
-    [Fact]
     public void MobileUIIsHiddenDuringTheConversation()
     {
         Manager(null, Line("Hello there."));

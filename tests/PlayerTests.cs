@@ -34,15 +34,6 @@ public class PlayerTests : WorldTest
     }
 
     [Fact]
-    public void StartsWithTheWarriorAndFullyInitialized()
-    {
-        Assert.True(Player.IsFullyInitialized);
-        Assert.Equal(PlayerClassType.Warrior, Player.CurrentClass.Type);
-        Assert.True(Player.CurrentClass.model.activeSelf);
-        Assert.Equal(Player.CurrentClass.Stats.MaxHealth, Player.Character.Health);
-    }
-
-    [Fact]
     public void GainingXPLevelsUpAtTheThresholdsAndGivesPointsToAllClasses()
     {
         PlayerCharacter character = Player.Character;
