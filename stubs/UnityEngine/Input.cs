@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's Input: key, button, mouse and axis state that the host sets.
+// Stand-in for the Unity engine's Input: key, button and mouse state that the host sets (no axes).
 using System.Collections.Generic;
 
 namespace UnityEngine

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's rendering: materials keep properties and keywords, Shader.Find returns a
-// shader for any name, temporary render textures are counted, Graphics.Blit draws nothing. Cameras get
+// shader for any name, temporary render textures are plain textures, Graphics.Blit draws nothing. Cameras get
 // OnPreRender/OnRenderImage/OnPostRender from Host each frame.
 using System;
 using System.Collections.Generic;
