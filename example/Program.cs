@@ -103,13 +103,12 @@ public static class Program
 
     static GameObject Find(string name) => GameObject.Find(name) ?? throw new ArgumentException("no active object named '" + name + "'");
 
-    /// <summary>The event system's drag: begin on the first object, drop on the second, end on the first.</summary>
+    /// <summary>The event system's drag: begin on the first object, drop on the second.</summary>
     static void Drag(GameObject from, GameObject to)
     {
         var data = new PointerEventData { pointerDrag = from };
         foreach (IBeginDragHandler handler in from.GetComponents<IBeginDragHandler>()) handler.OnBeginDrag(data);
         foreach (IDropHandler handler in to.GetComponents<IDropHandler>()) handler.OnDrop(data);
-        foreach (IEndDragHandler handler in from.GetComponents<IEndDragHandler>()) handler.OnEndDrag(data);
     }
 
     static void Run(float seconds)
