@@ -10,7 +10,7 @@ using UnityEngine.SceneManagement;
 public static class Program
 {
     const float FrameTime = 1f / 60f;
-    static readonly Dictionary<UnityEngine.UI.Text, string> s_shown = new Dictionary<UnityEngine.UI.Text, string>();
+    static readonly Dictionary<UnityEngine.Object, string> s_shown = new Dictionary<UnityEngine.Object, string>();
 
     public static int Main()
     {
@@ -49,13 +49,18 @@ public static class Program
                 Host.Step(FrameTime);
                 Input.SetPressed(words[1], false);
                 break;
+            case "hold":
+            case "release":
+                // A button held down from this frame until released (Block).
+                Input.SetPressed(words[1], words[0] == "hold");
+                break;
             case "move":
                 // Walking is root motion, which the host has not: it puts the player at the point.
                 PlayerController.GetGameObject().transform.position = new Vector3(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture), float.Parse(words[3], CultureInfo.InvariantCulture));
                 Run(0.1f);
                 break;
             default:
-                Console.WriteLine("host commands: :wait <seconds>, :press <key or button>, :move <x> <y> <z>");
+                Console.WriteLine("host commands: :wait <seconds>, :press <key or button>, :hold <button>, :release <button>, :move <x> <y> <z>");
                 break;
         }
     }
@@ -69,14 +74,17 @@ public static class Program
         }
     }
 
-    /// <summary>The renderer's part: prints each visible UI Text whose text changed.</summary>
+    /// <summary>The renderer's part: prints each visible UI Text and world text (a damage popup) whose text changed.</summary>
     static void PrintChangedText()
     {
-        foreach (UnityEngine.UI.Text text in UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>())
-        {
-            if (s_shown.TryGetValue(text, out string shown) && shown == text.text) continue;
-            s_shown[text] = text.text;
-            if (!string.IsNullOrEmpty(text.text)) Console.WriteLine($"[{text.name}] {text.text}");
-        }
+        foreach (UnityEngine.UI.Text text in UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>()) PrintIfChanged(text, text.text);
+        foreach (TextMesh text in UnityEngine.Object.FindObjectsOfType<TextMesh>()) PrintIfChanged(text, text.text);
+    }
+
+    static void PrintIfChanged(UnityEngine.Object shownBy, string text)
+    {
+        if (s_shown.TryGetValue(shownBy, out string shown) && shown == text) return;
+        s_shown[shownBy] = text;
+        if (!string.IsNullOrEmpty(text)) Console.WriteLine($"[{shownBy.name}] {text}");
     }
 }

@@ -60,9 +60,13 @@ public static partial class Scenes
 
         var lootSource = Inactive("Scarecrow");
         lootSource.transform.position = new Vector3(80, 0, 50);
-        Set(lootSource.AddComponent<AICharacter>(), "m_startHealth", 30);
+        var scarecrow = lootSource.AddComponent<AICharacter>();
+        Set(scarecrow, "m_faction", Faction.Creature);
+        Set(scarecrow, "m_startHealth", 30);
         var hitbox = Child(lootSource, "hitbox");
-        hitbox.AddComponent<BoxCollider>().size = new Vector3(1, 2, 1);
+        var box = hitbox.AddComponent<BoxCollider>();
+        box.center = new Vector3(0, 1, 0);
+        box.size = new Vector3(1, 2, 1);
         hitbox.AddComponent<CharacterHitbox>();
         AddLootDrops(lootSource);
         lootSource.SetActive(true);

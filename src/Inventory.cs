@@ -185,8 +185,8 @@ public class Inventory : MonoBehaviour
     #region Equipping and using
 
     /// <summary>
-    /// Equips the equipable item in the inventory slot into the class's equip slot; an item that
-    /// was equipped there takes the inventory slot.
+    /// Equips the equipable item in the inventory slot into the class's equip slot, where the class
+    /// shows it; an item that was equipped there takes the inventory slot.
     /// </summary>
     public bool EquipItem(PlayerClassType playerClassType, PlayerEquipSlotType equipSlot, int pageIndex, int slotIndex)
     {
@@ -208,6 +208,7 @@ public class Inventory : MonoBehaviour
         {
             m_equipableItems.AddEquipableItem(previous, pageIndex, slotIndex);
         }
+        PlayerEquipUtils.EquipItem(playerClass, equipSlot, m_playerCharacter);
         playerClass.CalculateStats(m_playerCharacter);
         return true;
     }
@@ -222,6 +223,7 @@ public class Inventory : MonoBehaviour
         {
             return false;
         }
+        PlayerEquipUtils.EquipItem(playerClass, equipSlot, m_playerCharacter);
         playerClass.CalculateStats(m_playerCharacter);
         return true;
     }
@@ -273,6 +275,7 @@ public class Inventory : MonoBehaviour
                 return false;
             }
             playerClass.ClearEquippedItem(equipSlot);
+            PlayerEquipUtils.UnquipItem(playerClass, equipSlot);
             playerClass.CalculateStats(m_playerCharacter);
             return true;
         }
@@ -293,6 +296,7 @@ public class Inventory : MonoBehaviour
         PlayerClass playerClass = m_classManager.GetPlayerClass(playerClassType);
         playerClass.ClearEquippedItem(equipSlot);
         playerClass.ClearEquippedUsableItem(equipSlot);
+        PlayerEquipUtils.UnquipItem(playerClass, equipSlot);
         playerClass.CalculateStats(m_playerCharacter);
     }
 

@@ -30,6 +30,14 @@ public class PlayerCharacter : Character, ILevelingCharacter
     public override int MaxDamageReduction { get { return m_playerClass.MaxDamageReduction; } }
     public override int BuffCount { get { return m_playerClass.BuffCount; } }
 
+    /// <summary>
+    /// Read from the class model's animator, which the held Block button sets.
+    /// </summary>
+    public override bool IsBlocking
+    {
+        get { return m_playerClass != null && m_playerClass.model.GetComponent<Animator>().GetBool("IsBlocking"); }
+    }
+
     public override int Health
     {
         get { return m_playerClass.Health; }

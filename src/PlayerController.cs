@@ -5,8 +5,9 @@ using TeamUtility.IO;
 
 /// <summary>
 /// The hero: holds the player's character, inventory, classes, skills and combat state, starts
-/// them up, hands the interact button to the current interaction target and tracks swimming.
-/// There is one player at a time.
+/// them up, hands the interact button to the current interaction target and the Attack and Block
+/// buttons to the class model, keeps the weapons in hand while in the combat stance, hands over to
+/// the next living class on death and tracks swimming. There is one player at a time.
 /// </summary>
 [RequireComponent(typeof(PlayerCharacter))]
 [RequireComponent(typeof(PlayerClassManager))]
@@ -24,6 +25,17 @@ public class PlayerController : MonoBehaviour
 
     private static PlayerController s_instance;
 
+    /// <summary>
+    /// An item a class starts the game with equipped.
+    /// </summary>
+    [System.Serializable]
+    public class StartItem
+    {
+        public PlayerClassType playerClass;
+        public PlayerEquipSlotType equipSlot;
+        public int itemID;
+    }
+
     public event UnityAction UnderwaterSwimStarted;
     public event UnityAction UnderwaterSwimEnded;
 
@@ -33,6 +45,7 @@ public class PlayerController : MonoBehaviour
     [SerializeField] private string m_interactButton = "Interact";
     [Tooltip("Height of the head above the player's position; the head under the water level means swimming under water.")]
     [SerializeField] private float m_headHeight = 1.6f;
+    [SerializeField] private StartItem[] m_startItems = new StartItem[0];
 
     private IIntractableItem m_interactionTarget;
     private WaterVolume m_waterVolume;
@@ -91,6 +104,10 @@ public class PlayerController : MonoBehaviour
     {
         ClassManager.InitializeSkills(SKILL_SLOT_COUNT);
         yield return ClassManager.InitializeClasses();
+        foreach (StartItem startItem in m_startItems)
+        {
+            Inventory.EquipItem(startItem.playerClass, startItem.equipSlot, startItem.itemID);
+        }
         ClassManager.ChangeClass(PlayerClassType.Warrior);
         IsFullyInitialized = true;
     }
@@ -113,6 +130,11 @@ public class PlayerController : MonoBehaviour
         if (IsFullyInitialized && m_isControllable)
         {
             UseSkillButtons();
+        }
+
+        if (IsFullyInitialized)
+        {
+            UseCombatButtons();
         }
 
         Fall();
@@ -173,8 +195,15 @@ public class PlayerController : MonoBehaviour
         m_fallSpeed = 0f;
     }
 
+    /// <summary>
+    /// Swimming starts: the class model's parts (its footsteps) hear OnCharacterEnterWater.
+    /// </summary>
     public void OnWaterVolumeEnter(WaterVolume waterVolume)
     {
+        if (m_waterVolume == null)
+        {
+            BroadcastMessage("OnCharacterEnterWater", SendMessageOptions.DontRequireReceiver);
+        }
         m_waterVolume = waterVolume;
     }
 
@@ -184,6 +213,7 @@ public class PlayerController : MonoBehaviour
         {
             m_waterVolume = null;
             UpdateUnderwaterState();
+            BroadcastMessage("OnCharacterExitWater", SendMessageOptions.DontRequireReceiver);
         }
     }
 
@@ -226,7 +256,7 @@ public class PlayerController : MonoBehaviour
             WeaponSocket[] sockets = { playerClass.weapon.primaryHandSocket, playerClass.weapon.secondaryHandSocket };
             for (int i = 0; i < playerClass.weaponModels.Count && i < sockets.Length; i++)
             {
-                AttachToSocket(playerClass, playerClass.weaponModels[i], sockets[i]);
+                PlayerEquipUtils.AttachToSocket(playerClass, playerClass.weaponModels[i], sockets[i]);
             }
         }
     }
@@ -238,19 +268,77 @@ public class PlayerController : MonoBehaviour
     {
         if (playerClass.shield != null)
         {
-            AttachToSocket(playerClass, playerClass.shieldModel, playerClass.shield.primaryHandSocket);
+            PlayerEquipUtils.AttachToSocket(playerClass, playerClass.shieldModel, playerClass.shield.primaryHandSocket);
         }
     }
 
-    private static void AttachToSocket(PlayerClass playerClass, Transform model, WeaponSocket socket)
+    /// <summary>
+    /// Puts the class's weapon and shield models back into their holster sockets.
+    /// </summary>
+    private static void MoveModelsInHolsterSlot(PlayerClass playerClass)
     {
-        Transform parent = socket != null ? playerClass.FindWeaponSocket(socket.name) : null;
-        if (model != null && parent != null)
+        if (playerClass.weapon != null)
         {
-            model.SetParent(parent);
-            model.localPosition = socket.positionOffset;
-            model.localEulerAngles = socket.rotationOffset;
+            WeaponSocket[] sockets = { playerClass.weapon.primaryHolsterSocket, playerClass.weapon.secondaryHolsterSocket };
+            for (int i = 0; i < playerClass.weaponModels.Count && i < sockets.Length; i++)
+            {
+                PlayerEquipUtils.AttachToSocket(playerClass, playerClass.weaponModels[i], sockets[i]);
+            }
         }
+        if (playerClass.shield != null)
+        {
+            PlayerEquipUtils.AttachToSocket(playerClass, playerClass.shieldModel, playerClass.shield.primaryHolsterSocket);
+        }
+    }
+
+    /// <summary>
+    /// Sent by PlayerCombatController: the weapons come into the hands.
+    /// </summary>
+    private void OnPlayerEnterCombat()
+    {
+        IsInCombatStance = true;
+        MoveWeaponModelInHandSlot(CurrentClass);
+        MoveShieldModelInHandSlot(CurrentClass);
+    }
+
+    /// <summary>
+    /// Sent by PlayerCombatController: the weapons go back into their holsters.
+    /// </summary>
+    private void OnPlayerExitCombat()
+    {
+        IsInCombatStance = false;
+        MoveModelsInHolsterSlot(CurrentClass);
+    }
+
+    /// <summary>
+    /// Sent by PlayerClassManager: the leaving class puts its weapons away.
+    /// </summary>
+    private void OnPlayerClassWillChange()
+    {
+        if (CurrentClass != null)
+        {
+            MoveModelsInHolsterSlot(CurrentClass);
+        }
+    }
+
+    /// <summary>
+    /// Sent by PlayerClassManager: in the combat stance the new class holds its weapons.
+    /// </summary>
+    private void OnPlayerClassChanged()
+    {
+        if (IsInCombatStance)
+        {
+            MoveWeaponModelInHandSlot(CurrentClass);
+            MoveShieldModelInHandSlot(CurrentClass);
+        }
+    }
+
+    /// <summary>
+    /// Sent by PlayerCharacter when the current class dies: the next living class takes over.
+    /// </summary>
+    private void OnPlayerDeath()
+    {
+        ClassManager.ChangeToNextLivingClass();
     }
 
     /// <summary>
@@ -289,6 +377,24 @@ public class PlayerController : MonoBehaviour
                     playerClass.castingSkillInstance = instance;
                 }
             }
+        }
+    }
+
+    /// <summary>
+    /// While in control, the Attack button starts an attack on the class model's animator (drawing
+    /// the weapons first) and the held Block button keeps it blocking.
+    /// </summary>
+    private void UseCombatButtons()
+    {
+        Animator animator = CurrentClass.model.GetComponent<Animator>();
+        animator.SetBool("IsBlocking", m_isControllable && InputManager.GetButton("Block"));
+        if (m_isControllable && InputManager.GetButtonDown("Attack"))
+        {
+            if (!IsInCombatStance)
+            {
+                OnPlayerEnterCombat();
+            }
+            animator.SetBool("IsAttacking", true);
         }
     }
 

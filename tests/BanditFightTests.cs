@@ -1,9 +1,11 @@
+using DarkTonic.MasterAudio;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
 /// The World scene's bandit fights: its behaviour tree walks it to the player and its punch clip
-/// opens the fist's hit window, which deals the game's standard damage.
+/// opens the fist's hit window, which deals the game's standard damage. The player fights back with
+/// the Attack button: the Warrior's sword swing, the Ranger's arrows.
 /// </summary>
 public class BanditFightTests : WorldTest
 {
@@ -21,5 +23,71 @@ public class BanditFightTests : WorldTest
         Seconds(3);
         Assert.InRange(Vector3.Distance(bandit.transform.position, Player.transform.position), 1.4f, 1.6f);
         Assert.True(Player.Character.Health < health);
+    }
+
+    AICharacter Bandit => GameObject.Find("Bandit").GetComponent<AICharacter>();
+
+    void Attack()
+    {
+        Input.SetPressed("Attack", true);
+        Frames(1);
+        Input.SetPressed("Attack", false);
+        Seconds(1);
+    }
+
+    [Fact]
+    public void TheWarriorsSwordHitsTheBanditEachAttackWithPopupsUntilItDiesAndTheMusicFollowsTheFight()
+    {
+        AICharacter bandit = Bandit;
+        var music = Object.FindObjectOfType<PlaylistController>();
+        Player.transform.position = new Vector3(0, 0, 17);
+        Seconds(2);
+        Assert.Equal("Combat", music.playlistName);
+        Assert.Equal("hand_r", Player.CurrentClass.weaponModels[0].parent.name);
+
+        for (int swings = 0; bandit.Health > 0 && swings < 20; swings++)
+        {
+            int health = bandit.Health;
+            Attack();
+            if (bandit.Health > 0)
+            {
+                Assert.InRange(health - bandit.Health, 7, 19);
+                Assert.Contains(Object.FindObjectsOfType<TextMesh>(), popup => popup.text == (health - bandit.Health).ToString());
+            }
+        }
+        Assert.Equal(0, bandit.Health);
+        Seconds(6);
+        Assert.Equal("Exploration", music.playlistName);
+        Assert.False(Player.IsInCombatStance);
+        Assert.Equal("back", Player.CurrentClass.weaponModels[0].parent.name);
+    }
+
+    [Fact]
+    public void TheRangersAttackFiresArrowsFromItsQuiverThatHitTheBandit()
+    {
+        Player.ClassManager.UnlockPlayerClass(PlayerClassType.Ranger);
+        Assert.True(Player.ClassManager.CycleClass());
+        Player.transform.position = new Vector3(0, 0, 12);
+        Seconds(1);
+        int health = Bandit.Health;
+        Attack();
+        Assert.True(Player.CurrentClass.weaponProjectile.AnyActiveInstances);
+        Assert.InRange(health - Bandit.Health, 5, 16);
+    }
+
+    [Fact]
+    public void InCombatWithTheBanditBattleCryCanBeUsed()
+    {
+        Player.Character.GainXP(RPGUtils.FORMULA_LevelUpExperience(2));
+        SkillDatabase.GetSkill(PlayerClassType.Warrior, 1).UnlockNextRank(Player.Character);
+        Assert.True(Player.SkillManager.EquipSkill(PlayerClassType.Warrior, 1, 0));
+        Player.transform.position = new Vector3(0, 0, 14);
+        Seconds(1);
+        Assert.True(Player.IsInCombatStance);
+        int energy = Player.Character.Energy;
+        Input.SetPressed("Skill1", true);
+        Frames(1);
+        Input.SetPressed("Skill1", false);
+        Assert.Equal(energy - 30, Player.Character.Energy);
     }
 }

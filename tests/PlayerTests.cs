@@ -25,6 +25,8 @@ public class PlayerTests : WorldTest
         void OnPlayerClassChanged() => messages.Add("changed");
         void OnPlayerEnterCombat() => messages.Add("enter combat");
         void OnPlayerExitCombat() => messages.Add("exit combat");
+        void OnCharacterEnterWater() => messages.Add("enter water");
+        void OnCharacterExitWater() => messages.Add("exit water");
     }
 
     class Lever : MonoBehaviour, IIntractableItem
@@ -156,16 +158,17 @@ public class PlayerTests : WorldTest
         Assert.Equal(0, inventory.AddUsableItem(0, 20));
         Assert.Equal(15, inventory.GetSlotStackSize(ItemType.Usable, 0, 0));
         Assert.Equal(5, inventory.GetSlotStackSize(ItemType.Usable, 0, 1));
-        Assert.Equal(0, inventory.AddEquipableItem(1, 1));
 
         PlayerClass warrior = Player.CurrentClass;
-        Assert.True(inventory.EquipItem(PlayerClassType.Warrior, PlayerEquipSlotType.Weapon, 0, 0));
-        Assert.Equal(1, warrior.weapon.id);
-        Assert.True(inventory.IsSlotEmpty(ItemType.Equipable, 0, 0));
-        Assert.Equal(warrior.weapon.physicalDamage.max, warrior.Stats.PhysicalDamage.max);
         Assert.True(inventory.UnequipItem(PlayerClassType.Warrior, PlayerEquipSlotType.Weapon, 0, 3));
         Assert.Null(warrior.weapon);
+        Assert.Empty(warrior.weaponModels);
         Assert.Equal(1, inventory.GetSlotID(ItemType.Equipable, 0, 3));
+        Assert.True(inventory.EquipItem(PlayerClassType.Warrior, PlayerEquipSlotType.Weapon, 0, 3));
+        Assert.Equal(1, warrior.weapon.id);
+        Assert.True(inventory.IsSlotEmpty(ItemType.Equipable, 0, 3));
+        Assert.Equal(warrior.weapon.physicalDamage.max, warrior.Stats.PhysicalDamage.max);
+        Assert.Equal("back", warrior.weaponModels[0].parent.name);
 
         Player.Character.TakeDamage(null, 60);
         int health = Player.Character.Health;
@@ -232,5 +235,45 @@ public class PlayerTests : WorldTest
         Seconds(1f);
         Assert.False(combat.IsInCombat);
         Assert.Equal(new[] { "enter combat", "exit combat" }, log.messages);
+    }
+
+    [Fact]
+    public void HoldingBlockTakesTheBlockReductionOffAHitFromTheFront()
+    {
+        var enemy = Enemy();
+        enemy.stats.PhysicalDamage = new IntRange { min = 40, max = 40 };
+        var hit = new AttackHitInfo { canBeBlocked = true, direction = AttackDirection.Front };
+        RPGUtils.CalculateStandardDamage(Player.Character, enemy, hit, out int unblocked, out bool _);
+
+        Input.SetPressed("Block", true);
+        Frames(1);
+        Assert.True(Player.Character.IsBlocking);
+        RPGUtils.CalculateStandardDamage(Player.Character, enemy, hit, out int blocked, out bool _);
+        Assert.Equal((int)(unblocked * (1f - Player.Character.Stats.BlockReduction / 100f)), blocked);
+        Assert.True(blocked < unblocked);
+
+        Input.SetPressed("Block", false);
+        Frames(1);
+        Assert.False(Player.Character.IsBlocking);
+    }
+
+    [Fact]
+    public void WhenTheWarriorDiesTheNextLivingClassTakesOver()
+    {
+        Player.ClassManager.UnlockPlayerClass(PlayerClassType.Ranger);
+        Player.Character.TakeDamage(Enemy(), Player.Character.Health);
+        Assert.Same(Player.ClassManager.Ranger, Player.CurrentClass);
+        Assert.Equal(Player.ClassManager.Ranger.Health, Player.Character.Health);
+        Assert.True(Player.ClassManager.Ranger.model.activeSelf);
+    }
+
+    [Fact]
+    public void SwimmingTellsTheClassModelsFootstepsToPlayTheWaterGroup()
+    {
+        var log = Player.CurrentClass.model.AddComponent<MessageLog>();
+        var water = new GameObject("water").AddComponent<WaterVolume>();
+        Player.OnWaterVolumeEnter(water);
+        Player.OnWaterVolumeExit(water);
+        Assert.Equal(new[] { "enter water", "exit water" }, log.messages);
     }
 }

@@ -122,10 +122,16 @@ public class WorldThingsTests : WorldTest
     }
 
     [Fact]
-    public void KillingALootSourceDropsABagGoldAndXPAndTheEmptiedBagGoesAway()
+    public void TheScarecrowAttackedUntilDeadDropsABagGoldAndXPAndTheEmptiedBagGoesAway()
     {
-        Mortal bandit = LootSource(Scenes.AddLootDrops);
-        bandit.TakeDamage(Player.Character, 30);
+        var scarecrow = GameObject.Find("Scarecrow").GetComponent<Character>();
+        Player.transform.position = new Vector3(80, 0, 49);
+        for (int swings = 0; scarecrow.Health > 0 && swings < 10; swings++)
+        {
+            Press("Attack");
+            Seconds(1);
+        }
+        Assert.Equal(0, scarecrow.Health);
         Assert.Equal(20, Bag.Gold);
         Assert.Equal(50, Player.Character.Experience);
         Assert.Equal("+20 Gold", Text("Notifications"));
@@ -329,17 +335,16 @@ public class WorldThingsTests : WorldTest
     [Fact]
     public void DraggingGearOntoItsEquipSlotEquipsItAndDraggingItBackUnequipsIt()
     {
-        Bag.AddEquipableItem(1);
         Press("Inventory");
         Click("Gear Tab");
-        Drag("Slot 1", "weapon");
-        Assert.Equal(1, Player.CurrentClass.weapon.id);
-        Assert.Equal(-1, GameObject.Find("Slot 1").GetComponent<UIInventoryItemSlot>().ContentID);
-        Assert.Equal("Iron Sword", Text("Item Name"));
-
         Drag("weapon", "Slot 3");
         Assert.Null(Player.CurrentClass.weapon);
         Assert.Equal(1, Bag.GetSlotID(ItemType.Equipable, 0, 2));
+
+        Drag("Slot 3", "weapon");
+        Assert.Equal(1, Player.CurrentClass.weapon.id);
+        Assert.Equal(-1, GameObject.Find("Slot 3").GetComponent<UIInventoryItemSlot>().ContentID);
+        Assert.Equal("Iron Sword", Text("Item Name"));
         Click("Close Inventory");
     }
 

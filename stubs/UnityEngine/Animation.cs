@@ -30,12 +30,13 @@ namespace UnityEngine
         public void AddEvent(AnimationEvent evt) => events = events.Concat(new[] { evt }).ToArray();
     }
 
-    /// <summary>A message the clip sends to its Animator's object at its time: with the string as argument, or none when it is null.</summary>
+    /// <summary>A message the clip sends to its Animator's object at its time: with the string as argument, or the int when the string is null.</summary>
     public class AnimationEvent
     {
         public float time { get; set; }
         public string functionName { get; set; }
         public string stringParameter { get; set; }
+        public int intParameter { get; set; }
     }
 
     public enum AvatarIKGoal { LeftFoot, RightFoot, LeftHand, RightHand }
@@ -44,7 +45,8 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         readonly Dictionary<string, object> m_parameters = new Dictionary<string, object>();
-        readonly List<(string parameter, AnimationClip clip)> m_clips = new List<(string, AnimationClip)>();
+        // Not readonly: an instantiated copy keeps its clips, as it keeps its controller.
+        List<(string parameter, AnimationClip clip)> m_clips = new List<(string, AnimationClip)>();
         (string parameter, AnimationClip clip) m_playing;
         float m_clipTime;
         public RuntimeAnimatorController runtimeAnimatorController;
@@ -104,7 +106,7 @@ namespace UnityEngine
             m_clipTime += deltaTime * speed;
             foreach (AnimationEvent e in m_playing.clip.events.Where(e => e.time >= from && e.time < m_clipTime && e.time < m_playing.clip.length))
             {
-                if (e.stringParameter == null) SendMessage(e.functionName, SendMessageOptions.DontRequireReceiver);
+                if (e.stringParameter == null) SendMessage(e.functionName, e.intParameter, SendMessageOptions.DontRequireReceiver);
                 else SendMessage(e.functionName, e.stringParameter, SendMessageOptions.DontRequireReceiver);
             }
             if (m_clipTime >= m_playing.clip.length)

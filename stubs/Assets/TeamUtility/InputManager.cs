@@ -13,6 +13,11 @@ namespace TeamUtility.IO
             return Input.GetAxis(axisName);
         }
 
+        public static bool GetButton(string buttonName)
+        {
+            return Input.GetButton(buttonName);
+        }
+
         public static bool GetButtonDown(string buttonName)
         {
             return Input.GetButtonDown(buttonName);
