@@ -17,12 +17,13 @@ namespace UnityEngine
         public void AddEvent(AnimationEvent evt) => events = events.Concat(new[] { evt }).ToArray();
     }
 
-    /// <summary>A message the clip sends to its Animator's object at its time: with the string as argument, or none when it is null.</summary>
+    /// <summary>A message the clip sends to its Animator's object at its time: with the string as argument, or the int when the string is null.</summary>
     public class AnimationEvent
     {
         public float time { get; set; }
         public string functionName { get; set; }
         public string stringParameter { get; set; }
+        public int intParameter { get; set; }
     }
 
     public class Animator : Behaviour
@@ -78,7 +79,7 @@ namespace UnityEngine
             m_clipTime += deltaTime * speed;
             foreach (AnimationEvent e in clip.events.Where(e => e.time >= from && e.time < m_clipTime && e.time < clip.length).ToList())
             {
-                if (e.stringParameter == null) SendMessage(e.functionName, SendMessageOptions.DontRequireReceiver);
+                if (e.stringParameter == null) SendMessage(e.functionName, e.intParameter, SendMessageOptions.DontRequireReceiver);
                 else SendMessage(e.functionName, e.stringParameter, SendMessageOptions.DontRequireReceiver);
             }
             // An event may have disabled the Animator, which dropped the clip.
