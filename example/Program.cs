@@ -27,6 +27,7 @@ public static class Program
             Run(0.25f);
         }
         Run(0.25f);
+        Host.End();
         return 0;
     }
 

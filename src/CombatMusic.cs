@@ -1,10 +1,13 @@
 /*
  * Switches Master Audio playlists when the player's combat controller reports combat starting or
  * ending: a random combat playlist on start, the exploration playlist on end. The handlers are
- * attached in Start and removed in OnDestroy.
+ * attached in Start and removed in OnDestroy. Start also applies the kept music and sound effects
+ * volumes, as the console's game.setMusicVolume and game.setSFXVolume set them.
  */
 using UnityEngine;
 using DarkTonic.MasterAudio;
+using Beldavik.Console;
+using Beldavik.Saving;
 
 public class CombatMusic : MonoBehaviour
 {
@@ -22,6 +25,10 @@ public class CombatMusic : MonoBehaviour
 	//****************************************************************************
 	private void Start()
 	{
+		StandardCommandModule settings = new StandardCommandModule();
+		settings.setMusicVolume(SaveSystem.GlobalState.Get("MusicVolume", 1f));
+		settings.setSFXVolume(SaveSystem.GlobalState.Get("SFXVolume", 1f));
+
 		// A Player-tagged object must exist at Start; if it has no PlayerCombatController, the
 		// music never changes.
 		var playerObj = GameObject.FindGameObjectWithTag("Player");

@@ -55,16 +55,26 @@ public class AudioTests : EngineTest
         Ground(0, "Grass");
         FootstepsController walker = Walker(FootstepsFilterType.Tag, 1, Steps("Stone", "Stone"), Steps("Grass", "Grass"));
         walker.transform.position = new Vector3(2, 0, 3);
-        Frames(1);
+        // A walk clip names the foot by its int; the last event's foot is mistyped as a string.
+        var walk = new AnimationClip { length = 1f };
+        walk.AddEvent(new AnimationEvent { time = 0.1f, functionName = "OnFootOnGround", intParameter = 0 });
+        walk.AddEvent(new AnimationEvent { time = 0.5f, functionName = "OnFootOnGround", intParameter = 1 });
+        walk.AddEvent(new AnimationEvent { time = 0.7f, functionName = "OnFootOnGround", stringParameter = "right" });
+        var animator = walker.gameObject.AddComponent<Animator>();
+        animator.AddClip("IsWalking", walk);
+        animator.SetBool("IsWalking", true);
 
-        walker.SendMessage("OnFootOnGround", 0);
+        Seconds(0.2f);
         Assert.True(Voice(grass, "L").isPlaying);
         Assert.False(Voice(grass, "R").isPlaying);
         Assert.False(Voice(stone, "L").isPlaying);
         Assert.Equal(new Vector3(2, 0, 3), Voice(grass, "L").transform.position);
 
-        walker.SendMessage("OnFootOnGround", 1);
+        Seconds(0.4f);
         Assert.True(Voice(grass, "R").isPlaying);
+        Seconds(0.6f);
+        Assert.True(Logged("Failed to call function OnFootOnGround of class FootstepsController", LogType.Error));
+        Assert.False(animator.GetBool("IsWalking"));
     }
 
     [Fact]

@@ -155,6 +155,7 @@ public class ConsoleTests : WorldTest
         Assert.True(Logged("Operating system:"));
         Type("game.setMusicVolume(1.5)");
         Assert.Equal(1f, SaveSystem.GlobalState.Get("MusicVolume", 0f));
+        Type("game.setMusicVolume(0.4)");
         Type("game.setSFXVolume(0.25)");
         Assert.Equal(0.25f, SaveSystem.GlobalState.Get("SFXVolume", 0f));
         Object.Destroy(Object.FindObjectOfType<PlaylistController>().gameObject);
@@ -167,5 +168,15 @@ public class ConsoleTests : WorldTest
         Assert.Equal(Scenes.SecondMap, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
         Type("game.exit()");
         Assert.True(Host.QuitRequested);
+
+        // The next run starts with the kept volumes.
+        Host.End();
+        SavingTests.NewRun();
+        Host.Reset();
+        Scenes.Register();
+        UnityEngine.SceneManagement.SceneManager.LoadScene(Scenes.First);
+        Frames(30);
+        Assert.Equal(0.4f, PlaylistController.InstanceByName("playlist_controller", false).playlistVolume);
+        Assert.Equal(0.25f, Object.FindObjectOfType<MasterAudio>().groupBuses.Find(b => b.busName == "SFX").volume);
     }
 }

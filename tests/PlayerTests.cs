@@ -108,20 +108,22 @@ public class PlayerTests : WorldTest
     }
 
     [Fact]
-    public void DoubleGoldAndDoubleXPBuffsDoubleWhatIsGained()
+    public void DoubleGoldAndDoubleXPItemsDoubleWhatIsGainedForAnHour()
     {
-        var item = new UsableItem();
-        var doubleGold = new DoubleGoldBuff(item);
-        Player.Character.AddBuff(doubleGold);
-        Player.Inventory.AddGold(10);
-        Assert.Equal(20, Player.Inventory.Gold);
-        Player.Character.RemoveBuff(doubleGold);
-        Player.Inventory.AddGold(10);
-        Assert.Equal(30, Player.Inventory.Gold);
-
-        Player.Character.AddBuff(new DoubleXPBuff(item));
+        Player.Inventory.AddUsableItem(6, 1);
+        Player.Inventory.AddUsableItem(7, 1);
+        Assert.True(Player.Inventory.UseItem(PlayerClassType.Warrior, 0, 0));
+        Assert.True(Player.Inventory.UseItem(PlayerClassType.Warrior, 0, 1));
+        Player.Inventory.AddGold(100);
         Player.Character.GainXP(100);
-        Assert.Equal(200, Player.Character.Experience);
+        Assert.Equal((200, 200), (Player.Inventory.Gold, Player.Character.Experience));
+
+        // An hour in one-second frames and fixed steps.
+        Time.fixedDeltaTime = 1f;
+        Host.Run(3601f, 1f);
+        Player.Inventory.AddGold(100);
+        Player.Character.GainXP(100);
+        Assert.Equal((300, 300), (Player.Inventory.Gold, Player.Character.Experience));
     }
 
     [Fact]

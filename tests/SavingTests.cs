@@ -50,6 +50,7 @@ public class SavingTests : WorldTest
         SkillDatabase.GetSkill(PlayerClassType.Warrior, 0).UnlockNextRank(Player.Character);
         Player.SkillManager.EquipSkill(PlayerClassType.Warrior, 0, 2);
         Player.ClassManager.UnlockPlayerClass(PlayerClassType.Mage);
+        Player.ClassManager.CycleClass();
         FastTravelDatabase.UnlockFastTravelPoint(4);
     }
 
@@ -125,8 +126,12 @@ public class SavingTests : WorldTest
         Assert.Equal(500, player.Inventory.Gold);
         Assert.Equal(7, player.Inventory.GetSlotStackSize(ItemType.Usable, 0, 0));
         Assert.Equal(3, player.Character.Level);
-        Assert.Equal(1, player.CurrentClass.weapon.id);
-        Assert.Equal(17, player.CurrentClass.Attributes.Strength);
+        // The class played when saved, with level 3's max health and energy though it wears nothing.
+        Assert.Equal(PlayerClassType.Mage, player.CurrentClass.Type);
+        Assert.Equal((160, 150), (player.CurrentClass.Stats.MaxHealth, player.CurrentClass.Stats.MaxEnergy));
+        PlayerClass warrior = player.ClassManager.Warrior;
+        Assert.Equal(1, warrior.weapon.id);
+        Assert.Equal(17, warrior.Attributes.Strength);
         Assert.True(player.ClassManager.IsMageUnlocked);
         Assert.Equal((6f, -2f), (player.transform.position.x, player.transform.position.z));
         Assert.Equal(0.25f, SaveSystem.GlobalState.Get("MusicVolume", 1f));

@@ -42,17 +42,26 @@ public class ScenesTests : WorldTest
     }
 
     [Fact]
-    public void AnAreaAndASceneTurnFastTravelOffWhileThePlayerIsInThem()
+    public void AnAreaAndASceneRefuseFastTravelWhileThePlayerIsInThem()
     {
+        const string refused = "You can't fast travel from here!";
         Player.transform.position = new Vector3(-20, 0, 0);
         Frames(2);
-        Assert.False(PlayerController.AllowFastTravel);
+        Scenes.TypeIntoConsole("player.fastTravel(\"Highlands\", \"Harbor\")");
+        Seconds(3f);
+        Assert.True(Logged(refused, LogType.Error));
+        Assert.Same(Player, PlayerController.GetInstance());
+        Assert.Equal(-20f, Player.transform.position.x);
+
         Player.transform.position = Vector3.zero;
         Frames(2);
-        Assert.True(PlayerController.AllowFastTravel);
-
-        LoadScene(Scenes.SecondMap, 2);
-        Assert.False(PlayerController.AllowFastTravel);
+        Scenes.TypeIntoConsole("player.fastTravel(\"Crypt\")");
+        Seconds(8f);
+        Assert.Equal(Scenes.SecondMap, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Scenes.TypeIntoConsole("player.fastTravel(\"World\")");
+        Seconds(3f);
+        Assert.Equal(2, Log.FindAll(l => l.message == refused).Count);
+        Assert.Equal(Scenes.SecondMap, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
         LoadScene(Scenes.First, 2);
         Assert.True(PlayerController.AllowFastTravel);
     }

@@ -330,12 +330,22 @@ public class WorldThingsTests : WorldTest
     public void DraggingGearOntoItsEquipSlotEquipsItAndDraggingItBackUnequipsIt()
     {
         Bag.AddEquipableItem(1);
+        Bag.AddEquipableItem(5);
+        Bag.AddEquipableItem(4);
         Press("Inventory");
         Click("Gear Tab");
         Drag("Slot 1", "weapon");
         Assert.Equal(1, Player.CurrentClass.weapon.id);
         Assert.Equal(-1, GameObject.Find("Slot 1").GetComponent<UIInventoryItemSlot>().ContentID);
         Assert.Equal("Iron Sword", Text("Item Name"));
+
+        // Armor shows on the avatar.
+        Drag("Slot 2", "helmet");
+        Drag("Slot 3", "torso");
+        Frames(2);
+        string[] slots = AvatarTests.SlotNames(Player.CurrentClass.umaDynamicAvatar);
+        Assert.Contains("IronHelmet", slots);
+        Assert.Contains("LeatherTunic", slots);
 
         Drag("weapon", "Slot 3");
         Assert.Null(Player.CurrentClass.weapon);

@@ -30,12 +30,16 @@ namespace UnityEngine
         public void AddEvent(AnimationEvent evt) => events = events.Concat(new[] { evt }).ToArray();
     }
 
-    /// <summary>A message the clip sends to its Animator's object at its time: with the string as argument, or none when it is null.</summary>
+    /// <summary>
+    /// A message the clip sends to its Animator's object at its time: with the string as argument, else
+    /// the int when it is not 0, else none (a receiver's parameter then gets its default, as for the left foot's 0).
+    /// </summary>
     public class AnimationEvent
     {
         public float time { get; set; }
         public string functionName { get; set; }
         public string stringParameter { get; set; }
+        public int intParameter { get; set; }
     }
 
     public enum AvatarIKGoal { LeftFoot, RightFoot, LeftHand, RightHand }
@@ -104,8 +108,7 @@ namespace UnityEngine
             m_clipTime += deltaTime * speed;
             foreach (AnimationEvent e in m_playing.clip.events.Where(e => e.time >= from && e.time < m_clipTime && e.time < m_playing.clip.length))
             {
-                if (e.stringParameter == null) SendMessage(e.functionName, SendMessageOptions.DontRequireReceiver);
-                else SendMessage(e.functionName, e.stringParameter, SendMessageOptions.DontRequireReceiver);
+                SendMessage(e.functionName, e.stringParameter ?? (e.intParameter != 0 ? (object)e.intParameter : null), SendMessageOptions.DontRequireReceiver);
             }
             if (m_clipTime >= m_playing.clip.length)
             {

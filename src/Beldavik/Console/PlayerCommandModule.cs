@@ -390,6 +390,11 @@ namespace Beldavik.Console
 				DebugConsole.Log(LogLevel.Error, "You can't fast travel while riding a mount!");
 				return false;
 			}
+			if (!PlayerController.AllowFastTravel)
+			{
+				DebugConsole.Log(LogLevel.Error, "You can't fast travel from here!");
+				return false;
+			}
 			return true;
 		}
 

@@ -127,6 +127,9 @@ namespace Beldavik.Saving
 			RestorePlayerClass(m_classManager.Warrior, saveData.warriorSaveData);
 			RestorePlayerClass(m_classManager.Ranger, saveData.rangerSaveData);
 			RestorePlayerClass(m_classManager.Mage, saveData.mageSaveData);
+
+			// ---
+			m_classManager.ChangeClass(saveData.startClass);
 			
 			
 			// --
@@ -255,8 +258,6 @@ namespace Beldavik.Saving
 			playerClass.Attributes.Defence = saveData.defence;
 			playerClass.Attributes.Vitality = saveData.vitality;
 			playerClass.Attributes.Recovery = saveData.recovery;
-			playerClass.Health = saveData.health;
-			playerClass.Energy = saveData.energy;
 			playerClass.AttributePoints = saveData.attributePoints;
 
 			// ---
@@ -322,6 +323,11 @@ namespace Beldavik.Saving
 
 			// ----
 			PlayerAvatarUtils.GenerateAvatar(playerClass);
+
+			// ---- Stats fit the restored level, gear and buffs before health and energy are clamped to them.
+			playerClass.CalculateStats(m_playerCharacter);
+			playerClass.Health = saveData.health;
+			playerClass.Energy = saveData.energy;
 		}
     }
 }

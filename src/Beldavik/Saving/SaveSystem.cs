@@ -52,7 +52,7 @@ namespace Beldavik.Saving
 
         /// <summary>
         /// Settings of the game (music and sound volumes), read from their file when first used and
-        /// written to it with every save.
+        /// written to it with every save and when the game ends.
         /// </summary>
         public static DataStorage GlobalState
         {
@@ -183,12 +183,17 @@ namespace Beldavik.Saving
             {
                 Serializers[0].Write(stream, saveGame, saveState);
             }
+            WriteGlobalState();
+            return saveGame;
+        }
+
+        private static void WriteGlobalState()
+        {
             DataStorage globalState = GlobalState;
             using (FileStream stream = File.Create(GetPath(GLOBAL_STATE_FILE_NAME)))
             {
                 Serializers[0].Write(stream, globalState);
             }
-            return saveGame;
         }
 
         /// <summary>
@@ -279,10 +284,15 @@ namespace Beldavik.Saving
 
         /// <summary>
         /// Restores the collectors registered since the last restore, once their scene has
-        /// started and the player (if any) is fully initialized.
+        /// started and the player (if any) is fully initialized; writes the settings when the game ends.
         /// </summary>
         private class Restorer : MonoBehaviour
         {
+            private void OnApplicationQuit()
+            {
+                WriteGlobalState();
+            }
+
             private void Update()
             {
                 PlayerController player = PlayerController.GetInstance();
