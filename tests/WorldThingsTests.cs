@@ -330,8 +330,18 @@ public class WorldThingsTests : WorldTest
     [Fact]
     public void DraggingGearOntoItsEquipSlotEquipsItAndDraggingItBackUnequipsIt()
     {
+        Bag.AddEquipableItem(5);
+        Bag.AddEquipableItem(4);
         Press("Inventory");
         Click("Gear Tab");
+        // Armor shows on the avatar.
+        Drag("Slot 1", "helmet");
+        Drag("Slot 2", "torso");
+        Frames(2);
+        string[] slots = AvatarTests.SlotNames(Player.CurrentClass.umaDynamicAvatar);
+        Assert.Contains("IronHelmet", slots);
+        Assert.Contains("LeatherTunic", slots);
+
         Drag("weapon", "Slot 3");
         Assert.Null(Player.CurrentClass.weapon);
         Assert.Equal(1, Bag.GetSlotID(ItemType.Equipable, 0, 2));

@@ -17,7 +17,10 @@ namespace UnityEngine
         public void AddEvent(AnimationEvent evt) => events = events.Concat(new[] { evt }).ToArray();
     }
 
-    /// <summary>A message the clip sends to its Animator's object at its time: with the string as argument, or the int when the string is null.</summary>
+    /// <summary>
+    /// A message the clip sends to its Animator's object at its time: with the string as argument, else
+    /// the int when it is not 0, else none (a receiver's parameter then gets its default, as for the left foot's 0).
+    /// </summary>
     public class AnimationEvent
     {
         public float time { get; set; }
@@ -79,8 +82,7 @@ namespace UnityEngine
             m_clipTime += deltaTime * speed;
             foreach (AnimationEvent e in clip.events.Where(e => e.time >= from && e.time < m_clipTime && e.time < clip.length).ToList())
             {
-                if (e.stringParameter == null) SendMessage(e.functionName, e.intParameter, SendMessageOptions.DontRequireReceiver);
-                else SendMessage(e.functionName, e.stringParameter, SendMessageOptions.DontRequireReceiver);
+                SendMessage(e.functionName, e.stringParameter ?? (e.intParameter != 0 ? (object)e.intParameter : null), SendMessageOptions.DontRequireReceiver);
             }
             // An event may have disabled the Animator, which dropped the clip.
             if (m_playing.clip == clip && m_clipTime >= clip.length)
