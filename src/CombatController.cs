@@ -77,16 +77,25 @@ public abstract class CombatController : MonoBehaviour, IEnumerable<Character>
 
     protected void RaiseCombatStartedEvent()
     {
-        CombatStarted?.Invoke();
+        if (CombatStarted != null)
+        {
+            CombatStarted();
+        }
     }
 
     protected void RaiseCombatEndedEvent()
     {
-        CombatEnded?.Invoke();
+        if (CombatEnded != null)
+        {
+            CombatEnded();
+        }
     }
 
     protected void RaiseTargetChangedEvent()
     {
-        TargetChanged?.Invoke();
+        if (TargetChanged != null)
+        {
+            TargetChanged();
+        }
     }
 }

@@ -7,11 +7,11 @@ using System.Collections.Generic;
 /// </summary>
 public class GenericPool<T>
 {
-	private readonly Func<T> m_createFunc;
-	private readonly Action<T> m_freeAction;
+	private Func<T> m_createFunc;
+	private Action<T> m_freeAction;
 	// Guessed meaning of the third argument: called on a freed object as it is handed out again.
-	private readonly Action<T> m_restoreAction;
-	private readonly Stack<T> m_freeObjects = new Stack<T>();
+	private Action<T> m_restoreAction;
+	private Stack<T> m_freeObjects = new Stack<T>();
 
 	public GenericPool(Func<T> createFunc, Action<T> freeAction, Action<T> restoreAction)
 	{

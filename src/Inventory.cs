@@ -49,7 +49,10 @@ public class Inventory : MonoBehaviour
     public void AddGold(int amount)
     {
         m_gold = Mathf.Max(m_gold + (DoubleGold && amount > 0 ? amount * 2 : amount), 0);
-        GoldValueChanged?.Invoke(m_gold);
+        if (GoldValueChanged != null)
+        {
+            GoldValueChanged(m_gold);
+        }
     }
 
     #endregion
@@ -247,7 +250,10 @@ public class Inventory : MonoBehaviour
         if (equipSlot != PlayerEquipSlotType.Mount && playerClass.GetEquippedUsableItem(otherSlot) == item)
         {
             playerClass.ClearEquippedUsableItem(otherSlot);
-            ConflictingItemUnequipped?.Invoke(otherSlot);
+            if (ConflictingItemUnequipped != null)
+            {
+                ConflictingItemUnequipped(otherSlot);
+            }
         }
         return true;
     }
@@ -372,7 +378,10 @@ public class Inventory : MonoBehaviour
         m_gold = saveData.gold;
         m_usableItems.Load(new ItemContainerSaveData() { pageCount = saveData.usableItemPageCount, items = saveData.usableItems ?? new ItemStack[0], occupiedSlots = CountOccupied(saveData.usableItems) });
         m_equipableItems.Load(new ItemContainerSaveData() { pageCount = saveData.equipableItemPageCount, items = saveData.equipableItems ?? new ItemStack[0], occupiedSlots = CountOccupied(saveData.equipableItems) });
-        GoldValueChanged?.Invoke(m_gold);
+        if (GoldValueChanged != null)
+        {
+            GoldValueChanged(m_gold);
+        }
     }
 
     #endregion
@@ -434,7 +443,10 @@ public class Inventory : MonoBehaviour
 
     private void RaiseSlotChangedEvent(ItemType itemType, int id, int pageIndex, int slotIndex)
     {
-        SlotChanged?.Invoke(itemType, id, pageIndex, slotIndex);
+        if (SlotChanged != null)
+        {
+            SlotChanged(itemType, id, pageIndex, slotIndex);
+        }
     }
 
     #endregion

@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class ItemIDAttribute : PropertyAttribute
 {
-    public readonly ItemType itemType;
+    public ItemType itemType;
 
     public ItemIDAttribute(ItemType itemType)
     {

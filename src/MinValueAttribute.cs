@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class MinValueAttribute : PropertyAttribute
 {
-    public readonly float min;
+    public float min;
 
     public MinValueAttribute(float min)
     {

@@ -82,7 +82,10 @@ public class PlayerCharacter : Character, ILevelingCharacter
         while (Experience >= NextLevelExperience)
         {
             Level++;
-            LeveledUp?.Invoke(this);
+            if (LeveledUp != null)
+            {
+                LeveledUp(this);
+            }
         }
     }
 

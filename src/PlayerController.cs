@@ -409,11 +409,17 @@ public class PlayerController : MonoBehaviour
         m_isUnderwater = isUnderwater;
         if (isUnderwater)
         {
-            UnderwaterSwimStarted?.Invoke();
+            if (UnderwaterSwimStarted != null)
+            {
+                UnderwaterSwimStarted();
+            }
         }
         else
         {
-            UnderwaterSwimEnded?.Invoke();
+            if (UnderwaterSwimEnded != null)
+            {
+                UnderwaterSwimEnded();
+            }
         }
     }
 }

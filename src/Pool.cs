@@ -7,9 +7,9 @@ using UnityEngine;
 /// </summary>
 public class Pool<T> where T : Component, IPoolable<T>
 {
-	private readonly GameObject m_template;
-	private readonly Stack<T> m_freeObjects = new Stack<T>();
-	private readonly List<T> m_activeObjects = new List<T>();
+	private GameObject m_template;
+	private Stack<T> m_freeObjects = new Stack<T>();
+	private List<T> m_activeObjects = new List<T>();
 
 	public Pool(GameObject template)
 	{

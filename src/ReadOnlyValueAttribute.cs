@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class ReadOnlyValueAttribute : PropertyAttribute
 {
-    public readonly string label;
+    public string label;
 
     public ReadOnlyValueAttribute(string label)
     {

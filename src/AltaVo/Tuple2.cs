@@ -5,8 +5,8 @@ namespace AltaVo
   /// </summary>
   public struct Tuple2<T>
   {
-    public readonly T First;
-    public readonly T Second;
+    public T First;
+    public T Second;
 
     public Tuple2(T first, T second)
     {

@@ -9,7 +9,7 @@ namespace FxProNS
   /// </summary>
   public static class RenderTextureManager
   {
-    private static readonly List<RenderTexture> _requested = new List<RenderTexture>();
+    private static List<RenderTexture> _requested = new List<RenderTexture>();
 
     /// <summary>
     /// A temporary texture with the size, depth and format of the given one.

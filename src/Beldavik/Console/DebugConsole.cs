@@ -12,7 +12,7 @@ namespace Beldavik.Console
     /// </summary>
     public static class DebugConsole
     {
-        private static readonly List<LogMessage> s_messages = new List<LogMessage>();
+        private static List<LogMessage> s_messages = new List<LogMessage>();
         private static Script s_script;
         private static bool s_isLocked;
         private static bool s_isMirroring;

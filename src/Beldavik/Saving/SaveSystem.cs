@@ -17,13 +17,13 @@ namespace Beldavik.Saving
         private const string SAVE_FILE_EXTENSION = ".sav";
         private const string GLOBAL_STATE_FILE_NAME = "global.dat";
 
-        private static readonly CloudStorage s_cloudStorage = new CloudStorage();
-        private static readonly SessionData s_session = new SessionData();
-        private static readonly DataStorage s_tempState = new DataStorage();
+        private static CloudStorage s_cloudStorage = new CloudStorage();
+        private static SessionData s_session = new SessionData();
+        private static DataStorage s_tempState = new DataStorage();
         private static DataStorage s_globalState;
 
-        private static readonly List<ISaveDataCollector> s_collectors = new List<ISaveDataCollector>();
-        private static readonly List<ISaveDataCollector> s_unrestoredCollectors = new List<ISaveDataCollector>();
+        private static List<ISaveDataCollector> s_collectors = new List<ISaveDataCollector>();
+        private static List<ISaveDataCollector> s_unrestoredCollectors = new List<ISaveDataCollector>();
         private static SaveState s_state = new SaveState();
         private static DataSerializer[] s_serializers;
         private static Restorer s_restorer;

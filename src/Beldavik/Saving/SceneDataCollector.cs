@@ -14,7 +14,7 @@ namespace Beldavik.Saving
         [SerializeField]
         private string m_id;
 
-        private readonly List<RuntimeDataCollector> m_runtimeObjects = new List<RuntimeDataCollector>();
+        private List<RuntimeDataCollector> m_runtimeObjects = new List<RuntimeDataCollector>();
 
         public string ID
         {

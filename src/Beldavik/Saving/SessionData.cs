@@ -7,7 +7,7 @@ namespace Beldavik.Saving
     /// </summary>
     public class SessionData
     {
-        private readonly Dictionary<PlayerClassType, CustomizationSaveData> m_customizations = new Dictionary<PlayerClassType, CustomizationSaveData>();
+        private Dictionary<PlayerClassType, CustomizationSaveData> m_customizations = new Dictionary<PlayerClassType, CustomizationSaveData>();
 
         /// <summary>
         /// The appearance chosen for the class, or null for the class's default.

@@ -8,7 +8,7 @@ namespace Beldavik.UI
     /// </summary>
     public class MenuStateMachine : MonoBehaviour
     {
-        private readonly Stack<MenuState> m_openStates = new Stack<MenuState>();
+        private Stack<MenuState> m_openStates = new Stack<MenuState>();
 
         /// <summary>
         /// Opens the state with this ID on top of those already open.

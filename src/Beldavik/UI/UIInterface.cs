@@ -17,7 +17,7 @@ namespace Beldavik.UI
         [SerializeField] private UIBreathMeter m_breathMeter;
         [SerializeField] private UIQuestTracker m_questTracker;
 
-        private readonly List<KeyValuePair<float, string>> m_shownNotifications = new List<KeyValuePair<float, string>>();
+        private List<KeyValuePair<float, string>> m_shownNotifications = new List<KeyValuePair<float, string>>();
 
         /// <summary>
         /// The HUD in the scene, or null without one.

@@ -22,13 +22,19 @@ namespace Beldavik.UI
             UIInventoryEquipSlot equipSlot = eventData.pointerDrag.GetComponent<UIInventoryEquipSlot>();
             if (equipSlot != null && equipSlot.ContentID != -1)
             {
-                OnDropEquippedItem?.Invoke(equipSlot);
+                if (OnDropEquippedItem != null)
+                {
+                    OnDropEquippedItem(equipSlot);
+                }
             }
 
             UIInventoryItemSlot itemSlot = eventData.pointerDrag.GetComponent<UIInventoryItemSlot>();
             if (itemSlot != null && itemSlot.ContentID != -1)
             {
-                OnDropInventoryItem?.Invoke(itemSlot);
+                if (OnDropInventoryItem != null)
+                {
+                    OnDropInventoryItem(itemSlot);
+                }
             }
         }
     }

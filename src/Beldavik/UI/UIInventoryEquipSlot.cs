@@ -84,7 +84,10 @@ namespace Beldavik.UI
         {
             if (ContentID != -1)
             {
-                Clicked?.Invoke(this);
+                if (Clicked != null)
+                {
+                    Clicked(this);
+                }
             }
         }
 
@@ -92,7 +95,10 @@ namespace Beldavik.UI
         {
             if (ContentID != -1)
             {
-                DragStarted?.Invoke(this);
+                if (DragStarted != null)
+                {
+                    DragStarted(this);
+                }
             }
         }
 
@@ -101,7 +107,10 @@ namespace Beldavik.UI
             UIInventoryItemSlot itemSlot = eventData.pointerDrag != null ? eventData.pointerDrag.GetComponent<UIInventoryItemSlot>() : null;
             if (itemSlot != null && itemSlot.ContentID != -1)
             {
-                OnEquip?.Invoke(this, itemSlot);
+                if (OnEquip != null)
+                {
+                    OnEquip(this, itemSlot);
+                }
             }
         }
     }

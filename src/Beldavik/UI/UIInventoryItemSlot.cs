@@ -74,11 +74,17 @@ namespace Beldavik.UI
 
             if (eventData.clickCount == 2)
             {
-                DoubleClicked?.Invoke(this);
+                if (DoubleClicked != null)
+                {
+                    DoubleClicked(this);
+                }
             }
             else
             {
-                Clicked?.Invoke(this);
+                if (Clicked != null)
+                {
+                    Clicked(this);
+                }
             }
         }
 
@@ -92,13 +98,19 @@ namespace Beldavik.UI
             UIInventoryItemSlot itemSlot = eventData.pointerDrag.GetComponent<UIInventoryItemSlot>();
             if (itemSlot != null && itemSlot != this && itemSlot.ContentID != -1)
             {
-                ItemDropReceived?.Invoke(itemSlot, this);
+                if (ItemDropReceived != null)
+                {
+                    ItemDropReceived(itemSlot, this);
+                }
             }
 
             UIInventoryEquipSlot equipSlot = eventData.pointerDrag.GetComponent<UIInventoryEquipSlot>();
             if (equipSlot != null && equipSlot.ContentID != -1)
             {
-                EquipDropReceived?.Invoke(equipSlot, this);
+                if (EquipDropReceived != null)
+                {
+                    EquipDropReceived(equipSlot, this);
+                }
             }
         }
     }

@@ -27,7 +27,10 @@ namespace Beldavik.UI
 
         public void OnPointerClick(PointerEventData eventData)
         {
-            Clicked?.Invoke(this);
+            if (Clicked != null)
+            {
+                Clicked(this);
+            }
         }
     }
 }

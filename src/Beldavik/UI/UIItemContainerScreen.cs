@@ -96,7 +96,10 @@ namespace Beldavik.UI
 
         private void Close()
         {
-            Closed?.Invoke(this);
+            if (Closed != null)
+            {
+                Closed(this);
+            }
             Destroy(transform.root.gameObject);
         }
 

@@ -129,7 +129,10 @@ namespace Beldavik.UI
 
         private void Close()
         {
-            Closed?.Invoke(this);
+            if (Closed != null)
+            {
+                Closed(this);
+            }
             Destroy(transform.root.gameObject);
         }
 

@@ -11,9 +11,9 @@ namespace Beldavik.UI
     {
         // The colours are a plain guess: red for what the character can't use, yellow for quest
         // items and keys, a colour per tier for gear.
-        private static readonly Color s_unusableColor = Color.red;
-        private static readonly Color s_questItemColor = Color.yellow;
-        private static readonly Color[] s_tierColors = { Color.white, new Color(0.2f, 0.5f, 1f), new Color(0.6f, 0.3f, 0.9f), new Color(1f, 0.5f, 0f) };
+        private static Color s_unusableColor = Color.red;
+        private static Color s_questItemColor = Color.yellow;
+        private static Color[] s_tierColors = { Color.white, new Color(0.2f, 0.5f, 1f), new Color(0.6f, 0.3f, 0.9f), new Color(1f, 0.5f, 0f) };
 
         /// <summary>
         /// Red while the character's level is below the item's.
