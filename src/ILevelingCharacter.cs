@@ -3,7 +3,6 @@
 /// </summary>
 public interface ILevelingCharacter : ILeveledCharacter
 {
-    int Experience { get; }
     int NextLevelExperience { get; }
     int PreviousLevelExperience { get; }
     int AttributePointsPerLevel { get; }

@@ -1,11 +1,7 @@
 /// <summary>
-/// Moves a pooled projectile: armed when fired, reset when taken from the pool again, stopped
-/// when it expires.
+/// Moves a fired projectile for the character that fired it.
 /// </summary>
 public interface IProjectileController
 {
     void SetAttacker(Character attacker);
-    void OnFired();
-    void OnRestored();
-    void OnExpired();
 }

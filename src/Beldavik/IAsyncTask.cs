@@ -1,5 +1,3 @@
-using UnityEngine.Events;
-
 namespace Beldavik
 {
 	/// <summary>
@@ -7,14 +5,5 @@ namespace Beldavik
 	/// </summary>
 	public interface IAsyncTask
 	{
-		/// <summary>
-		/// Is the operation running?
-		/// </summary>
-		bool IsRunning { get; }
-
-		/// <summary>
-		/// Occurs when task is done.
-		/// </summary>
-		event UnityAction<IAsyncTask> Finished;
 	}
 }

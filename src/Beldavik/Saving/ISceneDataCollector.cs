@@ -6,7 +6,5 @@ namespace Beldavik.Saving
     /// </summary>
     public interface ISceneDataCollector
     {
-        RuntimeStorage Collect(SavePass savePass);
-        void Restore(RuntimeStorage saveData);
     }
 }
