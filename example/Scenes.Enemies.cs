@@ -29,6 +29,9 @@ public static partial class Scenes
         Set(character, "m_level", 2);
         Set(character, "m_startHealth", 80);
         Set(character, "m_startEnergy", 50);
+        Set(character, "m_weapon", ItemDatabase.FistsItem);
+        // A plain guess: strong enough that the fists' weakest punch deals 2 through the player's least armor.
+        Set(character, "m_attributes", new CharacterAttributes { Strength = 18 });
         bandit.AddComponent<AICombatController>();
         bandit.AddComponent<EntityRig>().Entity.AddAspect(new RAINAspect("character"));
 

@@ -1,14 +1,13 @@
 using System.Collections.Generic;
-using System.Linq;
-using System.Reflection;
 using RAIN.Core;
 using UnityEngine;
 
 /// <summary>
 /// A character the game plays: an enemy, a creature, a companion. Its stats come from its level,
-/// attributes and start values, its side from its faction. It is also the bridge between the engine
-/// and its AI: hits, stuns, knock-downs, calls for help and death reach the AI's modules through
-/// it, a rebuilt avatar gives them the new Animator, and every frame they check their opponents.
+/// attributes, start values and weapon, its side from its faction. It is also the bridge between
+/// the engine and its AI: hits, stuns, knock-downs, calls for help and death reach the AI's modules
+/// through it, a rebuilt avatar gives them the new Animator, and every frame they check their
+/// opponents.
 /// </summary>
 public class AICharacter : Character, IStatusEffectHandler, ICompanionNPC
 {
@@ -20,6 +19,10 @@ public class AICharacter : Character, IStatusEffectHandler, ICompanionNPC
     [SerializeField] private int m_startCriticalDamage;
     [SerializeField, Range(0, 100)] private int m_maxDamageReduction = 80;
     [SerializeField] private CharacterAttributes m_attributes;
+    /// <summary>
+    /// The item its hits deal the damage of, as a class's weapon: fists for a bandit.
+    /// </summary>
+    [SerializeField] private EquipableItem m_weapon;
     [SerializeField] private Vector3 m_followOffset;
     /// <summary>
     /// Seconds from death until the modules hear OnResurected (a companion comes back); 0 never.
@@ -38,6 +41,14 @@ public class AICharacter : Character, IStatusEffectHandler, ICompanionNPC
     public override int MaxDamageReduction { get { return m_maxDamageReduction; } }
     public override int BuffCount { get { return m_buffs.Count; } }
     public Vector3 FollowOffset { get { return m_followOffset; } }
+
+    /// <summary>
+    /// The Animator's IsBlocking bool, as the AI's status module reads it.
+    /// </summary>
+    public override bool IsBlocking
+    {
+        get { return m_animator != null && m_animator.GetBool("IsBlocking"); }
+    }
 
     public override int Health
     {
@@ -77,7 +88,7 @@ public class AICharacter : Character, IStatusEffectHandler, ICompanionNPC
         m_animator = GetComponentInChildren<Animator>();
         m_stats = new CharacterStats();
         m_buffs = new List<Buff>();
-        RPGUtils.CalculateStats(m_stats, m_attributes, m_level, m_startHealth, m_startEnergy, m_startCriticalChance, m_startCriticalDamage, m_buffs);
+        RPGUtils.CalculateStats(m_stats, m_attributes, m_level, m_startHealth, m_startEnergy, m_startCriticalChance, m_startCriticalDamage, m_buffs, m_weapon);
         Health = m_stats.MaxHealth;
         Energy = m_stats.MaxEnergy;
 
@@ -105,7 +116,7 @@ public class AICharacter : Character, IStatusEffectHandler, ICompanionNPC
             RaiseBuffsChangedEvent();
         }
 
-        SendToModules("OnValidateOpponents", null);
+        ValidateOpponents();
     }
 
     #region Character
@@ -126,7 +137,7 @@ public class AICharacter : Character, IStatusEffectHandler, ICompanionNPC
             {
                 m_aiRig.AI.WorkingMemory.SetItem("isDead", true);
             }
-            SendToModules("OnDead", null);
+            Die();
             RaiseHealthDepletedEvent();
             if (m_resurrectDelay > 0f)
             {
@@ -184,57 +195,100 @@ public class AICharacter : Character, IStatusEffectHandler, ICompanionNPC
     #endregion
 
     #region IStatusEffectHandler
+    /// <summary>
+    /// A stun or a knock-down takes hold only while alive; the creature modules hear it.
+    /// </summary>
     public bool OnStunBegin(Character attacker)
     {
-        return SendWhileAlive("OnStunBegin", attacker);
+        if (m_health <= 0)
+        {
+            return false;
+        }
+
+        foreach (CustomAIElement module in Modules)
+        {
+            switch (module)
+            {
+                case CreatureAggressiveCombatModule aggressive: aggressive.OnStunBegin(attacker); break;
+                case CreaturePassiveCombatModule passive: passive.OnStunBegin(attacker); break;
+                case CreaturePassiveAnimationModule animation: animation.OnStunBegin(); break;
+            }
+        }
+        return true;
     }
 
     public void OnStunEnd()
     {
-        SendToModules("OnStunEnd", null);
-    }
-
-    /// <summary>
-    /// The animation plays slower by the percentage: 30 gives speed 0.7.
-    /// </summary>
-    public bool OnSlowDownBegin(Character attacker, int percentage)
-    {
-        if (m_health <= 0 || m_animator == null)
+        foreach (CustomAIElement module in Modules)
         {
-            return false;
-        }
-        m_animator.speed = Mathf.Clamp(100f - percentage, 0f, 100f) / 100f;
-        return true;
-    }
-
-    public void OnSlowDownEnd()
-    {
-        if (m_animator != null)
-        {
-            m_animator.speed = 1f;
+            switch (module)
+            {
+                case CreatureAggressiveCombatModule aggressive: aggressive.OnStunEnd(); break;
+                case CreaturePassiveCombatModule passive: passive.OnStunEnd(); break;
+                case CreaturePassiveAnimationModule animation: animation.OnStunEnd(); break;
+            }
         }
     }
 
     public bool OnKnockDownBegin(Character attacker, Vector3 awayFrom)
     {
-        return SendWhileAlive("OnKnockDownBegin", attacker);
+        if (m_health <= 0)
+        {
+            return false;
+        }
+
+        foreach (CustomAIElement module in Modules)
+        {
+            switch (module)
+            {
+                case CreatureAggressiveCombatModule aggressive: aggressive.OnKnockDownBegin(attacker); break;
+                case CreaturePassiveCombatModule passive: passive.OnKnockDownBegin(attacker); break;
+                case CreaturePassiveAnimationModule animation: animation.OnKnockDownBegin(); break;
+            }
+        }
+        return true;
     }
 
     public void OnKnockDownEnd()
     {
-        SendToModules("OnKnockDownEnd", null);
+        foreach (CustomAIElement module in Modules)
+        {
+            switch (module)
+            {
+                case CreatureAggressiveCombatModule aggressive: aggressive.OnKnockDownEnd(); break;
+                case CreaturePassiveCombatModule passive: passive.OnKnockDownEnd(); break;
+                case CreaturePassiveAnimationModule animation: animation.OnKnockDownEnd(); break;
+            }
+        }
     }
     #endregion
 
     #region Messages
     /// <summary>
-    /// Sent by a hitbox of this character: combat modules hear the attacker, animation modules the
-    /// hit itself.
+    /// Sent by a hitbox of this character: combat modules hear the attacker, then animation modules
+    /// the hit itself.
     /// </summary>
     private void OnHit(AttackHitInfo hitInfo)
     {
-        SendToModules("OnHit", hitInfo.attacker);
-        SendToModules("OnHit", hitInfo);
+        foreach (CustomAIElement module in Modules)
+        {
+            switch (module)
+            {
+                case AICombatModule combat: combat.OnHit(hitInfo.attacker); break;
+                case AIPassiveCombatModule passive: passive.OnHit(hitInfo.attacker); break;
+                case CreatureAggressiveCombatModule aggressive: aggressive.OnHit(hitInfo.attacker); break;
+                case CreaturePassiveCombatModule creature: creature.OnHit(hitInfo.attacker); break;
+                case DragonCombatModule dragon: dragon.OnHit(hitInfo.attacker); break;
+            }
+        }
+        foreach (CustomAIElement module in Modules)
+        {
+            switch (module)
+            {
+                case CreaturePassiveAnimationModule creature: creature.OnHit(hitInfo); break;
+                case DragonAnimationModule dragon: dragon.OnHit(hitInfo); break;
+            }
+        }
     }
 
     /// <summary>
@@ -242,56 +296,92 @@ public class AICharacter : Character, IStatusEffectHandler, ICompanionNPC
     /// </summary>
     private void OnAssistanceRequested(GameObject opponent)
     {
-        SendToModules("OnAssistanceRequested", opponent);
+        foreach (CustomAIElement module in Modules)
+        {
+            switch (module)
+            {
+                case AICombatModule combat: combat.OnAssistanceRequested(opponent); break;
+                case CreatureAggressiveCombatModule aggressive: aggressive.OnAssistanceRequested(opponent); break;
+            }
+        }
     }
 
     private void OnFlee()
     {
-        SendToModules("OnFlee", null);
+        foreach (CustomAIElement module in Modules)
+        {
+            CreatureAggressiveCombatModule aggressive = module as CreatureAggressiveCombatModule;
+            if (aggressive != null)
+            {
+                aggressive.OnFlee();
+            }
+        }
     }
     #endregion
 
+    #region Modules
+    /// <summary>
+    /// The AI's modules; none without a rig.
+    /// </summary>
+    private IList<CustomAIElement> Modules
+    {
+        get { return m_aiRig != null ? m_aiRig.AI.CustomElements : new CustomAIElement[0]; }
+    }
+
+    private void ValidateOpponents()
+    {
+        foreach (CustomAIElement module in Modules)
+        {
+            switch (module)
+            {
+                case AICombatModule combat: combat.OnValidateOpponents(); break;
+                case AIPassiveCombatModule passive: passive.OnValidateOpponents(); break;
+                case CreatureAggressiveCombatModule aggressive: aggressive.OnValidateOpponents(); break;
+                case CreaturePassiveCombatModule creature: creature.OnValidateOpponents(); break;
+                case DragonCombatModule dragon: dragon.OnValidateOpponents(); break;
+            }
+        }
+    }
+
+    private void Die()
+    {
+        foreach (CustomAIElement module in Modules)
+        {
+            switch (module)
+            {
+                case AICombatModule combat: combat.OnDead(); break;
+                case AIPassiveCombatModule passive: passive.OnDead(); break;
+                case CreatureAggressiveCombatModule aggressive: aggressive.OnDead(); break;
+                case CreaturePassiveCombatModule creature: creature.OnDead(); break;
+                case DragonAnimationModule dragonAnimation: dragonAnimation.OnDead(); break;
+                case DragonCombatModule dragon: dragon.OnDead(); break;
+            }
+        }
+    }
+
     private void Resurrect()
     {
-        SendToModules("OnResurected", null);
+        foreach (CustomAIElement module in Modules)
+        {
+            AICompanionMeleeCombatModule companion = module as AICompanionMeleeCombatModule;
+            if (companion != null)
+            {
+                companion.OnResurected();
+            }
+        }
     }
 
     private void HandleAvatarChanged()
     {
         m_animator = GetComponentInChildren<Animator>();
-        SendToModules("SetAnimator", m_animator);
-    }
-
-    private bool SendWhileAlive(string methodName, Character attacker)
-    {
-        if (m_health <= 0)
+        foreach (CustomAIElement module in Modules)
         {
-            return false;
-        }
-        SendToModules(methodName, attacker);
-        return true;
-    }
-
-    /// <summary>
-    /// Calls the named method on each module of the AI that has it, as the engine sends a message:
-    /// a method with one parameter gets the argument if it is of that type, a method with none is
-    /// called too.
-    /// </summary>
-    private void SendToModules(string methodName, object argument)
-    {
-        if (m_aiRig == null)
-        {
-            return;
-        }
-
-        foreach (CustomAIElement module in m_aiRig.AI.CustomElements)
-        {
-            MethodInfo method = module.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).FirstOrDefault(m =>
-                m.Name == methodName && (m.GetParameters().Length == 0 || (m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType.IsInstanceOfType(argument))));
-            if (method != null)
+            IRequireRuntimeAnimator animated = module as IRequireRuntimeAnimator;
+            if (animated != null)
             {
-                method.Invoke(module, method.GetParameters().Length == 0 ? null : new[] { argument });
+                animated.SetAnimator(m_animator);
             }
         }
     }
+    #endregion
 }

@@ -226,6 +226,21 @@ public class AITests : WorldTest
     }
 
     [Fact]
+    public void AnAICharacterBlockingOnItsAnimatorTakesLessFromAFrontalHit()
+    {
+        var guard = Npc("guard", Faction.Bandit, new Vector3(50, 0, 0), null, ("m_weapon", new EquipableItem { type = EquipableType.Sword, blockReduction = 50 })).GetComponent<AICharacter>();
+        CombatDummy attacker = CombatKit.Character(Faction.Player, new Vector3(50, 0, 2));
+        attacker.stats.PhysicalDamage = new IntRange { min = 40, max = 40 };
+        var hit = new AttackHitInfo { attacker = attacker, canBeBlocked = true, direction = Utility.FindAttackDirection(attacker.transform, guard.transform) };
+        int health = guard.Health;
+
+        RPGUtils.CalculateStandardDamage(guard, attacker, hit, out int open, out _);
+        guard.GetComponent<Animator>().SetBool("IsBlocking", true);
+        RPGUtils.CalculateStandardDamage(guard, attacker, hit, out int blocked, out _);
+        Assert.Equal((open / 2, health - open - blocked), (blocked, guard.Health));
+    }
+
+    [Fact]
     public void TheDragonSleepsWakesOnAHitAndReactsToWhereItWasHitFrom()
     {
         var dragon = Npc("dragon", Faction.Dragon, new Vector3(50, 0, 0), ai =>

@@ -424,9 +424,14 @@ public class CombatTests : EngineTest
     }
 
     [Fact]
-    public void TheDragonsFireBreathDealsOneUnblockableFireHitPerWindowAndItsFireballDealsFireDamage()
+    public void TheDragonsBreathAndFireballDealItsFireDamageUnblockablyAndItsClipLaunchesTheFireballAtItsTarget()
     {
-        CombatDummy dragon = CombatKit.Character(Faction.Dragon, Vector3.zero);
+        var dragon = new GameObject("dragon");
+        dragon.SetActive(false);
+        var character = dragon.AddComponent<AICharacter>();
+        Scenes.Set(character, "m_faction", Faction.Dragon);
+        Scenes.Set(character, "m_weapon", new EquipableItem { fireDamage = 50 });
+        var combat = dragon.AddComponent<AICombatController>();
         CombatDummy knight = CombatKit.Character(Faction.Player, new Vector3(0, 0, 2));
         knight.IsBlocking = true;
         knight.stats.BlockReduction = 50;
@@ -435,28 +440,37 @@ public class CombatTests : EngineTest
         var breath = CombatKit.Built<DragonFireBreath>(CombatKit.Child(dragon.transform, "breath", Vector3.zero),
             ("m_id", "breath"), ("m_fireEffect", fire),
             ("m_unarmedAttackTriggers", new System.Collections.Generic.List<UnarmedAttackStatus> { flame }));
-        CombatKit.Built<UnarmedAttackController>(dragon.gameObject,
+        CombatKit.Built<UnarmedAttackController>(dragon,
             ("m_unarmedAttackTriggers", new System.Collections.Generic.List<UnarmedAttackStatus> { breath }));
+        var fireball = new GameObject("fireball").AsPrefab();
+        fireball.AddComponent<SphereCollider>().isTrigger = true;
+        fireball.AddComponent<Rigidbody>().isKinematic = true;
+        var mover = fireball.AddComponent<MagicProjectileController>();
+        Scenes.Set(mover, "m_direction", Vector3.forward);
+        Scenes.Set(mover, "m_speed", 10f);
+        fireball.AddComponent<DragonFireballStatus>();
+        Wire(fireball.AddComponent<PooledProjectile>(), "m_onFired", (mover, "OnFired"));
+        var launcher = CombatKit.Built<CombatProjectile>(CombatKit.Child(dragon.transform, "mouth", new Vector3(0, 1, 0.5f)), ("m_projectileTemplate", fireball));
+        CombatKit.Built<DragonAttackController>(dragon, ("m_fireBreath", breath), ("m_fireballProjectile", launcher));
+        dragon.SetActive(true);
         Frames(1);
-        breath.SetDamage(100);
 
-        // 100 fire damage less the 1% least reduction, not halved by the block.
+        // 50 fire damage from its item and 20% more from its spell power 2, less the 1% least
+        // reduction, not halved by the block.
         dragon.SendMessage("OnMeleeAttackBegin", "breath");
         Assert.True(fire.isPlaying);
         Frames(5);
-        Assert.Equal((401, 1, 0), (knight.Health, knight.hits, knight.hitsByAttack));
+        Assert.Equal((441, 1, 0), (knight.Health, knight.hits, knight.hitsByAttack));
         dragon.SendMessage("OnMeleeAttackEnd");
         Assert.False(fire.isPlaying);
         dragon.SendMessage("OnMeleeAttackBegin", "breath");
         Frames(2);
-        Assert.Equal(302, knight.Health);
+        Assert.Equal(382, knight.Health);
+        dragon.SendMessage("OnMeleeAttackEnd");
 
-        var fireball = CombatKit.Part<DragonFireballStatus>(null, "fireball", new Vector3(0, 1, 10));
-        fireball.gameObject.AddComponent<Rigidbody>().isKinematic = true;
-        fireball.SetAttacker(dragon);
-        fireball.SetDamage(50);
-        fireball.transform.position = knight.transform.position + Vector3.up;
-        Frames(2);
-        Assert.Equal((253, 1), (knight.Health, knight.hitsByAttack));
+        combat.OnRegisterEnemy(knight);
+        dragon.SendMessage("OnFireProjectile");
+        Seconds(0.5f);
+        Assert.Equal((323, 1), (knight.Health, knight.hitsByAttack));
     }
 }
