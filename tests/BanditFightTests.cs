@@ -4,8 +4,8 @@ using Xunit;
 
 /// <summary>
 /// The World scene's bandit fights: its behaviour tree walks it to the player and its punch clip
-/// opens the fist's hit window, which deals the game's standard damage. The player fights back with
-/// the Attack button: the Warrior's sword swing, the Ranger's arrows.
+/// opens the fist's hit window, which deals the fists' damage from the bandit's stats. The player fights
+/// back with the Attack button: the Warrior's sword swing, the Ranger's arrows.
 /// </summary>
 public class BanditFightTests : WorldTest
 {
@@ -14,6 +14,8 @@ public class BanditFightTests : WorldTest
     {
         var bandit = GameObject.Find("Bandit").GetComponent<AICharacter>();
         int health = Player.Character.Health;
+        var punches = new System.Collections.Generic.List<int>();
+        Player.Character.DamageTaken += (attacker, amount) => punches.Add(-amount);
 
         Player.transform.position = new Vector3(0, 0, 14);
         Seconds(1);
@@ -23,6 +25,8 @@ public class BanditFightTests : WorldTest
         Seconds(3);
         Assert.InRange(Vector3.Distance(bandit.transform.position, Player.transform.position), 1.4f, 1.6f);
         Assert.True(Player.Character.Health < health);
+        // The fists' 1 to 3, tripled by the bandit's attack power 20, less the player's 1% least reduction.
+        Assert.All(punches, damage => Assert.Contains(damage, new[] { 2, 5, 8 }));
     }
 
     AICharacter Bandit => GameObject.Find("Bandit").GetComponent<AICharacter>();
