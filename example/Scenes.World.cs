@@ -63,6 +63,9 @@ public static partial class Scenes
         var scarecrow = lootSource.AddComponent<AICharacter>();
         Set(scarecrow, "m_faction", Faction.Creature);
         Set(scarecrow, "m_startHealth", 30);
+        // A passive mind: whoever hits it becomes its opponent, and it lets them go when it dies.
+        lootSource.AddComponent<AICombatController>();
+        lootSource.AddComponent<RAIN.Core.AIRig>().AI.AddCustomElement<AIPassiveCombatModule>();
         var hitbox = Child(lootSource, "hitbox");
         var box = hitbox.AddComponent<BoxCollider>();
         box.center = new Vector3(0, 1, 0);

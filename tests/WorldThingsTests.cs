@@ -137,6 +137,9 @@ public class WorldThingsTests : WorldTest
         Assert.Null(Object.FindObjectOfType<LootBag>());
         Assert.Null(Player.InteractionTarget);
         Assert.Equal(2, Bag.GetSlotStackSize(ItemType.Usable, 0, 0));
+        // The dead scarecrow let the player go: the fight is over.
+        Seconds(5);
+        Assert.False(Player.CombatController.IsInCombat);
     }
 
     [Fact]
