@@ -96,17 +96,17 @@ public static partial class Scenes
         Set(flight, "m_direction", Vector3.forward);
         Set(flight, "m_speed", 30f);
         var status = arrow.AddComponent<ProjectileStatus>();
-        Listen(pooled, "m_onFired", flight, "OnFired");
-        Listen(pooled, "m_onPooledInstanceFreed", flight, "OnExpired");
-        Listen(pooled, "m_onPooledInstanceFreed", status, "OnExpired");
+        Listen(pooled, "m_onFired", (flight, "OnFired"));
+        Listen(pooled, "m_onPooledInstanceFreed", (flight, "OnExpired"), (status, "OnExpired"));
         var arrows = new GameObject("Arrows").AsPrefab();
         Set(arrows.AddComponent<CombatProjectile>(), "m_projectileTemplate", arrow);
         Resources.Register("Weapons/Arrows", arrows);
     }
 
-    static void Listen(Object owner, string unityEvent, Object target, string method)
+    /// <summary>Adds persistent listeners to a serialized UnityEvent by name, as the scene file holds them.</summary>
+    public static void Listen(Object owner, string unityEvent, params (Object target, string method)[] listeners)
     {
-        var field = owner.GetType().GetField(unityEvent, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
-        ((UnityEngine.Events.UnityEvent)field.GetValue(owner)).AddPersistentListener(target, method);
+        var evt = (UnityEngine.Events.UnityEvent)owner.GetType().GetField(unityEvent, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(owner);
+        foreach (var (target, method) in listeners) evt.AddPersistentListener(target, method);
     }
 }

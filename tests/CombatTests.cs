@@ -233,18 +233,12 @@ public class CombatTests : EngineTest
         Scenes.Set(controller, "m_direction", Vector3.forward);
         Scenes.Set(controller, "m_speed", 10f);
         var status = prefab.AddComponent<ProjectileStatus>();
-        Wire(pooled, "m_onFired", (controller, "OnFired"));
-        Wire(pooled, "m_onPooledInstanceRestored", (controller, "OnRestored"), (status, "OnRestored"));
-        Wire(pooled, "m_onPooledInstanceFreed", (controller, "OnExpired"), (status, "OnExpired"));
-        if (expireOnHit) Wire(status, "m_onCollided", (pooled, "Expire"));
+        Scenes.Listen(pooled, "m_onFired", (controller, "OnFired"));
+        Scenes.Listen(pooled, "m_onPooledInstanceRestored", (controller, "OnRestored"), (status, "OnRestored"));
+        Scenes.Listen(pooled, "m_onPooledInstanceFreed", (controller, "OnExpired"), (status, "OnExpired"));
+        if (expireOnHit) Scenes.Listen(status, "m_onCollided", (pooled, "Expire"));
         addToPrefab?.Invoke(prefab, pooled);
         return CombatKit.Built<CombatProjectile>(new GameObject("bow"), ("m_projectileTemplate", prefab));
-    }
-
-    static void Wire(Object owner, string field, params (Object target, string method)[] listeners)
-    {
-        var evt = (UnityEngine.Events.UnityEvent)owner.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(owner);
-        foreach (var (target, method) in listeners) evt.AddPersistentListener(target, method);
     }
 
     [Theory]
@@ -291,7 +285,7 @@ public class CombatTests : EngineTest
             part.gameObject.AddComponent<AS_BulletHiter>();
         }
         CombatProjectile gun = Launcher<ProjectileController>(0.6f, true, (prefab, pooled) =>
-            Wire(pooled, "m_onFired", (CombatKit.Built<AS_Bullet>(prefab, ("m_chance", 100)), "OnRelease")));
+            Scenes.Listen(pooled, "m_onFired", (CombatKit.Built<AS_Bullet>(prefab, ("m_chance", 100)), "OnRelease")));
 
         gun.SpawnAndFire(shooter, new Vector3(0, 1, 0), null, new Vector3(0, 1, 10));
         Assert.True(actionCamera.Detected);
@@ -448,7 +442,7 @@ public class CombatTests : EngineTest
         Scenes.Set(mover, "m_direction", Vector3.forward);
         Scenes.Set(mover, "m_speed", 10f);
         fireball.AddComponent<DragonFireballStatus>();
-        Wire(fireball.AddComponent<PooledProjectile>(), "m_onFired", (mover, "OnFired"));
+        Scenes.Listen(fireball.AddComponent<PooledProjectile>(), "m_onFired", (mover, "OnFired"));
         var launcher = CombatKit.Built<CombatProjectile>(CombatKit.Child(dragon.transform, "mouth", new Vector3(0, 1, 0.5f)), ("m_projectileTemplate", fireball));
         CombatKit.Built<DragonAttackController>(dragon, ("m_fireBreath", breath), ("m_fireballProjectile", launcher));
         dragon.SetActive(true);
