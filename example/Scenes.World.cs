@@ -61,11 +61,16 @@ public static partial class Scenes
         var lootSource = Inactive("Scarecrow");
         lootSource.transform.position = new Vector3(80, 0, 50);
         var scarecrow = lootSource.AddComponent<AICharacter>();
-        Set(scarecrow, "m_faction", Faction.Creature);
+        // Prey: neutral to the player, who targets it only by hitting it, so standing beside it starts no fight.
+        Set(scarecrow, "m_faction", Faction.Prey);
         Set(scarecrow, "m_startHealth", 30);
-        // A passive mind: whoever hits it becomes its opponent, and it lets them go when it dies.
+        // A passive mind, ever wary (fleeing), so a neutral it senses stays its opponent: whoever hits it
+        // keeps fighting it until it dies, and it lets them go then.
         lootSource.AddComponent<AICombatController>();
-        lootSource.AddComponent<RAIN.Core.AIRig>().AI.AddCustomElement<AIPassiveCombatModule>();
+        var ai = lootSource.AddComponent<RAIN.Core.AIRig>().AI;
+        ai.Senses.Add(new RAIN.Perception.Sensors.RangeSensor { AspectName = "character", Range = 10f });
+        ai.WorkingMemory.SetItem("isFleeing", true);
+        ai.AddCustomElement<AIPassiveCombatModule>();
         var hitbox = Child(lootSource, "hitbox");
         var box = hitbox.AddComponent<BoxCollider>();
         box.center = new Vector3(0, 1, 0);

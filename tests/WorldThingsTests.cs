@@ -116,8 +116,12 @@ public class WorldThingsTests : WorldTest
     {
         var scarecrow = GameObject.Find("Scarecrow").GetComponent<Character>();
         Player.transform.position = new Vector3(80, 0, 49);
+        Seconds(1);
+        Assert.False(Player.CombatController.IsInCombat);
         for (int swings = 0; scarecrow.Health > 0 && swings < 10; swings++)
         {
+            // It keeps whoever hit it, so the player's target stays on it between swings.
+            Assert.Equal(swings == 0 ? null : scarecrow, Player.CombatController.CurrentTarget);
             Press("Attack");
             Seconds(1);
         }
