@@ -105,6 +105,10 @@ public class PlayerBreathController : MonoBehaviour
         // full. For example, with a duration of 20 s, 25% adds 5 s.
         m_remainingBreath += m_breathDuration * (Mathf.Clamp(percentage, 0, 100) / 100.0f);
         m_remainingBreath = Mathf.Clamp(m_remainingBreath, 0.0f, m_breathDuration);
+
+        // Any air at all ends the drowning.
+        if (m_remainingBreath > 0.0f)
+            m_isOutOfBreath = false;
     }
 
     public void SetAirSupply(float airSupply)

@@ -204,6 +204,12 @@ public class PlayerTests : WorldTest
         Seconds(1f);
         Assert.Equal(maxHealth - 2 * (maxHealth / 10), Player.Character.Health);
 
+        // An air potion ends the drowning, and the meter shows the air again.
+        Player.GetComponent<PlayerBreathController>().RestoreAir(100);
+        Seconds(2f);
+        Assert.Equal(maxHealth - 2 * (maxHealth / 10), Player.Character.Health);
+        Assert.InRange(GameObject.Find("Fill").GetComponent<UnityEngine.UI.Image>().fillAmount, 0.85f, 0.95f);
+
         Player.transform.position = new Vector3(0, 20, 0);
         Frames(2);
         Assert.False(Player.IsSwimming);
