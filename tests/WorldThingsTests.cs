@@ -322,7 +322,7 @@ public class WorldThingsTests : WorldTest
     }
 
     [Fact]
-    public void DoubleClickingAPotionUsesIt()
+    public void DoubleClickingAPotionUsesItWithItsSound()
     {
         Bag.AddUsableItem(0, 3);
         Player.Character.TakeDamage(null, 80);
@@ -331,6 +331,7 @@ public class WorldThingsTests : WorldTest
         Click("Slot 1", 2);
         Assert.Equal(health + 50, Player.Character.Health);
         Assert.Equal("2", Text("Slot 1 Count"));
+        Assert.True(GameObject.Find("Potion 1").GetComponent<AudioSource>().isPlaying);
         Click("Close Inventory");
     }
 
