@@ -12,7 +12,7 @@ using UnityEngine.SceneManagement;
 public static class Program
 {
     const float FrameTime = 1f / 60f;
-    static readonly Dictionary<UnityEngine.Object, string> s_shown = new Dictionary<UnityEngine.Object, string>();
+    static Dictionary<UnityEngine.Object, string> s_shown = new Dictionary<UnityEngine.Object, string>();
     static readonly HashSet<AudioSource> s_playing = new HashSet<AudioSource>();
 
     public static int Main()
@@ -126,11 +126,16 @@ public static class Program
         }
     }
 
-    /// <summary>The renderer's part: prints each visible UI Text and world text (a damage popup) whose text changed.</summary>
+    /// <summary>
+    /// The renderer's part: prints each visible UI Text and world text (a damage popup) whose text changed.
+    /// A text that stops being visible is forgotten, so its next showing prints (a pooled popup's same number).
+    /// </summary>
     static void PrintChangedText()
     {
-        foreach (UnityEngine.UI.Text text in UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>()) PrintIfChanged(text, text.text);
-        foreach (TextMesh text in UnityEngine.Object.FindObjectsOfType<TextMesh>()) PrintIfChanged(text, text.text);
+        var shown = new Dictionary<UnityEngine.Object, string>();
+        foreach (UnityEngine.UI.Text text in UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>()) PrintIfChanged(text, text.text, shown);
+        foreach (TextMesh text in UnityEngine.Object.FindObjectsOfType<TextMesh>()) PrintIfChanged(text, text.text, shown);
+        s_shown = shown;
         foreach (AudioSource source in UnityEngine.Object.FindObjectsOfType<AudioSource>())
         {
             if (source.isPlaying && s_playing.Add(source)) Console.WriteLine($"(sound {source.name}) volume {source.volume:0.00}");
@@ -138,10 +143,10 @@ public static class Program
         }
     }
 
-    static void PrintIfChanged(UnityEngine.Object shownBy, string text)
+    static void PrintIfChanged(UnityEngine.Object shownBy, string text, Dictionary<UnityEngine.Object, string> shown)
     {
-        if (s_shown.TryGetValue(shownBy, out string shown) && shown == text) return;
-        s_shown[shownBy] = text;
+        shown[shownBy] = text;
+        if (s_shown.TryGetValue(shownBy, out string before) && before == text) return;
         if (!string.IsNullOrEmpty(text)) Console.WriteLine($"[{shownBy.name}] {text}");
     }
 }
