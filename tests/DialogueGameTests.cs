@@ -180,10 +180,20 @@ public class DialogueGameTests : WorldTest
         Assert.Null(Manager.GetComponent<SequencerCommandSpeak>());
         Assert.True(Logged("Speak() sound name is an empty string", LogType.Warning));
 
-        // A barker's voice ends the bark after 1.2 s, before the line's 2 s.
+        // A speaker without lip sync is voiced until the sound ends too.
+        Seconds(3f);
+        UseConversation(Say("Hm.", "Speak(OldManGreeting)"));
+        Talk(new GameObject("Bard"));
+        Frames(1);
+        Assert.NotNull(Manager.GetComponent<SequencerCommandSpeak>());
+        Seconds(1.5f);
+        Assert.Null(Manager.GetComponent<SequencerCommandSpeak>());
+
+        // A barker's voice ends the bark after 1.2 s, before the line's 2 s, with lip sync or without.
         Seconds(3f);
         UseConversation(Say("Move along.", "SpeakBark(OldManGreeting)"), Say("Keep moving."));
         GameObject guard = Barker();
+        Object.Destroy(guard.GetComponent<SalsaLipSyncBridge>());
         Walk(Away);
         Press();
         Assert.True(Near(Away, Voice.transform.position));
@@ -195,7 +205,8 @@ public class DialogueGameTests : WorldTest
     [Fact]
     public void MAPlaySoundPlaysWithoutAPlaceAndMAPlaySoundWithLipSyncMovesTheNamedSubjectsLips()
     {
-        UseConversation(Say("Listen.", "MAPlaySound(OldManGreeting)"), Say("Listen to him.", "MAPlaySoundWithLipSync(OldManGreeting, Old Man)"));
+        UseConversation(Say("Listen.", "MAPlaySound(OldManGreeting)"), Say("Listen to him.", "MAPlaySoundWithLipSync(OldManGreeting, Old Man)"),
+            Say("And to me.", "MAPlaySoundWithLipSync(OldManGreeting, Bard)"));
         Talk(new GameObject("Bard"));
         Frames(2);
 
@@ -211,6 +222,12 @@ public class DialogueGameTests : WorldTest
         Assert.True(salsa.audioSrc.isPlaying);
         Assert.NotNull(Manager.GetComponent<SequencerCommandMAPlaySoundWithLipSync>());
 
+        Seconds(1.5f);
+        Assert.Null(Manager.GetComponent<SequencerCommandMAPlaySoundWithLipSync>());
+
+        // The bard has no lip sync: the third line at 4 s only plays the sound, to its end.
+        Seconds(0.5f);
+        Assert.NotNull(Manager.GetComponent<SequencerCommandMAPlaySoundWithLipSync>());
         Seconds(1.5f);
         Assert.Null(Manager.GetComponent<SequencerCommandMAPlaySoundWithLipSync>());
     }
@@ -249,6 +266,8 @@ public class DialogueGameTests : WorldTest
         counter.variableName = "WolvesKilled";
         counter.increment = 2;
         counter.maxValue = 3;
+        counter.alert = true;
+        counter.runLua = true;
         counter.alertMessageOnMax = "The wolves are gone.";
         counter.luaCodeOnMax = "Quest['Wolves'].State = 'success'";
 

@@ -89,10 +89,10 @@ public class DialogueTests : EngineTest
     }
 
     [Fact]
-    public void LoadLevelWithoutALevelManagerRecordsBeforeLoading()
+    public void LoadLevelWithoutALevelManagerRecordsBeforeLoadingAndAppliesToTheNewLevel()
     {
         PersistenceProbe.Heard.Clear();
-        Host.RegisterScene("Town", () => new GameObject("town"));
+        Host.RegisterScene("Town", () => new GameObject("town").AddComponent<PersistenceProbe>());
         Manager(null, Line("Off you go.", "LoadLevel(Town)"));
         new GameObject("field").AddComponent<PersistenceProbe>();
 
@@ -100,7 +100,7 @@ public class DialogueTests : EngineTest
         Frames(3);
 
         Assert.Equal("Town", SceneManager.GetActiveScene().name);
-        Assert.Equal(new[] { "field recorded", "field unloading" }, PersistenceProbe.Heard.GetRange(0, 2));
+        Assert.Equal(new[] { "field recorded", "field unloading", "town applied" }, PersistenceProbe.Heard);
     }
 
     [Fact]

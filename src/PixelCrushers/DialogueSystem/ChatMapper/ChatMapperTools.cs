@@ -17,7 +17,10 @@ namespace PixelCrushers.DialogueSystem.ChatMapper
         public static ChatMapperProject Load(string filename)
         {
             XmlSerializer serializer = new XmlSerializer(typeof(ChatMapperProject));
-            return serializer.Deserialize(XmlReader.Create(new StreamReader(filename), CreateReaderSettings())) as ChatMapperProject;
+            using (StreamReader reader = new StreamReader(filename))
+            {
+                return serializer.Deserialize(XmlReader.Create(reader, CreateReaderSettings())) as ChatMapperProject;
+            }
         }
 
         public static void Save(ChatMapperProject chatMapperProject, string filename)

@@ -28,14 +28,21 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
                 else
                 {
                     // Without a LevelManager, current state is recorded and objects are told the
-                    // level is unloading before the scene changes.
+                    // level is unloading before the scene changes; the state is applied to the new
+                    // scene once it has loaded.
                     PersistentDataManager.Record();
                     PersistentDataManager.LevelWillBeUnloaded();
+                    UnityEngine.SceneManagement.SceneManager.sceneLoaded += ApplyOnLoad;
                     UnityEngine.SceneManagement.SceneManager.LoadScene(sceneName);
-                    PersistentDataManager.Apply();
                 }
             }
             Stop();
+        }
+
+        private static void ApplyOnLoad(UnityEngine.SceneManagement.Scene scene, UnityEngine.SceneManagement.LoadSceneMode mode)
+        {
+            UnityEngine.SceneManagement.SceneManager.sceneLoaded -= ApplyOnLoad;
+            PersistentDataManager.Apply();
         }
     }
 

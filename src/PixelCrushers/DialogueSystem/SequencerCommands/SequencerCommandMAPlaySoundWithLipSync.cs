@@ -32,8 +32,11 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
 					var result = MasterAudio.PlaySound3DAtVector3(soundName, speaker.position, 1f, null, 0.2f, null);
 					var salsaLipSyncBridge = speaker.GetComponent<SalsaLipSyncBridge>();
 					// Lip sync follows the same variation that plays, so the mouth matches the
-					// audio actually chosen.
-					salsaLipSyncBridge.Play(result.ActingVariation);
+					// audio actually chosen. A speaker without the bridge only plays the sound.
+					if (salsaLipSyncBridge != null)
+					{
+						salsaLipSyncBridge.Play(result.ActingVariation);
+					}
 					result.ActingVariation.SoundFinished += () => { Stop(); };
 				}
                 else

@@ -34,7 +34,11 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
                     if (result != null)
                     {
                         var salsaLipSyncBridge = speaker.GetComponent<SalsaLipSyncBridge>();
-                        salsaLipSyncBridge.Play(result.ActingVariation);
+                        // A speaker without the bridge only plays the sound.
+                        if (salsaLipSyncBridge != null)
+                        {
+                            salsaLipSyncBridge.Play(result.ActingVariation);
+                        }
                         result.ActingVariation.SoundFinished += () =>
                         {
                             // The BarkBridge is looked up when the sound ends, not at start, and
