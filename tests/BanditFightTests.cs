@@ -80,6 +80,37 @@ public class BanditFightTests : WorldTest
     }
 
     [Fact]
+    public void ABowDummyWithoutAnAvatarGeneratorEquipsInAwakeAndItsClipEventsFireOrCancelTheArrow()
+    {
+        var dummy = new GameObject("Bow Dummy");
+        dummy.SetActive(false);
+        var model = new GameObject("model");
+        model.transform.SetParent(dummy.transform, false);
+        var animator = model.AddComponent<Animator>();
+        var hands = new[] { new GameObject("hand_l").transform, new GameObject("hand_r").transform };
+        foreach (Transform hand in hands) hand.SetParent(model.transform, false);
+        model.AddComponent<AvatarPrefabSettings>().weaponSockets = hands;
+        var bow = dummy.AddComponent<Beldavik.Tests.BowIKDummy>();
+        Scenes.Set(bow, "m_weaponItemID", 2);
+        Scenes.Set(bow, "m_quiverItemID", 9);
+        Scenes.Set(bow, "m_attack", true);
+        dummy.SetActive(true);
+        Frames(1);
+        Assert.Equal("hand_l", GameObject.Find("Hunting Bow(Clone)").transform.parent.name);
+        Assert.True(animator.GetBool("IsAttacking"));
+
+        dummy.SendMessage("OnInstantiateProjectile");
+        Frames(1);
+        Assert.True(animator.GetBool("HasArrowInHand"));
+        dummy.SendMessage("OnFireProjectile");
+        Frames(1);
+        dummy.SendMessage("OnCancelProjectile");
+        Frames(2);
+        Assert.False(animator.GetBool("HasArrowInHand"));
+        Assert.DoesNotContain(Log, l => l.type == LogType.Exception);
+    }
+
+    [Fact]
     public void InCombatWithTheBanditBattleCryCanBeUsed()
     {
         Player.Character.GainXP(RPGUtils.FORMULA_LevelUpExperience(2));

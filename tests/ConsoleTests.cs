@@ -20,6 +20,8 @@ public class ConsoleTests : WorldTest
     [Fact]
     public void TheKeyTogglesTheConsoleWhichPausesTimeAndControl()
     {
+        // The engine runs a development build, which opens the console whatever the release flag.
+        Scenes.Set(Object.FindObjectOfType<InputHandler>(), "m_allowInReleaseBuild", false);
         Input.SetPressed("BackQuote", true);
         Frames(1);
         Input.SetPressed("BackQuote", false);

@@ -97,6 +97,14 @@ public class SavingTests : WorldTest
         otherVersion[15]++;
         Assert.Null(protobuf.ReadHeader(new MemoryStream(otherVersion)));
         Assert.Null(new StandardDataSerializer().ReadHeader(new MemoryStream(expected)));
+
+        // A value of a type outside the game, the engine and plain System is not read back.
+        var storage = new DataStorage();
+        storage.Set("note", new System.Text.StringBuilder("hi"));
+        var file = new MemoryStream();
+        new StandardDataSerializer().Write(file, storage);
+        file.Position = 0;
+        Assert.Throws<System.Runtime.Serialization.SerializationException>(() => new StandardDataSerializer().ReadStorage(file));
     }
 
     [Fact]
@@ -192,7 +200,9 @@ public class SavingTests : WorldTest
     [Fact]
     public void TheRegistryHandsOutUniqueIdsAndRefusesASecondRegistry()
     {
-        var registry = new GameObject("registry").AddComponent<UniqueIDRegistry>();
+        var registryObject = new GameObject("registry");
+        registryObject.SetActive(false);
+        var registry = registryObject.AddComponent<UniqueIDRegistry>();
         UniqueID Item(string id)
         {
             var go = new GameObject("item");
@@ -204,7 +214,11 @@ public class SavingTests : WorldTest
             return item;
         }
 
-        UniqueID a = Item(""), b = Item(""), c = Item("gate"), d = Item("gate");
+        // The first item wakes before the registry does.
+        UniqueID a = Item("");
+        registryObject.SetActive(true);
+        UniqueID b = Item(""), c = Item("gate"), d = Item("gate");
+        Assert.Same(a, registry.GetByID(a.ID));
         Assert.Equal(4, new[] { a.ID, b.ID, c.ID, d.ID }.Distinct().Count());
         Assert.Equal("gate", c.ID);
         Assert.Same(d, registry.GetByID(d.ID));

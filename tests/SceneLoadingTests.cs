@@ -46,8 +46,7 @@ public class SceneLoadingTests : WorldTest
         Frames(1);
         Assert.Equal(new[] { "about to start" }, m_events);
         DebugConsole.Open();
-        Assert.True(DebugConsole.IsOpen);
-        DebugConsole.Close();
+        Assert.False(DebugConsole.IsOpen);
 
         for (int i = 0; i < 20 && SceneManager.ActiveSceneName != Scenes.SecondMap; i++) Frames(1);
         Frames(5);
@@ -62,6 +61,9 @@ public class SceneLoadingTests : WorldTest
         Assert.True(player.CanInteract);
         Assert.True(player.UI.activeSelf);
         Assert.Null(GameObject.Find("Loading Screen(Clone)"));
+        DebugConsole.Open();
+        Assert.True(DebugConsole.IsOpen);
+        DebugConsole.Close();
     }
 
     [Fact]

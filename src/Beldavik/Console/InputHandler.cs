@@ -18,13 +18,13 @@ namespace Beldavik.Console
 		private Button m_closeConsoleButton;
 
 		/// <summary>
-		/// Depends only on the serialized flag, whatever the build type.
+		/// Always in a development build; in a release build only when the serialized flag is set.
 		/// </summary>
 		private bool AllowUserToOpenConsole
 		{
 			get 
 			{
-				return m_allowInReleaseBuild;
+				return Debug.isDebugBuild || m_allowInReleaseBuild;
 			}
 		}
 

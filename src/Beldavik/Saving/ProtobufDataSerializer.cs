@@ -107,7 +107,7 @@ namespace Beldavik.Saving
         }
 
         // Restricts binary deserialization to the game's own types, Unity types and basic collections.
-        private sealed class SaveDataBinder : SerializationBinder
+        internal sealed class SaveDataBinder : SerializationBinder
         {
             public override Type BindToType(string assemblyName, string typeName)
             {

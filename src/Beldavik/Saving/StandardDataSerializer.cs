@@ -15,6 +15,7 @@ namespace Beldavik.Saving
         public StandardDataSerializer()
         {
             m_binaryFormatter = new BinaryFormatter();
+            m_binaryFormatter.Binder = new ProtobufDataSerializer.SaveDataBinder();
             CreateTypeSurrogates();
         }
 

@@ -83,6 +83,12 @@ namespace Beldavik.Saving
 
         public bool IsRegistered(UniqueID item)
         {
+            // An item's Awake may run before the registry's.
+            if(m_itemIndexTable == null)
+            {
+                Initialize();
+            }
+
             return m_itemIndexTable.ContainsKey(item);
         }
 

@@ -79,10 +79,10 @@ namespace Beldavik.SceneManagement
 			// Lock debug console when loading scene.
 			if (operation != null)
             {
-				// The console stays locked until the operation raises AboutToStart. When Load
+				// The console stays locked until the operation raises Finished. When Load
 				// returns null, nothing is locked.
 				DebugConsole.Lock(false);
-				operation.AboutToStart += (obj) => DebugConsole.Unlock();
+				operation.Finished += (obj) => DebugConsole.Unlock();
 			}
 		}
 	}

@@ -57,6 +57,8 @@ namespace Beldavik.Tests
             }
             else
             {
+                m_animator = GetComponentInChildren<Animator>();
+                m_weaponSockets = GetComponentInChildren<AvatarPrefabSettings>().weaponSockets;
                 OnLoadEquipment();
             }
             m_character = GetComponent<Character>();
@@ -155,7 +157,7 @@ namespace Beldavik.Tests
         private IEnumerator OnFireProjectileInternal()
         {
             // The release waits until the end of the frame, and the arrow is unparented one frame
-            // before it gets its attacker and is fired. The held-arrow check runs after the wait
+            // before it gets its attacker and is fired. The held-arrow check runs after each wait
             // because a cancel in between may already have cleared it.
             yield return new WaitForEndOfFrame();
             if (m_weapon.type == EquipableType.Bow && m_projectileInstance != null)
@@ -163,6 +165,11 @@ namespace Beldavik.Tests
                 m_projectileInstance.transform.parent = null;
 
                 yield return null;
+
+                if (m_projectileInstance == null)
+                {
+                    yield break;
+                }
 
                 IAttackStatus attackStatus = m_projectileInstance.GetComponent<IAttackStatus>();
                 if (attackStatus != null)

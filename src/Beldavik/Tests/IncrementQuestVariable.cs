@@ -1,7 +1,7 @@
 /*
  * Adds a fixed step to a Dialogue System Lua variable, clamps the result to a range, and refreshes
  * the quest tracker. When the value actually changes and lands on a bound, that bound's alert is
- * shown and its Lua code is run.
+ * shown if alert is set and its Lua code is run if runLua is set.
  */
 using UnityEngine;
 
@@ -44,22 +44,22 @@ namespace Beldavik.Tests
                 // run.
                 if (increased == minValue)
                 {
-                    if (!string.IsNullOrEmpty(alertMessageOnMin))
+                    if (alert && !string.IsNullOrEmpty(alertMessageOnMin))
                     {
                         PixelCrushers.DialogueSystem.DialogueManager.ShowAlert(alertMessageOnMin);
                     }
-                    if (!string.IsNullOrEmpty(luaCodeOnMin))
+                    if (runLua && !string.IsNullOrEmpty(luaCodeOnMin))
                     {
                         PixelCrushers.DialogueSystem.Lua.Run(luaCodeOnMin, debugLua);
                     }
                 }
                 else if (increased == maxValue)
                 {
-                    if (!string.IsNullOrEmpty(alertMessageOnMax))
+                    if (alert && !string.IsNullOrEmpty(alertMessageOnMax))
                     {
                         PixelCrushers.DialogueSystem.DialogueManager.ShowAlert(alertMessageOnMax);
                     }
-                    if (!string.IsNullOrEmpty(luaCodeOnMax))
+                    if (runLua && !string.IsNullOrEmpty(luaCodeOnMax))
                     {
                         PixelCrushers.DialogueSystem.Lua.Run(luaCodeOnMax, debugLua);
                     }
