@@ -103,7 +103,7 @@ public static partial class Scenes
         });
         var gold = character.AddComponent<DropGold>();
         Set(gold, "m_minGold", 20);
-        Set(gold, "m_maxGold", 21);
+        Set(gold, "m_maxGold", 20);
         Set(character.AddComponent<DropXP>(), "m_amount", 50);
     }
 

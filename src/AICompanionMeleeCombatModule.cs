@@ -68,7 +68,7 @@ public class AICompanionMeleeCombatModule : AIMeleeCombatModule
 		{
 			AI.WorkingMemory.SetItem<float>("distanceToOpponent", float.PositiveInfinity);
 			AI.WorkingMemory.SetItem<int>("opponentHealth", 0);
-			AI.WorkingMemory.SetItem<bool>("isActiveTarget", true);
+			AI.WorkingMemory.SetItem<bool>("isActiveTarget", false);
 		}
 		// These flags read false when there is no animator.
 		AI.WorkingMemory.SetItem<bool>("isDodging", m_animator != null ? m_animator.GetBool("IsDodging") : false);

@@ -100,7 +100,7 @@ public class AIMagicCombatModule : AICombatModule
             // machines fails.
             AI.WorkingMemory.SetItem<float>("distanceToOpponent", float.PositiveInfinity);
             AI.WorkingMemory.SetItem<int>("opponentHealth", 0);
-            AI.WorkingMemory.SetItem("isActiveTarget", true);
+            AI.WorkingMemory.SetItem("isActiveTarget", false);
             AI.WorkingMemory.SetItem<bool>("isFacingOpponent", false);
         }
 

@@ -161,7 +161,7 @@ public class AIMeleeCombatModule : AICombatModule
         {
             AI.WorkingMemory.SetItem<float>("distanceToOpponent", float.PositiveInfinity);
             AI.WorkingMemory.SetItem<int>("opponentHealth", 0);
-            AI.WorkingMemory.SetItem("isActiveTarget", true);
+            AI.WorkingMemory.SetItem("isActiveTarget", false);
         }       
 
         //Set parameters for state machines

@@ -4,7 +4,7 @@
  * carry over the main and bump textures, with list entry i belonging to renderer i. Play waits
  * m_disolveDelay, swaps in the copies, raises their _Amount from 0 to 1, then restores the
  * originals, and Stop cuts this short. When the avatar is generated or equipment loads, the
- * renderers are fetched again and the copies are rebuilt.
+ * renderers are fetched again, their materials recorded again and the copies rebuilt.
  */
 using System.Collections;
 using System.Collections.Generic;
@@ -62,6 +62,7 @@ public class DisolveBodyEffect : MonoBehaviour
     private void HandleRuntimeCharacterCreated()
     {
         m_renderers = GetComponentsInChildren<Renderer>();
+        CacheOriginalMaterials();
         DestroyDissolveMaterials();
         CreateDissolveMaterials();
     }
@@ -69,6 +70,7 @@ public class DisolveBodyEffect : MonoBehaviour
     private void OnAIEquipmentLoaded()
     {
         m_renderers = GetComponentsInChildren<Renderer>();
+        CacheOriginalMaterials();
         DestroyDissolveMaterials();
         CreateDissolveMaterials();
     }
@@ -182,6 +184,7 @@ public class DisolveBodyEffect : MonoBehaviour
 
     private void CacheOriginalMaterials()
     {
+        m_originalMaterials.Clear();
         for (int i = 0; i < m_renderers.Length; ++i)
         {
             m_originalMaterials.Add(m_renderers[i].sharedMaterials);

@@ -23,7 +23,7 @@ public class DropGold : MonoBehaviour
     {
         PlayerController pCon = PlayerController.GetInstance();
         Inventory inventory = pCon.GetComponent<Inventory>();
-        int gold = Random.Range(m_minGold, m_maxGold);
+        int gold = Random.Range(m_minGold, m_maxGold + 1);
         inventory.AddGold(gold);
         
         UIInterface.Instance.PushNotification("+{0} Gold", gold);

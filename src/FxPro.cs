@@ -24,7 +24,7 @@ public class FxPro : MonoBehaviour, INonWaterImageEffect
   public VignettingEffect Vignetting = new VignettingEffect();
   public ChromaticAberrationEffect ChromaticAberration = new ChromaticAberrationEffect();
 
-  private List<IFxProSuplement> _suplements;
+  private List<IFxProSuplement> _suplements = new List<IFxProSuplement>();
 
   private Material _mat;
 
@@ -106,7 +106,9 @@ public class FxPro : MonoBehaviour, INonWaterImageEffect
     if(_suplements == null)
       _suplements = new List<IFxProSuplement>();
 
-    // Supplements are gathered from this GameObject. The list is cleared in OnDisable.
+    // Supplements are gathered from this GameObject, replacing any gathered by an earlier Init. The
+    // list is also cleared in OnDisable.
+    _suplements.Clear();
     _suplements.AddRange(GetComponents<IFxProSuplement>());
   }
   
@@ -265,7 +267,7 @@ public class FxPro : MonoBehaviour, INonWaterImageEffect
     // Clearing the target lets the null destination in RenderEffects blit to the screen.
     EffectCamera.targetTexture = null;
 
-    if (_suplements.Count > 0)
+    if (_suplements.Exists(suplement => suplement.enabled))
     {
       // Each enabled supplement processes source into destination, then the whole effect chain
       // runs on that output. With several supplements, the chain runs once per supplement.

@@ -294,7 +294,7 @@ public class ItemContainer : MonoBehaviour, ISavableComponent
 
     /// <summary>
     /// Places one item per empty slot until the quantity runs out or the pages end. Returns how
-    /// many were not placed.
+    /// many were not placed; fists are never placed.
     /// </summary>
     public int AddEquipableItem(EquipableItem item, int quantity)
     {
@@ -307,7 +307,7 @@ public class ItemContainer : MonoBehaviour, ISavableComponent
         m_changedSlots.Clear();
 
         // Do this until the entire quantity is added or until we run out of space
-        while (left > 0 && pageIdx < m_pages.Count)
+        while (item.type != EquipableType.Fists && left > 0 && pageIdx < m_pages.Count)
         {
             while (left > 0 && slotIdx < m_maxSlotsPerPage)
             {
@@ -373,8 +373,9 @@ public class ItemContainer : MonoBehaviour, ISavableComponent
         if (pageIndex < 0 || pageIndex >= m_pages.Count || slotIndex < 0 || slotIndex >= m_maxSlotsPerPage)
             return;
 
-        if ((itemType == ItemType.Usable && m_pages[pageIndex].items[slotIndex].itemType == ItemType.Usable) ||
-            (itemType == ItemType.Equipable && m_pages[pageIndex].items[slotIndex].itemType == ItemType.Equipable))
+        if (m_pages[pageIndex].items[slotIndex].id != -1 &&
+            ((itemType == ItemType.Usable && m_pages[pageIndex].items[slotIndex].itemType == ItemType.Usable) ||
+            (itemType == ItemType.Equipable && m_pages[pageIndex].items[slotIndex].itemType == ItemType.Equipable)))
         {
             m_pages[pageIndex].items[slotIndex].id = -1;
             m_pages[pageIndex].items[slotIndex].stackSize = 0;
@@ -474,9 +475,9 @@ public class ItemContainer : MonoBehaviour, ISavableComponent
             }
 
             m_pages.Add(page);
-
-            m_occupiedSlots = containerStorage.occupiedSlots;
         }
+
+        m_occupiedSlots = containerStorage.occupiedSlots;
     }
 
     #endregion

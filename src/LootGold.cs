@@ -38,7 +38,7 @@ public class LootGold : MonoBehaviour
             Inventory playerInventory = other.GetComponent<Inventory>();
             if (playerInventory != null)
             {
-                int gold = Random.Range(m_minGold, m_maxGold);
+                int gold = Random.Range(m_minGold, m_maxGold + 1);
                 playerInventory.AddGold(gold);
                 
                 UIInterface.Instance.PushNotification("+{0} Gold", gold);

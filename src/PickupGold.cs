@@ -31,7 +31,7 @@ public class PickupGold : MonoBehaviour, IIntractableItem, ISavableComponent
     {
         if (!m_hasBeenCollected)
         {
-            int gold = Random.Range(m_minGold, m_maxGold);
+            int gold = Random.Range(m_minGold, m_maxGold + 1);
             m_playerController.Inventory.AddGold(gold);
 
             m_hasBeenCollected = true;

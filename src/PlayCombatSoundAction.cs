@@ -22,6 +22,11 @@ public class PlayCombatSoundAction : MonoBehaviour
 	//****************************************************************************
 	public void Play()
 	{
+		// An earlier sound still finishing is no longer kept, so its end leaves this one alone.
+		if(m_soundResult != null)
+		{
+			m_soundResult.ActingVariation.SoundFinished -= HandleSoundFinished;
+		}
 		m_soundResult = MasterAudio.PlaySound3DFollowTransform(m_soundName, transform);
 		if(m_soundResult != null)
 		{
@@ -37,8 +42,7 @@ public class PlayCombatSoundAction : MonoBehaviour
 		}
 	}
 
-	// This can happen if sound doesn't loop and we started a new instance while
-	// that other instance was finishing up.
+	// The kept sound ended on its own.
 	private void HandleSoundFinished()
 	{
 		if(m_soundResult != null && m_soundResult.ActingVariation != null)

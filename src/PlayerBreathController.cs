@@ -117,6 +117,10 @@ public class PlayerBreathController : MonoBehaviour
         // instead of full air.
         m_remainingBreath = Mathf.Clamp01(airSupply) * m_breathDuration;
         m_savedAirSupply = m_remainingBreath;
+
+        // Any air at all ends the drowning.
+        if (m_remainingBreath > 0.0f)
+            m_isOutOfBreath = false;
     }
 
     public float GetAirSupply()

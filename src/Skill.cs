@@ -110,7 +110,7 @@ public class Skill : ISerializationCallbackReceiver
     /// Fraction of cooldown remaining: 1 right after use and 0 when ready. For example, 2 s left of
     /// an 8 s cooldown gives 0.25.
     /// </summary>
-    public float CooldownProgress { get { return (CurrentRank != null) ? Mathf.Clamp01(m_cooldown / CurrentRank.Cooldown) : 0.0f; } }
+    public float CooldownProgress { get { return (CurrentRank != null && CurrentRank.Cooldown > 0.0f) ? Mathf.Clamp01(m_cooldown / CurrentRank.Cooldown) : 0.0f; } }
     public float Cooldown { get { return m_cooldown; } }
 
     public int CurrentRankIndex

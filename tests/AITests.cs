@@ -56,6 +56,7 @@ public class AITests : WorldTest
     {
         Frames(2);
         Assert.False(m_banditCombat.IsInCombat);
+        Assert.False(Memory<bool>(m_bandit, "isActiveTarget"));
 
         Player.transform.position = new Vector3(0, 0, 14);
         Frames(2);
@@ -169,6 +170,8 @@ public class AITests : WorldTest
 
         var companion = Npc("companion", Faction.Companion, new Vector3(40, 0, 0), ai => ai.AddCustomElement<AICompanionMeleeCombatModule>(), ("m_resurrectDelay", 3f)).GetComponent<AICharacter>();
         Frames(1);
+        // With no opponent it is nobody's active target.
+        Assert.False(Memory<bool>(companion, "isActiveTarget"));
         companion.Kill();
         Seconds(2.5f);
         Assert.Equal(0, companion.Health);

@@ -387,6 +387,24 @@ public class CombatTests : EngineTest
     }
 
     [Fact]
+    public void ADissolveCoversTheEquipmentLoadedSinceAndStopPutsBackEachRenderersOwnMaterials()
+    {
+        var body = new GameObject("body").AddComponent<SkinnedMeshRenderer>();
+        body.sharedMaterial = new Material(Shader.Find("Standard"));
+        var effect = CombatKit.Built<DisolveBodyEffect>(body.gameObject,
+            ("m_disolveMaterial", new Material(Shader.Find("Custom/Dissolve"))), ("m_renderers", new Renderer[] { body }));
+        var helmet = CombatKit.Child(body.transform, "helmet", Vector3.zero).AddComponent<MeshRenderer>();
+        helmet.sharedMaterial = new Material(Shader.Find("Helmet"));
+        body.SendMessage("OnAIEquipmentLoaded");
+
+        effect.Play();
+        Frames(1);
+        Assert.Equal("Custom/Dissolve", helmet.sharedMaterial.shader.name);
+        effect.Stop();
+        Assert.Equal(("Standard", "Helmet"), (body.sharedMaterial.shader.name, helmet.sharedMaterial.shader.name));
+    }
+
+    [Fact]
     public void ACombatSoundFollowsItsSourceAndStopsAtOnceWhenLoopingElseFadesOut()
     {
         var group = new GameObject("Swing");
@@ -414,6 +432,17 @@ public class CombatTests : EngineTest
         Assert.True(voice.volume < 1f);
         Seconds(0.25f);
         Assert.False(voice.isPlaying);
+
+        // Played again while the first sound still plays: its end leaves the second to Stop.
+        action.Play();
+        var loop = CombatKit.Child(group.transform, "swing2", Vector3.zero).AddComponent<SoundGroupVariation>().VarAudio;
+        loop.clip = new AudioClip { length = 5f };
+        loop.loop = true;
+        action.Play();
+        Seconds(5.1f);
+        Assert.True(loop.isPlaying);
+        action.Stop();
+        Assert.False(loop.isPlaying);
     }
 
     [Fact]

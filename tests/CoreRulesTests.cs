@@ -332,6 +332,8 @@ public class CoreRulesTests : EngineTest
         chest.DestroyItem(ItemType.Equipable, 1, 1);
         chest.DestroyItem(ItemType.Usable, 1, 0);
         chest.DestroyItem(ItemType.Usable, 0, 0);
+        // Destroying an emptied slot again changes nothing.
+        chest.DestroyItem(ItemType.Usable, 0, 0);
         Assert.False(chest.IsEmpty);
         Assert.False(chest.IsFull);
         chest.DestroyItem(ItemType.Usable, 0, 1);

@@ -6,6 +6,15 @@ using MagicSwordFXPack;
 using UnityEngine;
 using Xunit;
 
+/// <summary>A script on the FxPro camera that processes its image first, counting the frames it did.</summary>
+public class CountingSuplement : MonoBehaviour, IFxProSuplement
+{
+    public int Rendered;
+    public void OnFXProEnabled() { }
+    public void OnFXProDisabled() { }
+    public void OnRenderImageExternal(RenderTexture source, RenderTexture destination) => Rendered++;
+}
+
 public class EffectsTests : EngineTest
 {
     public override void Dispose()
@@ -111,6 +120,26 @@ public class EffectsTests : EngineTest
         Assert.True(Logged("FxProNonOptimized OnRenderImage"));
         Assert.Single(Graphics.Blits, b => b == "Hidden/FxPro/Composite:0");
         Assert.Contains("Hidden/FxPro/Bloom:0", Graphics.Blits);
+    }
+
+    [Fact]
+    public void FxProRunsItsChainOnceAfterEachEnabledSupplementAndOnTheCameraImageWhenNoneIsEnabled()
+    {
+        var go = new GameObject("camera");
+        go.SetActive(false);
+        FxPro fx = go.AddComponent<FxPro>();
+        var suplement = go.AddComponent<CountingSuplement>();
+        go.SetActive(true);
+        // Init again, as the inspector does on each edit.
+        fx.Init();
+        Frames(1);
+        Assert.Equal(1, suplement.Rendered);
+        Assert.Single(Graphics.Blits, b => b == "Hidden/FxPro/Composite:0");
+
+        suplement.enabled = false;
+        Frames(1);
+        Assert.Equal(1, suplement.Rendered);
+        Assert.Single(Graphics.Blits, b => b == "Hidden/FxPro/Composite:0");
     }
 
     [Fact]

@@ -209,6 +209,12 @@ public class PlayerTests : WorldTest
         Seconds(2f);
         Assert.Equal(maxHealth - 2 * (maxHealth / 10), Player.Character.Health);
         Assert.InRange(GameObject.Find("Fill").GetComponent<UnityEngine.UI.Image>().fillAmount, 0.85f, 0.95f);
+        // So does air set while drowning.
+        Seconds(19f);
+        Player.GetComponent<PlayerBreathController>().SetAirSupply(0.5f);
+        int health = Player.Character.Health;
+        Seconds(2f);
+        Assert.Equal(health, Player.Character.Health);
 
         Player.transform.position = new Vector3(0, 20, 0);
         Frames(2);

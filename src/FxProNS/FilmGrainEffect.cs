@@ -72,8 +72,8 @@ namespace FxProNS
         return;
       }
 
-      // Integer Random.Range excludes its upper bound, so curTex is 0, 1 or 2.
-      var curTex = UnityEngine.Random.Range(0, 3);
+      // Integer Random.Range excludes its upper bound, so curTex is 0, 1, 2 or 3.
+      var curTex = UnityEngine.Random.Range(0, 4);
 
       // Covers the case where fewer textures loaded than the chosen index needs.
       if (curTex >= _textures.Count)
@@ -85,7 +85,7 @@ namespace FxProNS
       _fxProMat.SetTexture("_FilmGrainTex", _textures[curTex]);
 
       // A new channel each frame makes the grain pattern change frame to frame.
-      var rnd = UnityEngine.Random.Range(0, 3);
+      var rnd = UnityEngine.Random.Range(0, 4);
 
       switch(rnd)
       {
