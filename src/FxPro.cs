@@ -103,9 +103,6 @@ public class FxPro : MonoBehaviour, INonWaterImageEffect
 
   private void InitSuplements()
   {
-    if(_suplements == null)
-      _suplements = new List<IFxProSuplement>();
-
     // Supplements are gathered from this GameObject, replacing any gathered by an earlier Init. The
     // list is also cleared in OnDisable.
     _suplements.Clear();
