@@ -11,19 +11,19 @@ namespace Beldavik.Serialization
         /// <see cref="IComponentSerializer.Save(Component, SavePass)"/>
         public ComponentStorage Save(Component component, SavePass savePass)
         {
-            Transform t = component as Transform;
-            return new TransformSaveData() { savePass = savePass, localPosition = t.localPosition, localRotation = t.localRotation, localScale = t.localScale };
+            Transform transform = component as Transform;
+            return new TransformSaveData() { savePass = savePass, localPosition = transform.localPosition, localRotation = transform.localRotation, localScale = transform.localScale };
         }
 
         /// <see cref="IComponentSerializer.Load(Component, ComponentStorage)"/>
         public void Load(Component component, ComponentStorage saveData)
         {
-            Transform t = component as Transform;
-            TransformSaveData td = saveData as TransformSaveData;
+            Transform transform = component as Transform;
+            TransformSaveData transformData = saveData as TransformSaveData;
 
-            t.localPosition = td.localPosition;
-            t.localRotation = td.localRotation;
-            t.localScale = td.localScale;
+            transform.localPosition = transformData.localPosition;
+            transform.localRotation = transformData.localRotation;
+            transform.localScale = transformData.localScale;
         }
 
         #endregion
