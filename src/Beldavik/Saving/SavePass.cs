@@ -13,7 +13,7 @@ namespace Beldavik.Saving
 
         /// <summary>
         /// The state kept in memory while another scene loads (fast travel, a split scene unloading);
-        /// the player's position is not kept. (The value is chosen plainly.)
+        /// the player's position is not kept.
         /// </summary>
         Preserve = 2
     }
