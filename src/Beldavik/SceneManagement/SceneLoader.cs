@@ -41,7 +41,7 @@ namespace Beldavik.SceneManagement
         /// </summary>
         public static SceneLoader Create(GameObject prefab, string sceneName)
         {
-            var instance = (GameObject)Instantiate(prefab);
+            var instance = Instantiate(prefab);
             var loader = instance.GetComponent<SceneLoader>();
 
             instance.name = prefab.name;
@@ -105,7 +105,7 @@ namespace Beldavik.SceneManagement
         private IEnumerator OnBeginLoad()
         {
             // Instantiate loading screen object
-            m_loadingScreen = (GameObject)Instantiate(m_loadingScreenPrefab);
+            m_loadingScreen = Instantiate(m_loadingScreenPrefab);
             // m_loadingBarPath must name a child of the loading screen prefab that carries an
             // Image.
             m_loadingBar = m_loadingScreen.transform.Find(m_loadingBarPath).GetComponent<Image>();
