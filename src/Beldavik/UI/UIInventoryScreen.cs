@@ -163,13 +163,13 @@ namespace Beldavik.UI
                 
                 string fieldContent = stat.Attributes["content"].Value;
 
-                GameObject obj = (GameObject)GameObject.Instantiate(m_statFieldTemplate);
+                GameObject fieldObject = GameObject.Instantiate(m_statFieldTemplate);
                 // A clone keeps the template's active state, so it is turned on explicitly. Clones
                 // go under the template's parent with local layout values kept.
-                obj.SetActive(true);
-                obj.transform.SetParent(m_statFieldTemplate.transform.parent, false);
+                fieldObject.SetActive(true);
+                fieldObject.transform.SetParent(m_statFieldTemplate.transform.parent, false);
                 
-                UIInventoryStatField statField = obj.GetComponent<UIInventoryStatField>();
+                UIInventoryStatField statField = fieldObject.GetComponent<UIInventoryStatField>();
                 statField.Initialize((CharacterStatID)typeVal, fieldContent);
 
                 m_statFields.Add(statField);
