@@ -35,7 +35,7 @@ namespace Beldavik.SceneManagement
         /// <see cref="ILoadingOperation.Finished"/>
         public event UnityAction<ILoadingOperation> Finished;
 
-        /// <see cref="ILoadingAsyncTask.IsRunning"/>
+        /// <see cref="ILoadingOperation.IsRunning"/>
         public bool IsRunning
         {
             get;
