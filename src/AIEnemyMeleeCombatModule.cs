@@ -22,10 +22,10 @@ public class AIEnemyMeleeCombatModule : AIMeleeCombatModule
 
         var detectedCharacters = AI.WorkingMemory.GetItem<IList<RAINAspect>>("detectedCharacters");
         var maxFollowDistance = AI.WorkingMemory.GetItem<float>("maxFollowDistance");
-        var derivedPosition = GetWanderAnchor();
+        var wanderAnchor = GetWanderAnchor();
         // Captured before anything is unregistered, so that if this pass leaves no current target,
         // the AI searches where that target was.
-        var assistTarget = m_combatController.CurrentTarget;
+        var previousTarget = m_combatController.CurrentTarget;
 
         m_detectedOpponents.Clear();
 
@@ -39,7 +39,7 @@ public class AIEnemyMeleeCombatModule : AIMeleeCombatModule
                 }
 
                 var character = otherCharacter.Entity.Form.GetComponent<Character>();
-                if (RPGUtils.AreCharactersEnemies(m_character, character) && IsOpponentInFollowRange(character, derivedPosition, maxFollowDistance))
+                if (RPGUtils.AreCharactersEnemies(m_character, character) && IsOpponentInFollowRange(character, wanderAnchor, maxFollowDistance))
                 {
                     m_detectedOpponents.Add(character);
                 }
@@ -60,9 +60,9 @@ public class AIEnemyMeleeCombatModule : AIMeleeCombatModule
                 //Check 2, see if the character is still in the detected list
                 var shouldUnregister = true;
 
-                foreach (var detectedOpponents in m_detectedOpponents)
+                foreach (var detectedOpponent in m_detectedOpponents)
                 {
-                    if (detectedOpponents == opponent)
+                    if (detectedOpponent == opponent)
                     {
                         shouldUnregister = false;
                         break;
@@ -78,9 +78,9 @@ public class AIEnemyMeleeCombatModule : AIMeleeCombatModule
 
         // Registering runs before unregistering, so a dead character that is still detected ends
         // the pass removed.
-        foreach (var detectedOpponents in m_detectedOpponents)
+        foreach (var detectedOpponent in m_detectedOpponents)
         {
-            OnRegisterOpponent(detectedOpponents);
+            OnRegisterOpponent(detectedOpponent);
         }
 
         // Removals wait until the controller is no longer being enumerated.
@@ -89,9 +89,9 @@ public class AIEnemyMeleeCombatModule : AIMeleeCombatModule
             OnUnregisterOpponent(m_enemiesToUnregister.Dequeue());
         }
 
-        if (assistTarget != null && m_combatController.CurrentTarget == null)
+        if (previousTarget != null && m_combatController.CurrentTarget == null)
         {
-            OnInvestigateArea(assistTarget.transform.position);
+            OnInvestigateArea(previousTarget.transform.position);
         }
     }
 
