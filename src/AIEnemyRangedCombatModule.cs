@@ -38,10 +38,10 @@ public class AIEnemyRangedCombatModule : AIRangedCombatModule
 
         var detectedCharacters = AI.WorkingMemory.GetItem<IList<RAINAspect>>("detectedCharacters");
         var maxFollowDistance = AI.WorkingMemory.GetItem<float>("maxFollowDistance");
-        var derivedPosition = GetWanderAnchor();
+        var wanderAnchor = GetWanderAnchor();
         // Captured before anything is unregistered, so that if this pass leaves no current target,
         // the AI searches where that target was.
-        var assistTarget = m_combatController.CurrentTarget;
+        var previousTarget = m_combatController.CurrentTarget;
 
         m_detectedOpponents.Clear();
 
@@ -55,7 +55,7 @@ public class AIEnemyRangedCombatModule : AIRangedCombatModule
                 }
 
                 var character = otherCharacter.Entity.Form.GetComponent<Character>();
-                if (RPGUtils.AreCharactersEnemies(m_character, character) && IsOpponentInFollowRange(character, derivedPosition, maxFollowDistance))
+                if (RPGUtils.AreCharactersEnemies(m_character, character) && IsOpponentInFollowRange(character, wanderAnchor, maxFollowDistance))
                 {
                     m_detectedOpponents.Add(character);
                 }
@@ -76,9 +76,9 @@ public class AIEnemyRangedCombatModule : AIRangedCombatModule
                 //Check 2, see if the character is still in the detected list
                 var shouldUnregister = true;
 
-                foreach (var detectedOpponents in m_detectedOpponents)
+                foreach (var detectedOpponent in m_detectedOpponents)
                 {
-                    if (detectedOpponents == opponent)
+                    if (detectedOpponent == opponent)
                     {
                         shouldUnregister = false;
                         break;
@@ -94,9 +94,9 @@ public class AIEnemyRangedCombatModule : AIRangedCombatModule
 
         // Registering runs before unregistering, so a dead character that is still detected is
         // added and then removed in the same pass.
-        foreach (var detectedOpponents in m_detectedOpponents)
+        foreach (var detectedOpponent in m_detectedOpponents)
         {
-            OnRegisterOpponent(detectedOpponents);
+            OnRegisterOpponent(detectedOpponent);
         }
 
         // Removals wait until the controller is no longer being enumerated.
@@ -106,9 +106,9 @@ public class AIEnemyRangedCombatModule : AIRangedCombatModule
         }
 
         // The target held before validation is investigated only if validation left none.
-        if (assistTarget != null && m_combatController.CurrentTarget == null)
+        if (previousTarget != null && m_combatController.CurrentTarget == null)
         {
-            OnInvestigateArea(assistTarget.transform.position);
+            OnInvestigateArea(previousTarget.transform.position);
         }
     }
 
