@@ -220,14 +220,14 @@ public class CreatureAggressiveCombatModule : CustomAIElement
                 // has been set.
                 if (!shouldFlee && TimeManager.time >= nextFleeTime)
                 {
-                    int fleeChance = Random.Range(0, 100);
+                    int fleeRoll = Random.Range(0, 100);
                     // Example: with fleeChance 30 and health 40 of 100, a roll of 0–29 sets
                     // shouldFlee and 30–99 pushes nextFleeTime forward by fleeCooldown. Half of
                     // MaxHealth uses integer division, so MaxHealth 101 gives 50. Panic forces
                     // fleeing regardless of health or roll.
-                    int fleeHealthThreshold = Mathf.Clamp(AI.WorkingMemory.GetItem<int>("fleeChance"), 0, 100);
+                    int fleeChance = Mathf.Clamp(AI.WorkingMemory.GetItem<int>("fleeChance"), 0, 100);
 
-                    if ((m_character.Health < m_character.Stats.MaxHealth / 2 && fleeChance < fleeHealthThreshold) || IsPanicked)
+                    if ((m_character.Health < m_character.Stats.MaxHealth / 2 && fleeRoll < fleeChance) || IsPanicked)
                     {
                         AI.WorkingMemory.SetItem<bool>("shouldFlee", true);
                         // A leader that decides to flee also calls Flee on its SquadMember.
