@@ -327,19 +327,19 @@ public class CreatureAggressiveCombatModule : CustomAIElement
     /// </summary>
     private bool OnRegisterOpponent(Character opponent)
     {
-        bool alreadyRegistered = m_combatController.IsRegistered(opponent);
+        bool isRegistered = m_combatController.IsRegistered(opponent);
 
-        if (!alreadyRegistered && m_combatController.OnRegisterEnemy(opponent))
+        if (!isRegistered && m_combatController.OnRegisterEnemy(opponent))
         {
             CombatController opponentCombatController = opponent.GetComponent<CombatController>();
             if (opponentCombatController != null)
             {
                 opponentCombatController.OnRegisterEnemy(m_character);
             }
-            alreadyRegistered = true;
+            isRegistered = true;
         }
 
-        return alreadyRegistered;
+        return isRegistered;
     }
 
     private void OnUnregisterOpponent(Character opponent)
