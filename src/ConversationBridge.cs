@@ -92,9 +92,9 @@ public class ConversationBridge : MonoBehaviour, ISerializationCallbackReceiver,
                     // m_actorName must match a Dialogue System actor. When the field reads true
                     // the conversation starts on contact, and otherwise it falls back to an
                     // interact prompt.
-                    bool hasTalked = DialogueLua.GetActorField(m_actorName, "FirstTimeTalking").AsBool;
+                    bool isFirstTimeTalking = DialogueLua.GetActorField(m_actorName, "FirstTimeTalking").AsBool;
 
-                    if (hasTalked)
+                    if (isFirstTimeTalking)
                     {
                         StartConversation();
                     }
@@ -125,11 +125,11 @@ public class ConversationBridge : MonoBehaviour, ISerializationCallbackReceiver,
             }
             else if (m_interactionMode == ConversationTriggerMode.AutoTriggerFirstTime)
             {
-                bool hasTalked = DialogueLua.GetActorField(m_actorName, "FirstTimeTalking").AsBool;
+                bool isFirstTimeTalking = DialogueLua.GetActorField(m_actorName, "FirstTimeTalking").AsBool;
 
                 // Unregisters only in the case where entry registered, that is when the field
                 // reads false.
-                if (!hasTalked && m_playerController.UnregisterInteractionTarget(this))
+                if (!isFirstTimeTalking && m_playerController.UnregisterInteractionTarget(this))
                 {
                     m_uiInterface.HideInteractPrompt();
                 }
