@@ -88,7 +88,7 @@ public class Chest : MonoBehaviour, IIntractableItem
     
     public void OnChestOpened()
     {
-        GameObject uiGO = Instantiate(m_containerUIPrefab) as GameObject;
+        GameObject uiGO = Instantiate(m_containerUIPrefab);
         m_containerWindow = uiGO.GetComponentInChildren<UIItemContainerScreen>();    
         m_containerWindow.SetItemContainer(m_itemContainer);
         m_containerWindow.Closed += HandleContainerWindowClosed;
