@@ -44,7 +44,7 @@ public class CreatureSharedStatusModule : CustomAIElement
 
         AI.WorkingMemory.SetItem<int>("health", m_character.Health);
         // Example: health 37 of 120 gives 30.83, which is truncated to 30.
-        AI.WorkingMemory.SetItem<int>("healthPercentage", (int)( (float)m_character.Health / (float)m_character.Stats.MaxHealth * 100.0f ));
+        AI.WorkingMemory.SetItem<int>("healthPercentage", (int)( (float)m_character.Health / m_character.Stats.MaxHealth * 100.0f ));
         AI.WorkingMemory.SetItem<int>("stamina", m_character.Energy);
         AI.WorkingMemory.SetItem<int>("maxHealth", m_character.Stats.MaxHealth);
         AI.WorkingMemory.SetItem<int>("maxStamina", m_character.Stats.MaxEnergy);
