@@ -122,9 +122,7 @@ public class AICombatModule : CustomAIElement, IRequireRuntimeAnimator
 	{
 		// The registration is mirrored on the opponent's side only when this controller accepts
 		// it.
-		var result = m_combatController.OnRegisterEnemy(opponent);
-
-		if (result)
+		if (m_combatController.OnRegisterEnemy(opponent))
 		{
 			var opponentCombatController = opponent.GetComponent<CombatController>();
 
