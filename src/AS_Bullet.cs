@@ -25,8 +25,8 @@ public class AS_Bullet : MonoBehaviour, AS_IBullet
 	{
 		// Range(0, 100) excludes 100, so this yields 1 to 100. A chance of N fires about N percent
 		// of shots.
-		int number = UnityEngine.Random.Range( 0, 100 ) + 1;
-		if ( number <= this.m_chance )
+		int roll = UnityEngine.Random.Range( 0, 100 ) + 1;
+		if ( roll <= this.m_chance )
 		{
 			AS_ActionCamera actionCamera = AS_ActionCamera.GetInstance();
 			if ( actionCamera != null )
