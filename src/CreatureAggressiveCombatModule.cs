@@ -220,14 +220,14 @@ public class CreatureAggressiveCombatModule : CustomAIElement
                 // has been set.
                 if (!shouldFlee && TimeManager.time >= nextFleeTime)
                 {
-                    int fleeChance = Random.Range(0, 100);
+                    int fleeRoll = Random.Range(0, 100);
                     // Example: with fleeChance 30 and health 40 of 100, a roll of 0–29 sets
                     // shouldFlee and 30–99 pushes nextFleeTime forward by fleeCooldown. Half of
                     // MaxHealth uses integer division, so MaxHealth 101 gives 50. Panic forces
                     // fleeing regardless of health or roll.
-                    int fleeHealthThreshold = Mathf.Clamp(AI.WorkingMemory.GetItem<int>("fleeChance"), 0, 100);
+                    int fleeChance = Mathf.Clamp(AI.WorkingMemory.GetItem<int>("fleeChance"), 0, 100);
 
-                    if ((m_character.Health < m_character.Stats.MaxHealth / 2 && fleeChance < fleeHealthThreshold) || IsPanicked)
+                    if ((m_character.Health < m_character.Stats.MaxHealth / 2 && fleeRoll < fleeChance) || IsPanicked)
                     {
                         AI.WorkingMemory.SetItem<bool>("shouldFlee", true);
                         // A leader that decides to flee also calls Flee on its SquadMember.
@@ -327,19 +327,19 @@ public class CreatureAggressiveCombatModule : CustomAIElement
     /// </summary>
     private bool OnRegisterOpponent(Character opponent)
     {
-        bool alreadyRegistered = m_combatController.IsRegistered(opponent);
+        bool isRegistered = m_combatController.IsRegistered(opponent);
 
-        if (!alreadyRegistered && m_combatController.OnRegisterEnemy(opponent))
+        if (!isRegistered && m_combatController.OnRegisterEnemy(opponent))
         {
             CombatController opponentCombatController = opponent.GetComponent<CombatController>();
             if (opponentCombatController != null)
             {
                 opponentCombatController.OnRegisterEnemy(m_character);
             }
-            alreadyRegistered = true;
+            isRegistered = true;
         }
 
-        return alreadyRegistered;
+        return isRegistered;
     }
 
     private void OnUnregisterOpponent(Character opponent)
