@@ -77,7 +77,7 @@ public class DropRandomLoot : MonoBehaviour
     /// </summary>
     LootEntry ChooseRandomEntry()
     {
-        int i = UnityEngine.Random.Range(0, 100);
+        int roll = UnityEngine.Random.Range(0, 100);
         for (int j = 0; j < m_entries.Count; j++)
         {
             if (m_entries[j].selectionCost > m_selectionBudget)
@@ -85,12 +85,12 @@ public class DropRandomLoot : MonoBehaviour
                 continue;
             }
 
-            if (i < m_entries[j].chance)
+            if (roll < m_entries[j].chance)
             {
                 return m_entries[j];
             }
 
-            i -= m_entries[j].chance;
+            roll -= m_entries[j].chance;
         }
 
         return null;
