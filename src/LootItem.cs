@@ -25,14 +25,14 @@ public class LootItem : MonoBehaviour
     {
         if (other.gameObject.tag == "Player")
         {
-            Inventory pi = other.GetComponent<Inventory>();
-            if (pi != null)
+            Inventory playerInventory = other.GetComponent<Inventory>();
+            if (playerInventory != null)
             {
                 if (itemType == ItemType.Usable)
                 {
                     // AddUsableItem returns how many did not fit. Those stay on the ground, and
                     // touching the pickup again tries them.
-                    int leftoverItems = pi.AddUsableItem(itemID, itemQuantity);
+                    int leftoverItems = playerInventory.AddUsableItem(itemID, itemQuantity);
                     if (leftoverItems > 0)
                     {
                         itemQuantity = leftoverItems;
@@ -45,7 +45,7 @@ public class LootItem : MonoBehaviour
                 else
                 {
                     // An equipable that does not fit leaves the pickup in place.
-                    bool added = pi.AddEquipableItem(itemID);
+                    bool added = playerInventory.AddEquipableItem(itemID);
                     if (added)
                     {
                         Destroy(gameObject);
