@@ -28,11 +28,11 @@ public class LootQuestItem : MonoBehaviour, IIntractableItem, ISavableComponent
     {
         if (!m_hasBeenCollected)
         {
-            Inventory pi = m_playerController.GetComponent<Inventory>();
-            int nrAddedItems = pi.AddUsableItem(m_questItemID, 1);
+            Inventory playerInventory = m_playerController.GetComponent<Inventory>();
+            int leftoverItems = playerInventory.AddUsableItem(m_questItemID, 1);
             // The returned count is what did not fit. Only a full fit collects the item, otherwise
             // it stays for another try.
-            if (nrAddedItems == 0)
+            if (leftoverItems == 0)
             {
                 m_hasBeenCollected = true;
                 // Released before deactivation, since an inactive object gets no OnTriggerExit to
@@ -75,9 +75,7 @@ public class LootQuestItem : MonoBehaviour, IIntractableItem, ISavableComponent
     
     public ComponentStorage Save(SavePass savePass)
     {
-        LootItemSaveData data = new LootItemSaveData(){ savePass = savePass, hasBeenLooted = m_hasBeenCollected };
-
-        return data;
+        return new LootItemSaveData(){ savePass = savePass, hasBeenLooted = m_hasBeenCollected };
     }
     
     /// <summary>
