@@ -79,8 +79,7 @@ public class PickupGold : MonoBehaviour, IIntractableItem, ISavableComponent
     /// </summary>
     public ComponentStorage Save(SavePass savePass)
     {
-        PickupLootSaveData data = new PickupLootSaveData(){ savePass = savePass, hasBeenLooted = m_hasBeenCollected};
-        return data;
+        return new PickupLootSaveData(){ savePass = savePass, hasBeenLooted = m_hasBeenCollected};
     }
     
     /// <summary>

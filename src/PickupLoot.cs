@@ -104,8 +104,7 @@ public class PickupLoot : MonoBehaviour, IIntractableItem, ISavableComponent
     
     public ComponentStorage Save(SavePass savePass)
     {
-        PickupLootSaveData data = new PickupLootSaveData(){ savePass = savePass, hasBeenLooted = m_hasBeenCollected};
-        return data;
+        return new PickupLootSaveData(){ savePass = savePass, hasBeenLooted = m_hasBeenCollected};
     }
     
     /// <summary>
