@@ -35,7 +35,7 @@ public class LootBag : MonoBehaviour, IIntractableItem
         if (!m_isOpen)
         {
             m_isOpen = true;
-            GameObject uiGO = Instantiate(m_containerUIPrefab) as GameObject;
+            GameObject uiGO = Instantiate(m_containerUIPrefab);
             m_containerWindow = uiGO.GetComponentInChildren<UIItemContainerScreen>();
             m_containerWindow.SetItemContainer(m_itemContainer);
             m_containerWindow.Closed += HandleContainerWindowClosed;

@@ -47,7 +47,7 @@ public class Merchant : MonoBehaviour
         if (m_openShopAtConversationEnd)
         {
             m_isOpen = true;
-            GameObject uiGO = Instantiate(m_shopUIPrefab) as GameObject;
+            GameObject uiGO = Instantiate(m_shopUIPrefab);
             m_shopWindow = uiGO.GetComponentInChildren<UIItemShopScreen>();
             m_shopWindow.SetItemShop(m_itemShop);
             m_shopWindow.Closed += HandleContainerWindowClosed;
