@@ -176,10 +176,10 @@ public class ItemContainer : MonoBehaviour, ISavableComponent
         bool empty = m_pages[pageIndex].items[slotIndex].id == -1;
         bool sameItem = m_pages[pageIndex].items[slotIndex].itemType == ItemType.Usable && m_pages[pageIndex].items[slotIndex].id == item.id;
         // True while the stack still has room below maxStackSize.
-        bool fullStackSize = m_pages[pageIndex].items[slotIndex].stackSize < item.maxStackSize;
+        bool stackHasRoom = m_pages[pageIndex].items[slotIndex].stackSize < item.maxStackSize;
 
         // Check
-        if (empty || (sameItem && fullStackSize))
+        if (empty || (sameItem && stackHasRoom))
         {
             // Update other properties if the slot is empty
             if (m_pages[pageIndex].items[slotIndex].id == -1)
