@@ -404,9 +404,9 @@ public class ItemContainer : MonoBehaviour, ISavableComponent
         m_pages[pageIndex].items[slotB].id = idBackup;
 
         // Swap stack sizes
-        idBackup = m_pages[pageIndex].items[slotA].stackSize;
+        int stackSizeBackup = m_pages[pageIndex].items[slotA].stackSize;
         m_pages[pageIndex].items[slotA].stackSize = m_pages[pageIndex].items[slotB].stackSize;
-        m_pages[pageIndex].items[slotB].stackSize = idBackup;
+        m_pages[pageIndex].items[slotB].stackSize = stackSizeBackup;
 
         // Raise events
         RaiseSlotChangedEvent(m_pages[pageIndex].items[slotA].itemType, m_pages[pageIndex].items[slotA].id, pageIndex, slotA);
