@@ -453,7 +453,7 @@ public class ItemContainer : MonoBehaviour, ISavableComponent
 
         m_pages.Clear();
 
-        int pageIdx = 0, slotIdx = 0;
+        int pageIdx = 0, itemIdx = 0;
 
         for (; pageIdx < containerStorage.pageCount; pageIdx++)
         {
@@ -462,9 +462,9 @@ public class ItemContainer : MonoBehaviour, ISavableComponent
 
             for (int j = 0; j < page.items.Length; j++)
             {
-                if (slotIdx < containerStorage.items.Length)
+                if (itemIdx < containerStorage.items.Length)
                 {
-                    page.items[j] = containerStorage.items[slotIdx++];
+                    page.items[j] = containerStorage.items[itemIdx++];
                 }
                 else
                 {
