@@ -166,19 +166,19 @@ public class GemShop : MonoBehaviour
 
         m_currentTier = saveData.currentTier;
         m_itemTiers.Clear();
-        int k = 0, l = 0;
+        int k = 0, itemIndex = 0;
 
         for (; k < saveData.itemCountPerTier.Length; k++)
         {
-            ItemTier item = new ItemTier();
-            item.items = new ItemStack[saveData.itemCountPerTier[k]];
+            ItemTier tier = new ItemTier();
+            tier.items = new ItemStack[saveData.itemCountPerTier[k]];
 
-            for (int m = 0; m < item.items.Length; m++)
+            for (int m = 0; m < tier.items.Length; m++)
             {
-                item.items[m] = saveData.items[l++];
+                tier.items[m] = saveData.items[itemIndex++];
             }
 
-            m_itemTiers.Add(item);
+            m_itemTiers.Add(tier);
         }
 
         PurgePurchasedItems();
