@@ -97,25 +97,25 @@ public class DamagePopupManager : MonoBehaviour
         m_instance.ShowInternal(position, damage, style);
     }
 
-    public static void Show(Transform position, int damage, int style)
+    public static void Show(Transform target, int damage, int style)
     {
         // Find with a plain name checks only direct children; without a marker, the transform's
         // own position is used.
-        Transform marker = position.Find("popup_marker");
+        Transform marker = target.Find("popup_marker");
         if (marker != null)
         {
             m_instance.ShowInternal(marker.position, damage, style);
         }
         else
         {
-            m_instance.ShowInternal(position.position, damage, style);
+            m_instance.ShowInternal(target.position, damage, style);
         }
     }
 
-    public static void ShowStandard(Transform position, int damage, bool isCritical)
+    public static void ShowStandard(Transform target, int damage, bool isCritical)
     {
-        Transform marker = position.Find("popup_marker");
-        Vector3 popupPosition = marker != null ? marker.position : position.position;
+        Transform marker = target.Find("popup_marker");
+        Vector3 popupPosition = marker != null ? marker.position : target.position;
         if (isCritical)
         {
             m_instance.ShowInternal(popupPosition, damage, DamagePopup.STYLE_DAMAGE | DamagePopup.STYLE_CRITICAL);
