@@ -50,14 +50,14 @@ public class Merchant : MonoBehaviour
             GameObject uiGO = Instantiate(m_shopUIPrefab);
             m_shopWindow = uiGO.GetComponentInChildren<UIItemShopScreen>();
             m_shopWindow.SetItemShop(m_itemShop);
-            m_shopWindow.Closed += HandleContainerWindowClosed;
+            m_shopWindow.Closed += HandleShopWindowClosed;
         }
     }
     
-    private void HandleContainerWindowClosed(UIItemShopScreen sw)
+    private void HandleShopWindowClosed(UIItemShopScreen sw)
     {
         m_isOpen = false;
-        m_shopWindow.Closed -= HandleContainerWindowClosed;
+        m_shopWindow.Closed -= HandleShopWindowClosed;
         m_shopWindow = null;
     }
 }
