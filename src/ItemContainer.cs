@@ -176,10 +176,10 @@ public class ItemContainer : MonoBehaviour, ISavableComponent
         bool empty = m_pages[pageIndex].items[slotIndex].id == -1;
         bool sameItem = m_pages[pageIndex].items[slotIndex].itemType == ItemType.Usable && m_pages[pageIndex].items[slotIndex].id == item.id;
         // True while the stack still has room below maxStackSize.
-        bool fullStackSize = m_pages[pageIndex].items[slotIndex].stackSize < item.maxStackSize;
+        bool stackHasRoom = m_pages[pageIndex].items[slotIndex].stackSize < item.maxStackSize;
 
         // Check
-        if (empty || (sameItem && fullStackSize))
+        if (empty || (sameItem && stackHasRoom))
         {
             // Update other properties if the slot is empty
             if (m_pages[pageIndex].items[slotIndex].id == -1)
@@ -404,9 +404,9 @@ public class ItemContainer : MonoBehaviour, ISavableComponent
         m_pages[pageIndex].items[slotB].id = idBackup;
 
         // Swap stack sizes
-        idBackup = m_pages[pageIndex].items[slotA].stackSize;
+        int stackSizeBackup = m_pages[pageIndex].items[slotA].stackSize;
         m_pages[pageIndex].items[slotA].stackSize = m_pages[pageIndex].items[slotB].stackSize;
-        m_pages[pageIndex].items[slotB].stackSize = idBackup;
+        m_pages[pageIndex].items[slotB].stackSize = stackSizeBackup;
 
         // Raise events
         RaiseSlotChangedEvent(m_pages[pageIndex].items[slotA].itemType, m_pages[pageIndex].items[slotA].id, pageIndex, slotA);
@@ -453,7 +453,7 @@ public class ItemContainer : MonoBehaviour, ISavableComponent
 
         m_pages.Clear();
 
-        int pageIdx = 0, slotIdx = 0;
+        int pageIdx = 0, itemIdx = 0;
 
         for (; pageIdx < containerStorage.pageCount; pageIdx++)
         {
@@ -462,9 +462,9 @@ public class ItemContainer : MonoBehaviour, ISavableComponent
 
             for (int j = 0; j < page.items.Length; j++)
             {
-                if (slotIdx < containerStorage.items.Length)
+                if (itemIdx < containerStorage.items.Length)
                 {
-                    page.items[j] = containerStorage.items[slotIdx++];
+                    page.items[j] = containerStorage.items[itemIdx++];
                 }
                 else
                 {

@@ -47,17 +47,17 @@ public class Merchant : MonoBehaviour
         if (m_openShopAtConversationEnd)
         {
             m_isOpen = true;
-            GameObject uiGO = Instantiate(m_shopUIPrefab) as GameObject;
+            GameObject uiGO = Instantiate(m_shopUIPrefab);
             m_shopWindow = uiGO.GetComponentInChildren<UIItemShopScreen>();
             m_shopWindow.SetItemShop(m_itemShop);
-            m_shopWindow.Closed += HandleContainerWindowClosed;
+            m_shopWindow.Closed += HandleShopWindowClosed;
         }
     }
     
-    private void HandleContainerWindowClosed(UIItemShopScreen sw)
+    private void HandleShopWindowClosed(UIItemShopScreen sw)
     {
         m_isOpen = false;
-        m_shopWindow.Closed -= HandleContainerWindowClosed;
+        m_shopWindow.Closed -= HandleShopWindowClosed;
         m_shopWindow = null;
     }
 }
