@@ -388,7 +388,7 @@ public static class RPGUtils
     private static bool ApplyCriticalChance(Character attacker, ref int damage)
     {
         // Check for a critical hit
-        if (UnityEngine.Random.Range(0, START_LEVEL_UP_COST) < attacker.Stats.CriticalChance)
+        if (UnityEngine.Random.Range(0, 100) < attacker.Stats.CriticalChance)
         {
             // CriticalDamage is a percentage bonus. With 60 damage and CriticalDamage 50, the
             // result is 90.
