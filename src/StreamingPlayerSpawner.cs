@@ -73,7 +73,7 @@ public class StreamingPlayerSpawner : MonoBehaviour
         }
 
         // Finally, spawn the player.
-        var playerGO = Instantiate(m_playerPrefab, position.Value, rotation.Value) as GameObject;
+        var playerGO = Instantiate(m_playerPrefab, position.Value, rotation.Value);
         m_playerController = playerGO.GetComponent<PlayerController>();
 
         m_colliderStreamerManager.player = m_playerController.transform;
