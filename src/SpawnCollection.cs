@@ -7,31 +7,31 @@ public class SpawnCollection : MonoBehaviour
 
     public Vector3? GetPosition(string spawnLocation)
     {
-        Transform transform = m_spawnLocations.Find(obj => obj.name == spawnLocation);
-        if (transform != null)
+        Transform location = m_spawnLocations.Find(item => item.name == spawnLocation);
+        if (location != null)
         {
-            return transform.position;
+            return location.position;
         }
         return null;
     }
 
     public Quaternion? GetRotation(string spawnLocation)
     {
-        Transform transform = m_spawnLocations.Find(obj => obj.name == spawnLocation);
-        if (transform != null)
+        Transform location = m_spawnLocations.Find(item => item.name == spawnLocation);
+        if (location != null)
         {
-            return transform.rotation;
+            return location.rotation;
         }
         return null;
     }
 
     public void GetPositionAndRotation(string spawnLocation, out Vector3? position, out Quaternion? rotation)
     {
-        Transform transform = m_spawnLocations.Find(obj => obj != null && obj.name == spawnLocation);
-        if (transform != null)
+        Transform location = m_spawnLocations.Find(item => item != null && item.name == spawnLocation);
+        if (location != null)
         {
-            position = transform.position;
-            rotation = transform.rotation;
+            position = location.position;
+            rotation = location.rotation;
         }
         else
         {
