@@ -33,12 +33,12 @@ public class UnarmedAttackController : MonoBehaviour
 	/// <summary>
 	/// Should be called by an object's animator. Enables the collider of the matching trigger.
 	/// </summary>
-	public void OnMeleeAttackBegin(string meleeTrigger)
+	public void OnMeleeAttackBegin(string triggerID)
 	{
 		// Find returns the first trigger with a matching ID, so with duplicate IDs the first one
 		// wins. An unknown ID stores null, and a trigger that was already active is no longer
 		// remembered and is not disabled.
-		m_activeTrigger = m_unarmedAttackTriggers.Find((UnarmedAttackStatus mt) => { return mt.ID == meleeTrigger; });
+		m_activeTrigger = m_unarmedAttackTriggers.Find((UnarmedAttackStatus trigger) => { return trigger.ID == triggerID; });
 
 		if (m_activeTrigger != null)
 		{
