@@ -78,27 +78,27 @@ namespace FxProNS
         return;
       }
 
-      float agFocalDist;
+      float focalDist;
 
       // Are we autofocusing or using the focus target?
       if (!AutoFocus && Target != null)
       {
         // A manual target is used only when AutoFocus is off and Target is set. Viewport z is the
         // target's depth from the camera in world units.
-        Vector3 v3 = _effectCamera.WorldToViewportPoint(Target.position);
-        agFocalDist = v3.z;
+        Vector3 targetViewportPoint = _effectCamera.WorldToViewportPoint(Target.position);
+        focalDist = targetViewportPoint.z;
       }
       else
-        agFocalDist = _curAutoFocusDist = Mathf.Lerp(_curAutoFocusDist, CalculateAutoFocusDist(), Time.deltaTime * AutoFocusSpeed); // Smoother autofocus
+        focalDist = _curAutoFocusDist = Mathf.Lerp(_curAutoFocusDist, CalculateAutoFocusDist(), Time.deltaTime * AutoFocusSpeed); // Smoother autofocus
 
       // Compute dof parameters from physical camera parameters:
-      var focalFocus = FocalLength / 1000;
+      var focalLengthInMetres = FocalLength / 1000;
       // Focal length goes from millimetres to metres. Example: 35 mm, aperture 0.125, focus 10 m
       // gives 0.035 * 0.125 / 9.965 / 0.0002, about 2.2.
-      float _focalSize = focalFocus * Aperture / (agFocalDist - focalFocus) / .0002f;
+      float cocScale = focalLengthInMetres * Aperture / (focalDist - focalLengthInMetres) / .0002f;
 
-      Mat.SetFloat("_COCScale", _focalSize);
-      Mat.SetFloat("_FocalPlaneDist", agFocalDist);
+      Mat.SetFloat("_COCScale", cocScale);
+      Mat.SetFloat("_FocalPlaneDist", focalDist);
     }
 
     private float CalculateAutoFocusDist()
