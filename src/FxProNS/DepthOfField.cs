@@ -116,10 +116,9 @@ namespace FxProNS
     {
       get
       {
-        // Result is in degrees (57.29578 = 180/π). Example: 35 gives 2 * atan(43.3 / 70), about
-        // 63.5 degrees.
+        // Result is in degrees. Example: 35 gives 2 * atan(43.3 / 70), about 63.5 degrees.
         float rad = 2 * Mathf.Atan(43.3f / (2 * FocalLength));
-        return 57.29578f * rad;
+        return Mathf.Rad2Deg * rad;
       }
     }
 
@@ -128,8 +127,7 @@ namespace FxProNS
       get
       {
         // Aperture 0.125 gives 1 / 0.125 = 8, so f8.
-        var f = _fStops.OrderBy(x => Mathf.Abs(x - (1f / Aperture))).First();
-        return f;
+        return _fStops.OrderBy(x => Mathf.Abs(x - (1f / Aperture))).First();
       }
     }
 
