@@ -52,9 +52,7 @@ namespace FxProNS
 
             // Strength 0.5 gives 25, or 50 at High or Normal quality, since dividing by 0.5
             // doubles the value.
-            var effectIntensity = actualStrength;
-
-            Mat.SetFloat("_ChromaticAberrationStrength", effectIntensity);
+            Mat.SetFloat("_ChromaticAberrationStrength", actualStrength);
             Mat.SetInt("_ChromaticAberrationHues", EffectHues);
         }
 
