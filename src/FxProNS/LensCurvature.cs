@@ -43,10 +43,10 @@ namespace FxProNS
 
     private float LensCurvatureZoom(bool precise)
     {
-      var ret = ApplyBarrelTransform(new Vector2(1, 1), RealPower, precise);
+      var distortedCorner = ApplyBarrelTransform(new Vector2(1, 1), RealPower, precise);
       // Zoom is the inverse of where corner (1,1) lands after distortion, so the shader can scale
       // the image back to fill the screen.
-      return 1.0f / ret.x;
+      return 1.0f / distortedCorner.x;
     }
 
     Vector2 ApplyBarrelTransform(Vector2 uv, float barrelPower, bool precise)
