@@ -85,9 +85,9 @@ namespace FxProNS
       _fxProMat.SetTexture("_FilmGrainTex", _textures[curTex]);
 
       // A new channel each frame makes the grain pattern change frame to frame.
-      var rnd = UnityEngine.Random.Range(0, 4);
+      var channel = UnityEngine.Random.Range(0, 4);
 
-      switch(rnd)
+      switch(channel)
       {
         case 0:
           _fxProMat.SetVector("_FilmGrainChannel", new Vector4(1, 0, 0, 0));
