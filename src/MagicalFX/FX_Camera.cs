@@ -1,12 +1,12 @@
 using UnityEngine;
 namespace  MagicalFX{
 public class FX_Camera : MonoBehaviour {
-	Vector3 positionTemp;
+	Vector3 startPosition;
 	Vector3 forcePower;
 	// Use this for initialization
 	void Start () {
 		CameraEffect.CameraFX = this;
-		positionTemp = transform.position;
+		startPosition = transform.position;
 	}
 
 	public void Shake(Vector3 power)
@@ -19,7 +19,7 @@ public class FX_Camera : MonoBehaviour {
 		forcePower = Vector3.Lerp(forcePower,Vector3.zero,TimeManager.deltaTime*5);
 		// Shakes around the position captured in Start, so moving this camera elsewhere is undone
 		// every frame.
-		transform.position = positionTemp+ new Vector3(Mathf.Cos(TimeManager.time*80)*forcePower.x,Mathf.Cos(TimeManager.time*80)*forcePower.y,Mathf.Cos(TimeManager.time*80)*forcePower.z);
+		transform.position = startPosition+ new Vector3(Mathf.Cos(TimeManager.time*80)*forcePower.x,Mathf.Cos(TimeManager.time*80)*forcePower.y,Mathf.Cos(TimeManager.time*80)*forcePower.z);
 	}
 }
 }
