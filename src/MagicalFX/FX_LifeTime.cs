@@ -3,7 +3,7 @@ namespace  MagicalFX{
 public class FX_LifeTime : MonoBehaviour {
 	public float LifeTime = 3;
 	public GameObject SpawnAfterDead;
-	float timeTemp;
+	float startTime;
 	// Use this for initialization
 	void Start () {
 		// Without a follow-up object Unity destroys this after LifeTime; otherwise Update times it
@@ -12,13 +12,13 @@ public class FX_LifeTime : MonoBehaviour {
 			Destroy(gameObject,LifeTime);
 		else
 		{
-			timeTemp = TimeManager.time;
+			startTime = TimeManager.time;
 		}
 	}
 	
 	// Update is called once per frame
 	void Update () {
-		if(SpawnAfterDead!=null&&TimeManager.time>timeTemp+LifeTime)
+		if(SpawnAfterDead!=null&&TimeManager.time>startTime+LifeTime)
 		{
 			Destroy(gameObject);
 			Instantiate(SpawnAfterDead,transform.position,SpawnAfterDead.transform.rotation);
