@@ -200,11 +200,11 @@ namespace MagicalFX
 			{
 				// With no previous position known, the previous fragment is assumed to sit at its
 				// ideal spot on the line.
-				Vector3 nextPosition = transform.TransformPoint(m_direction.normalized * (float)(fragmentIndex - 1) * m_spacing);
+				Vector3 previousPosition = transform.TransformPoint(m_direction.normalized * (float)(fragmentIndex - 1) * m_spacing);
 				Vector3 dirVec = Vector3.Normalize(transform.TransformDirection(m_direction));
-				if(!Physics.Raycast(nextPosition + Vector3.up * m_maxStepHeight, dirVec, m_spacing, (int)m_collisionMask))
+				if(!Physics.Raycast(previousPosition + Vector3.up * m_maxStepHeight, dirVec, m_spacing, (int)m_collisionMask))
 				{
-					fragmentPosition = nextPosition + dirVec * m_spacing;
+					fragmentPosition = previousPosition + dirVec * m_spacing;
 				}
 			}
 			else
