@@ -27,9 +27,9 @@ namespace PixelCrushers.DialogueSystem.ChatMapper
         {
             XmlSerializer serializer = new XmlSerializer(typeof(ChatMapperProject));
             // Passing false overwrites any existing file. The project is written as UTF-16 text.
-            StreamWriter sw = new StreamWriter(filename, false, System.Text.Encoding.Unicode);
-            serializer.Serialize(sw, chatMapperProject);
-            sw.Close();
+            StreamWriter writer = new StreamWriter(filename, false, System.Text.Encoding.Unicode);
+            serializer.Serialize(writer, chatMapperProject);
+            writer.Close();
         }
 
         private static XmlReaderSettings CreateReaderSettings()
