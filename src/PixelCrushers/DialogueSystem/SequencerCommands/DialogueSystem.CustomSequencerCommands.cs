@@ -28,7 +28,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
             }
             else if (DialogueDebug.LogWarnings)
             {
-                Debug.LogWarning(string.Format("{0}: Sequencer: Player wasn't found.", "Dialogue System"));
+                Debug.LogWarning(string.Format("{0}: Sequencer: Player wasn't found.", DialogueDebug.Prefix));
             }
             Stop();
         }
@@ -49,7 +49,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
             }
             else if (DialogueDebug.LogWarnings)
             {
-                Debug.LogWarning(string.Format("{0}: Sequencer: Player wasn't found.", "Dialogue System"));
+                Debug.LogWarning(string.Format("{0}: Sequencer: Player wasn't found.", DialogueDebug.Prefix));
             }
             Stop();
         }
